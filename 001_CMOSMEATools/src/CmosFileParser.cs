@@ -4,6 +4,7 @@ using Branelor.CMOS.NetworkExplorer;
 using Branelor.CMOS.SpikeSorter;
 using Branelor.CMOS.SpikeExplorer;
 using Branelor.Hdf5.FileIO;
+using Reader = Branelor.CMOS.FileIO.Reader;
 using System;
 using System.Collections.Generic;
 using System.IO;

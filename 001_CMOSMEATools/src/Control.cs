@@ -7,6 +7,7 @@ using Branelor.CMOS.SpikeSorter;
 using Branelor.CMOS.SpikeSorter.DummyFileIO;
 using Branelor.CMOS.SummaryTool;
 using Branelor.Hdf5.FileIO;
+using Reader = Branelor.CMOS.FileIO.Reader;
 using Branelor.Tools;
 using Branelor.CMOS.RawDataExplorer;
 using System;

@@ -1,4 +1,3 @@
-using CreateFilterNet;
 using Branelor.CMOS.Base;
 using Branelor.CMOS.FileIO;
 using Branelor.Hdf5.FileIO;

@@ -1,4 +1,3 @@
-using Branelor.Delba.MapParameter;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Linq;
@@ -134,7 +133,7 @@ namespace IxvoVex
     {
       // Baseline values are formatted with the "mV" unit. All other parameters use the default
       // formatting.
-      if (mapParameter.Parameter == enParameter.Baseline)
+      if (mapParameter.Parameter == enMapParameter.Baseline)
       {
         return mapParameter.ToString(value, "mV");
       }

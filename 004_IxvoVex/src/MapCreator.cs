@@ -327,14 +327,14 @@ namespace IxvoVex {
 
             // In adaptive mode the bound follows the current frame. A frame with no measured
             // channels therefore gives min = MaxValue and max = MinValue.
-            if (Property.MaxAuto && Property.MaxAutoScaleMode == MapCreatorProperty.enMaxAutoScaleMode.Adaptive) {
+            if (Property.MaxAuto && Property.MaxAutoScaleMode == enAutoScaleMode.Adaptive) {
                 max = measuredMax;
                 Property.Max = max;
             } else {
                 max = Property.Max;
             }
 
-            if (Property.MinAuto && Property.MinAutoScaleMode == MapCreatorProperty.enMinAutoScaleMode.Adaptive) {
+            if (Property.MinAuto && Property.MinAutoScaleMode == enAutoScaleMode.Adaptive) {
                 min = measuredMin;
                 Property.Min = min;
             } else {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Resources;
 
 using Branelor.MathTools;
-using Branelor.MathTools.Interpolate;
+using static Branelor.MathTools.Interpolate;
 using Branelor.Tools;
 using System.Reflection;
 #endregion

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Branelor.Dsp;
 using Branelor.MathTools;
-using Branelor.MathTools.Interpolate;
+using static Branelor.MathTools.Interpolate;
 using Branelor.Tools;
 using System.Windows.Forms;
 using System.Xml.Serialization;

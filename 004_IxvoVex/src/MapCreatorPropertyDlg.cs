@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using Branelor.Dsp;
 using Branelor.MathTools;
-using Branelor.MathTools.Interpolate;
+using static Branelor.MathTools.Interpolate;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
@@ -41,13 +40,13 @@ namespace IxvoVex
         public static List<enMapColor> MapColorMap { get
             {
                 var ints = new List<enMapColor>();
-                ints.AddRange((enMapColor[])Enum.GetValues(typeof(enMapColor)));
+                ints.AddRange(System.Linq.Enumerable.Distinct((enMapColor[])Enum.GetValues(typeof(enMapColor))));
                 ints.Remove(enMapColor.Custom);
                 return ints;
             } }
         public static List<enMapContour> MapContour { get { return new List<enMapContour>((enMapContour[])Enum.GetValues(typeof(enMapContour))); } }
         public static List<enMapArrow> MapArrows { get { return new List<enMapArrow>((enMapArrow[])Enum.GetValues(typeof(enMapArrow))); } }
-        public static List<enShowTimeStamp> TimeStamps { get { return new List<enShowTimeStamp>((enShowTimeStamp[])Enum.GetValues(typeof(enShowTimeStamp))); } }
+        public static List<enShowTimeStamp> TimeStamps { get { return new List<enShowTimeStamp>(System.Linq.Enumerable.Distinct((enShowTimeStamp[])Enum.GetValues(typeof(enShowTimeStamp)))); } }
     }
 
     /// <summary>

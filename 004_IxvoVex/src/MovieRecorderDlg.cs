@@ -180,6 +180,7 @@ namespace IxvoVex
       this.numericUpDownFrameRate.Size = new Size(141, 20);
       this.numericUpDownFrameRate.TabIndex = 5;
       this.numericUpDownFrameRate.Unit = null;
+      this.numericUpDownFrameRate.Minimum = 3; // before the handler, so raising Value to 3 does not overwrite the property's FrameRate
       this.numericUpDownFrameRate.ValueChanged += new EventHandler(this.OnNumericUpDownFrameRateValueChanged);
 
       this.comboBoxCompression.DropDownStyle = ComboBoxStyle.DropDownList;

@@ -23,6 +23,7 @@ using Branelor.MathTools.MathNetHelpers;
 using Branelor.MathTools.PeakDetection;
 using Branelor.MathTools.SignalProcessing;
 using Branelor.Tools;
+using Convert = Branelor.Tools.Convert;
 
 namespace Branelor.CMOS.SpikeSorter
 {

@@ -15,6 +15,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Branelor.Tools;
+using Buffer = System.Buffer;
+using Convert = System.Convert;
 
 namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 {

@@ -1,0 +1,79 @@
+using System;
+using Branelor.DataStream;
+using Branelor.DspFilterNet;
+
+namespace BranelorFilterLib.TimeFilter
+{
+    /// <summary>
+    /// Filters every sensor trace of a block along time, in place, with an IIR filter of one family
+    /// and response type. The sampling rate comes from the block (1e6 / Meta.Tick, Tick in µs). Each
+    /// sensor keeps its filter state from one <see cref="Apply(DataBlock{double})"/> to the next, so
+    /// consecutive chunks of a recording are filtered as one signal; a new instance starts afresh.
+    /// </summary>
+    public class GenericTimeFilter : IFilter
+    {
+        private readonly FamilyType family;
+        private readonly FilterType type;
+        private readonly ParamsNet parameters;
+        private FilterNet[] channels;
+        private long tick;
+
+        /// <summary>
+        /// Initializes the filter; the design follows with the first block.
+        /// </summary>
+        /// <param name="family">The filter family, e.g. Butterworth, or Notch.</param>
+        /// <param name="type">The response type.</param>
+        /// <param name="parameters">Frequency (cut-off or centre, Hz), BandwidthHz (band-pass) and Order;
+        /// the sampling rate is taken from each block.</param>
+        public GenericTimeFilter(FamilyType family, FilterType type, ParamsNet parameters)
+        {
+            this.family = family;
+            this.type = type;
+            this.parameters = new ParamsNet
+            {
+                Frequency = parameters.Frequency,
+                BandwidthHz = parameters.BandwidthHz,
+                Order = parameters.Order,
+                RippleDb = parameters.RippleDb,
+                StopDb = parameters.StopDb
+            };
+        }
+
+        /// <summary>
+        /// Filters every trace in place, continuing from the state of the previous block.
+        /// </summary>
+        public void Apply(DataBlock<double> source)
+        {
+            Apply(source, null);
+        }
+
+        /// <summary>
+        /// Filters every trace in place, continuing from the state of the previous block, and reports
+        /// progress from 0 to 100.
+        /// </summary>
+        /// <exception cref="ArgumentException">The block has no positive Tick.</exception>
+        public void Apply(DataBlock<double> source, IProgress<int> progress)
+        {
+            if (source.Meta.Tick <= 0)
+            {
+                throw new ArgumentException("The block needs a positive Tick to give the sampling rate.", nameof(source));
+            }
+
+            int rows = source.Dims[2];
+            int count = source.Dims[1] * rows;
+            // A block of another sensor count or sampling rate is another signal: start afresh.
+            if (channels == null || channels.Length != count || tick != source.Meta.Tick)
+            {
+                tick = source.Meta.Tick;
+                parameters.SampleRate = 1e6 / tick;
+                channels = new FilterNet[count];
+                for (int i = 0; i < count; i++)
+                {
+                    channels[i] = new FilterNet(family, type, parameters);
+                }
+            }
+
+            source.ApplyAlongAxis((trace, col, row) => channels[col * rows + row].Process(trace), 0, progress);
+        }
+    }
+}
