@@ -300,17 +300,17 @@ namespace CMOS_MEA_Tools
         {
             switch (mode)
             {
-                case enProcessingMode.SegmentMode:
+                case enProcessingMode.Direct:
                     toolStripButtonStartStopProcessSegment.BackColor = System.Drawing.Color.LightGreen;
                     toolStripButtonStartStopProcessFile.BackColor = System.Drawing.SystemColors.Control;
                     toolStripButtonStartStopBatchAnalysis.BackColor = System.Drawing.SystemColors.Control;
                     break;
-                case enProcessingMode.FileMode:
+                case enProcessingMode.FromResult:
                     toolStripButtonStartStopProcessSegment.BackColor = System.Drawing.SystemColors.Control;
                     toolStripButtonStartStopProcessFile.BackColor = System.Drawing.Color.LightGreen;
                     toolStripButtonStartStopBatchAnalysis.BackColor = System.Drawing.SystemColors.Control;
                     break;
-                case enProcessingMode.BatchMode:
+                case enProcessingMode.Batch:
                     toolStripButtonStartStopProcessSegment.BackColor = System.Drawing.SystemColors.Control;
                     toolStripButtonStartStopProcessFile.BackColor = System.Drawing.SystemColors.Control;
                     toolStripButtonStartStopBatchAnalysis.BackColor = System.Drawing.Color.LightGreen;
@@ -630,7 +630,7 @@ namespace CMOS_MEA_Tools
             if (dlgBatchAnalysis == null || dlgBatchAnalysis.Disposing)
             {
                 control.CloseDataFile();
-                control.SetProcessingMode(enProcessingMode.BatchMode);
+                control.SetProcessingMode(enProcessingMode.Batch);
                 control.SummaryTool.View.SetState(Branelor.CMOS.SummaryTool.SummaryView.enState.None);
                 control.RawDataExplorerTool.EnableUI(false);
                 dlgBatchAnalysis = new DlgBatchAnalysis(control.BatchAnalysisOrganizer);
@@ -656,7 +656,7 @@ namespace CMOS_MEA_Tools
             dlgBatchAnalysis = null;
 
             control.CloseDataFile();
-            control.SetProcessingMode(enProcessingMode.SegmentMode);
+            control.SetProcessingMode(enProcessingMode.Direct);
         }
 
         private async void OnDlgBatchAnalysisEvtStart()

@@ -78,11 +78,11 @@ namespace Branelor.CMOS.Filter
                     View.SetState(FilterView.enState.Idle);
                     break;
 
-                case enState.Process:
+                case enState.Busy:
                     View.SetState(FilterView.enState.ProcessData);
                     break;
 
-                case enState.FirstDataRequest:
+                case enState.BusyPredecessor:
                     View.SetState(FilterView.enState.Disabled);
                     break;
             }
@@ -215,7 +215,7 @@ namespace Branelor.CMOS.Filter
             }
             else if (obj.Command == FilterView.enCommand.ExportPipeline)
             {
-                NotifyExport(SettingsToolBase.enExportFormat.Tool);
+                NotifyExport(SettingsToolBase.enExportFormat.ToolsExport);
             }
             else if (obj.Command == FilterView.enCommand.ImportPipeline)
             {

@@ -328,7 +328,7 @@ namespace Branelor.CMOS.Filter
 
         private void EnableStartStopProcessButton()
         {
-            toolStripButtonStartStopProcess.Enabled = isRawDataAvailable && ((state == enState.ProcessData) || (state == enState.Idle && mode == enProcessingMode.StreamingEmbedded));
+            toolStripButtonStartStopProcess.Enabled = isRawDataAvailable && ((state == enState.ProcessData) || (state == enState.Idle && mode == enProcessingMode.Direct));
         }
 
         public void SetState(enState state)

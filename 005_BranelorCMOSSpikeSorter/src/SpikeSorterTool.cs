@@ -248,10 +248,10 @@ namespace Branelor.CMOS.SpikeSorter
         {
             switch (obj.State)
             {
-                case DataBufferBase.enState.Open:
+                case DataBufferBase.enState.Cleared:
                     View.ProcessingView.ClearOverlay();
                     break;
-                case DataBufferBase.enState.Closed:
+                case DataBufferBase.enState.Appended:
                     // The overlay is rebuilt only once the spike buffer is closed, when the spike
                     // counts are complete.
                     if (overlayIsShowing)
@@ -264,7 +264,7 @@ namespace Branelor.CMOS.SpikeSorter
         {
             switch (obj.State)
             {
-                case DataBufferBase.enState.Open:
+                case DataBufferBase.enState.Cleared:
                     break;
                 case DataBufferBase.enState.Complete:
                     break;
@@ -355,11 +355,11 @@ namespace Branelor.CMOS.SpikeSorter
                     break;
 
                 case SpikeSorterView.enCommand.SaveToHdf5:
-                    await Export(SettingsToolBase.enExportFormat.Hdf5);
+                    await Export(SettingsToolBase.enExportFormat.ToolsExport);
                     break;
 
                 case SpikeSorterView.enCommand.SaveToCsv:
-                    await Export(SettingsToolBase.enExportFormat.UnitsCsv);
+                    await Export(SettingsToolBase.enExportFormat.CSVExport);
                     break;
 
                 case SpikeSorterView.enCommand.GetSpikeCountMap:
@@ -689,14 +689,14 @@ namespace Branelor.CMOS.SpikeSorter
                 {
                     // Vector exports every unit in the output buffer; Raster exports only the
                     // units selected in the results view.
-                    case SettingsToolBase.enExport.Vector:
+                    case SettingsToolBase.enExport.All:
                         {
                             saveIO.Units = OutSortedUnits.Get();
                             await h5.ExportAsync(writer);
                         }
                         break;
 
-                    case SettingsToolBase.enExport.Raster:
+                    case SettingsToolBase.enExport.Selected:
                         {
                             saveIO.Units = sortedUnits.View.Where(x => x.Selected).Select(x => x.Unit).ToList();
                             await h5.ExportAsync(writer);
@@ -1087,7 +1087,7 @@ namespace Branelor.CMOS.SpikeSorter
         {
             switch (obj.State)
             {
-                case DataBufferBase.enState.Open:
+                case DataBufferBase.enState.Cleared:
                     View.ResultsView.Clear();
                     break;
                 case DataBufferBase.enState.Complete:
@@ -1103,7 +1103,7 @@ namespace Branelor.CMOS.SpikeSorter
                     ShowRoisInProcessingView(OutRoiData.Get());
                     break;
 
-                case DataBufferBase.enState.Open:
+                case DataBufferBase.enState.Cleared:
                     View.ProcessingView.Clear();
                     break;
             }

@@ -107,7 +107,7 @@ namespace Branelor.CMOS.SpikeSorter
                     // needs a branch here.
                     if (Settings.SpikeSorter.ExportFormat == SettingsToolBase.enExportFormat.Hdf5)
                         SendCommand(enCommand.SaveToHdf5);
-                    else if (Settings.SpikeSorter.ExportFormat == SettingsToolBase.enExportFormat.Csv)
+                    else if (Settings.SpikeSorter.ExportFormat == SettingsToolBase.enExportFormat.CSV)
                         SendCommand(enCommand.SaveToCsv);
                     break;
                 case SorterResultsView.enCommand.GetSpikeCountMap:

@@ -1409,7 +1409,7 @@ namespace Branelor.CMOS.NetworkExplorer
             {
                 // A Ready STA buffer means new results are coming, so the selection and every view
                 // that shows old results are emptied.
-                if (obj.State == DataBufferBase.enState.Ready)
+                if (obj.State == DataBufferBase.enState.Cleared)
                 {
                     lock (selectedSta)
                     {
@@ -1429,7 +1429,7 @@ namespace Branelor.CMOS.NetworkExplorer
 
         private void OnInTimeStampDataEvtState(DataBufferBase.StateEventArgs obj)
         {
-            if (obj.State == DataBufferBase.enState.Ready)
+            if (obj.State == DataBufferBase.enState.Cleared)
             {
                 OutStaData.Clear();
             }
@@ -1437,21 +1437,21 @@ namespace Branelor.CMOS.NetworkExplorer
             {
                 return;
             }
-            else if (obj.State == DataBufferBase.enState.Active)
+            else if (obj.State == DataBufferBase.enState.Appended)
             {
             }
         }
 
         private void OnInSensorDataEvtState(DataBufferBase.StateEventArgs obj)
         {
-            if (obj.State == DataBufferBase.enState.Ready)
+            if (obj.State == DataBufferBase.enState.Complete)
             {
             }
             else if (obj.State == DataBufferBase.enState.Idle)
             {
                 return;
             }
-            else if (obj.State == DataBufferBase.enState.Active)
+            else if (obj.State == DataBufferBase.enState.Appended)
             {
                 View.MovieControl.SensorTrace.Settings.Tick = inSensorData.Tick;
             }

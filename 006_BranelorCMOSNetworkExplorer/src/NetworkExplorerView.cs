@@ -53,7 +53,7 @@ namespace Branelor.CMOS.NetworkExplorer
         /// data arrive.
         /// </summary>
         private enState state = enState.Disabled;
-        private enProcessingMode mode = enProcessingMode.Live;
+        private enProcessingMode mode = enProcessingMode.Direct;
         private bool isRawDataAvailable = false;
         public event Action<ControlEventArgs> EvtControl;
         public SelectionListControl StaSelection { get; }
@@ -104,7 +104,7 @@ namespace Branelor.CMOS.NetworkExplorer
             // Enabled only when raw data exists and either processing is running (so it can be
             // stopped) or the view is idle in Live or Files mode. Any other mode leaves it
             // disabled even when idle.
-            this.toolStripButtonStartStopProcess.Enabled = isRawDataAvailable && ((state == enState.ProcessData) || (state == enState.Idle && (mode == enProcessingMode.Live || mode == enProcessingMode.Files)));
+            this.toolStripButtonStartStopProcess.Enabled = isRawDataAvailable && ((state == enState.ProcessData) || (state == enState.Idle && (mode == enProcessingMode.Direct || mode == enProcessingMode.FromResult)));
         }
 
         public void SetState(enState state)

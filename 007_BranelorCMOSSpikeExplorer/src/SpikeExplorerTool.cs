@@ -179,8 +179,8 @@ namespace Branelor.CMOS.SpikeExplorer
         {
             View.SetMode(mode);
 
-            if ((mode == Base.enProcessingMode.Online) ||
-                (mode == Base.enProcessingMode.Replay))
+            if ((mode == Base.enProcessingMode.Direct) ||
+                (mode == Base.enProcessingMode.FromResult))
             {
                 if (this.inSensorData.HasData())
                 {
@@ -559,7 +559,7 @@ namespace Branelor.CMOS.SpikeExplorer
                 return;
             }
 
-            if (obj.State == Base.DataBufferBase.enState.Extended)
+            if (obj.State == Base.DataBufferBase.enState.Appended)
                 UpdateSpikesInViews();
             else if (obj.State == Base.DataBufferBase.enState.Cleared)
             {
@@ -578,7 +578,7 @@ namespace Branelor.CMOS.SpikeExplorer
             }
 
             // ONLY IN BATCH MODE!
-            if (ProcessingMode == Base.enProcessingMode.Process)
+            if (ProcessingMode == Base.enProcessingMode.Batch)
             {
                 if (obj.State == Base.DataBufferBase.enState.Cleared)
                 {

@@ -215,7 +215,7 @@ namespace Branelor.CMOS.SpikeExplorer
             this.toolStripButtonStartStopProcess.Enabled = (    this.isRawDataAvailable 
                                                             && ((    this.state == enState.ProcessData)
                                                                || (  (this.state == enState.Idle)
-                                                                  && (this.mode == enProcessingMode.Offline))));
+                                                                  && (this.mode == enProcessingMode.Direct))));
 		}
 
 		/// <summary>

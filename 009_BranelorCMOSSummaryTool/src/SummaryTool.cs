@@ -244,11 +244,11 @@ namespace Branelor.CMOS.SummaryTool
         {
             this.View.SetMode(mode);
 
-            if (mode == enProcessingMode.ProcessingSegment)
+            if (mode == enProcessingMode.Direct)
             {
                 this.View.SetActivityRoiSelection(this.SegmentFrom, this.SegmentTo);
             }
-            else if (mode == enProcessingMode.Overview || mode == enProcessingMode.ProcessingFile)
+            else if (mode == enProcessingMode.Batch || mode == enProcessingMode.FromResult)
             {
                 // In overview or whole-file mode the selection is collapsed to nothing; only
                 // segment mode shows the stored segment.
@@ -393,8 +393,8 @@ namespace Branelor.CMOS.SummaryTool
             {
                 // The combined condition reduces to PartiallyFilled; the selection then grows from
                 // 0 to what has been buffered so far, showing file progress.
-                if (obj.State != DataBufferBase.enState.Idle && obj.State != DataBufferBase.enState.Empty &&
-                    obj.State == DataBufferBase.enState.PartiallyFilled)
+                if (obj.State != DataBufferBase.enState.Idle && obj.State != DataBufferBase.enState.Cleared &&
+                    obj.State == DataBufferBase.enState.Appended)
                 {
                     View.SetActivityRoiSelection(0, this.inSensorData.BufferedTo);
                 }
@@ -405,11 +405,11 @@ namespace Branelor.CMOS.SummaryTool
         {
             // Idle clears the plots; Empty redraws the activity view and map from the current
             // spike buffer.
-            if (obj.State == DataBufferBase.enState.Idle)
+            if (obj.State == DataBufferBase.enState.Cleared)
             {
                 View.ClearSpikeData();
             }
-            else if (obj.State == DataBufferBase.enState.Empty)
+            else if (obj.State == DataBufferBase.enState.Appended)
             {
                 this.View.SetActivityViewSpikes(this.OutSpikeData.Get(), recordingDuration, Settings.SummaryToolSettings.SpikeCountBinning);
                 UpdateSensorArrayView(OutSpikeData.Get());

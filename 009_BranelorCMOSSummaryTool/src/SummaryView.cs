@@ -1116,8 +1116,8 @@ namespace Branelor.CMOS.SummaryTool
             // summary is running, so it can stop it, or when idle in Online or Offline_FullFile
             // mode, so it can start one.
             toolStripButtonCreateSummary.Enabled = isRawDataAvailable && (state == enState.CreateSummary
-                                               || (state == enState.Idle && (mode == enProcessingMode.Online
-                                                                         || mode == enProcessingMode.Offline_FullFile)));
+                                               || (state == enState.Idle && (mode == enProcessingMode.Direct
+                                                                         || mode == enProcessingMode.FromResult)));
         }
 
         /// <summary>
@@ -1147,10 +1147,10 @@ namespace Branelor.CMOS.SummaryTool
                     InstrumentTree.Enabled = true;
                     // In Idle the activity chart, its toolbar and the sensor array are usable only
                     // in Online mode. The event chart and tree are always usable in Idle.
-                    OverallActivity.Enabled = (mode == enProcessingMode.Online);
-                    toolStripActivity.Enabled = (mode == enProcessingMode.Online);
+                    OverallActivity.Enabled = (mode == enProcessingMode.Direct);
+                    toolStripActivity.Enabled = (mode == enProcessingMode.Direct);
                     OverallEvents.Enabled = true;
-                    SensorArray.Enabled = (mode == enProcessingMode.Online);
+                    SensorArray.Enabled = (mode == enProcessingMode.Direct);
                     toolStripButtonCreateSummary.Image = Resources.CMOS_MEA_Control_process;
                     toolStripButtonOpenSettingsDialog.Enabled = true;
                     break;

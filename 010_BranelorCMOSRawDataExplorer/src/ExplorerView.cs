@@ -216,7 +216,7 @@ namespace Branelor.CMOS.RawDataExplorer
 			}
 			else if( state == enState.Idle )
 			{
-				if( mode == enProcessingMode.online )
+				if( mode == enProcessingMode.Direct )
 				{
 					Enabled = true;
 					toolStripButtonMovieStartPause.Enabled = true;

@@ -186,7 +186,7 @@ namespace Branelor.CMOS.RawDataExplorer
         {
             View.SetMode(mode);
 
-            if (mode != enProcessingMode.Online)
+            if (mode != enProcessingMode.Direct)
             {
                 ClearElectrodeData();
             }
@@ -202,7 +202,7 @@ namespace Branelor.CMOS.RawDataExplorer
             {
                 View.SetState(ExplorerView.enState.Idle);
             }
-            else if (State == enState.Processing)
+            else if (State == enState.ProcessData)
             {
                 View.SetState(ExplorerView.enState.PlayMovie);
             }
@@ -229,13 +229,13 @@ namespace Branelor.CMOS.RawDataExplorer
                 return;
             }
 
-            if (ProcessingMode == enProcessingMode.Online)
+            if (ProcessingMode == enProcessingMode.Direct)
             {
                 if (obj.State == DataBufferBase.enState.Cleared)
                 {
                     ClearElectrodeData();
                 }
-                else if (obj.State == DataBufferBase.enState.NewData)
+                else if (obj.State == DataBufferBase.enState.Appended)
                 {
                     UpdateView();
                     View.ZoomTrace.Zoom.ResetZoomHistory(true);
@@ -252,7 +252,7 @@ namespace Branelor.CMOS.RawDataExplorer
 
         private void UpdateView ()
         {
-            if (ProcessingMode == enProcessingMode.Online && inSensorData.HasData())
+            if (ProcessingMode == enProcessingMode.Direct && inSensorData.HasData())
             {
                 long maxZoomTraceXAxisMax;
 
@@ -708,7 +708,7 @@ namespace Branelor.CMOS.RawDataExplorer
 
             bool isRunning = false;
 
-            if(State == CMosToolBase.enState.Processing)
+            if(State == CMosToolBase.enState.ProcessData)
             {
                 isRunning = true;
             }
@@ -744,7 +744,7 @@ namespace Branelor.CMOS.RawDataExplorer
 
         private void PlayMovie (long from, long to, bool loop, CancellationToken cancellationToken)
         {
-            SetState(enState.Processing);
+            SetState(enState.ProcessData);
 
             long tmin = from;
             long tmax = to;

@@ -17,11 +17,11 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 		{
 			var units = new List<AnalysisUnit>();
 			// Any other export mode leaves the list empty, and then nothing is written.
-			if (settings.SpikeSorter.Export == SettingsToolBase.enExport.AllUnits)
+			if (settings.SpikeSorter.Export == SettingsToolBase.enExport.All)
 			{
 				units = unitCollection.GetAllUnits();
 			}
-			else if (settings.SpikeSorter.Export == SettingsToolBase.enExport.SelectedOnly)
+			else if (settings.SpikeSorter.Export == SettingsToolBase.enExport.Selected)
 			{
 				units = unitCollection.View.Where(x => x.Selected).ToList();
 			}
@@ -150,7 +150,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 			var minTimestamp = -(unit.Unit.Peaks.CutoutWidth - unit.Unit.Peaks.Tick) / 2;
 			for (int i = 0; i < unit.Unit.Peaks.NumSamples; i++)
 			{
-				sb.Append($"{separator}{Tools.Convert.Time(minTimestamp + i * unit.Unit.Peaks.Tick)}");
+				sb.Append($"{separator}{Branelor.Tools.Convert.Time(minTimestamp + i * unit.Unit.Peaks.Tick)}");
 			}
 			return sb.ToString();
 		}
@@ -217,7 +217,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 			var minTimestamp = -(units[0].Unit.Peaks.CutoutWidth - units[0].Unit.Peaks.Tick) / 2;
 			for (int i = 0; i < units[0].Unit.Peaks.NumSamples; i++)
 			{
-				sb.Append($"{separator}{Tools.Convert.Time(minTimestamp + i * units[0].Unit.Peaks.Tick)}");
+				sb.Append($"{separator}{Branelor.Tools.Convert.Time(minTimestamp + i * units[0].Unit.Peaks.Tick)}");
 			}
 			return sb.ToString();
 		}

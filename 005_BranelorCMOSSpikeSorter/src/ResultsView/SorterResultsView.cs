@@ -189,7 +189,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             // start; without raw data it is always disabled.
             toolStripButtonUpdate.Enabled =
                 isRawDataAvailable &&
-                (state == enState.ProcessData || (state == enState.Idle && mode == enProcessingMode.Offline));
+                (state == enState.ProcessData || (state == enState.Idle && mode == enProcessingMode.Direct));
         }
 
         public void SetSortingResult(AnalysisUnitCollection sortedUnits, IDataSource dataSource, SettingsCMOSMea meaSettings)

@@ -284,7 +284,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
             // This sets the button without checking isRawDataAvailable and without allowing
             // ProcessData, unlike EnableStartStopProcessButton. The result depends on which of the
             // two was called last.
-            toolStripButtonStartStopProcess.Enabled = (mode == enProcessingMode.Online) && (state == enState.Idle);
+            toolStripButtonStartStopProcess.Enabled = (mode == enProcessingMode.Direct) && (state == enState.Idle);
         }
 
         private void EnableStartStopProcessButton()
@@ -294,7 +294,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
             // button.
             toolStripButtonStartStopProcess.Enabled = this.isRawDataAvailable &&
                                                       ((state == enState.ProcessData) ||
-                                                       (state == enState.Idle && (mode == enProcessingMode.Online)));
+                                                       (state == enState.Idle && (mode == enProcessingMode.Direct)));
         }
 
         /// <summary>

@@ -14,18 +14,14 @@ namespace Branelor.CMOS.Base
         /// </summary>
         public enum enState
         {
+            /// <summary>Nothing has happened since the buffer was made.</summary>
             Idle,
-            Empty,
-            PartiallyFilled,
-            Ready,
-            Active,
-            Open,
-            Closed,
-            Complete,
-            NewData,
+            /// <summary>The content was removed (Clear).</summary>
+            Cleared,
+            /// <summary>Content was added or changed (a loaded segment, added spikes, time stamps or STAs).</summary>
             Appended,
-            Extended,
-            Cleared
+            /// <summary>The content was set as a whole, or its writer has finished with it.</summary>
+            Complete
         }
 
         /// <summary>
@@ -99,17 +95,15 @@ namespace Branelor.CMOS.Base
         {
             OwnerID = owner ?? new Identifier();
             Name = name ?? string.Empty;
-            State = enState.Empty;
+            State = enState.Idle;
         }
 
         /// <summary>
-        /// Removes the content, resets the range and notifies <see cref="enState.Cleared"/>.
+        /// Removes the content and notifies <see cref="enState.Cleared"/>. The time range is kept.
         /// </summary>
-        public virtual void Clear()
+        public void Clear()
         {
             ClearContent();
-            From = 0;
-            To = 0;
             SetState(enState.Cleared);
         }
 

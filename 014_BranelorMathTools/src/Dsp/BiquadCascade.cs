@@ -31,6 +31,14 @@ namespace Branelor.Dsp
         }
 
         /// <summary>
+        /// Creates a cascade with the sections of <paramref name="other"/> and a cleared state.
+        /// </summary>
+        public BiquadCascade(BiquadCascade other)
+            : this(other.sections.Select(c => new[] { c[0], c[1], c[2], 1, c[3], c[4] }))
+        {
+        }
+
+        /// <summary>
         /// Filters <paramref name="samples"/> in place.
         /// </summary>
         public void Process(double[] samples)

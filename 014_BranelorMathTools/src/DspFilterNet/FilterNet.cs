@@ -50,6 +50,16 @@ namespace Branelor.DspFilterNet
         }
 
         /// <summary>
+        /// Creates a filter of the same design as <paramref name="other"/>, with a cleared state.
+        /// </summary>
+        public FilterNet(FilterNet other)
+        {
+            Family = other.Family;
+            Type = other.Type;
+            cascade = new BiquadCascade(other.cascade);
+        }
+
+        /// <summary>
         /// Filter family.
         /// </summary>
         public FamilyType Family { get; }

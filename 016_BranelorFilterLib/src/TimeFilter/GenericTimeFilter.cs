@@ -16,6 +16,7 @@ namespace BranelorFilterLib.TimeFilter
         private readonly FilterType type;
         private readonly ParamsNet parameters;
         private FilterNet[] channels;
+        private FilterNet design;
         private long tick;
 
         /// <summary>
@@ -67,13 +68,19 @@ namespace BranelorFilterLib.TimeFilter
                 tick = source.Meta.Tick;
                 parameters.SampleRate = 1e6 / tick;
                 channels = new FilterNet[count];
-                for (int i = 0; i < count; i++)
-                {
-                    channels[i] = new FilterNet(family, type, parameters);
-                }
+                design = new FilterNet(family, type, parameters);
             }
 
-            source.ApplyAlongAxis((trace, col, row) => channels[col * rows + row].Process(trace), 0, progress);
+            // The filter is designed once; each channel gets its own copy of it with its own state.
+            source.ApplyAlongAxis((trace, col, row) =>
+            {
+                int i = col * rows + row;
+                if (channels[i] == null)
+                {
+                    channels[i] = new FilterNet(design);
+                }
+                channels[i].Process(trace);
+            }, 0, progress);
         }
     }
 }

@@ -1,12 +1,12 @@
 namespace Branelor.CMOS.Base
 {
-  public class TimestampSourceInfo
+  public class UnitInfo
   {
     /// <summary>
-    /// Shared mutable instance; changing its properties affects every TimeStampInfo built with the
+    /// Shared mutable instance; changing its properties affects every TimeStampData built with the
     /// default constructor.
     /// </summary>
-    public static TimestampSourceInfo Invalid = new TimestampSourceInfo(id: -1, sensorID: -1, label: "Invalid", selected: false);
+    public static UnitInfo Invalid = new UnitInfo(id: -1, sensorID: -1, label: "Invalid", onActiveChip: false);
 
     public int ID { get; set; }
 
@@ -20,7 +20,7 @@ namespace Branelor.CMOS.Base
     /// Constructor.
     /// </summary>
     /// <param name="id"></param>
-    public TimestampSourceInfo(int id)
+    public UnitInfo(int id)
     {
       ID = id;
 
@@ -37,8 +37,8 @@ namespace Branelor.CMOS.Base
     /// <param name="id"></param>
     /// <param name="sensorID"></param>
     /// <param name="label"></param>
-    /// <param name="selected"></param>
-    public TimestampSourceInfo(int id, int sensorID, string label, bool selected = true)
+    /// <param name="onActiveChip"></param>
+    public UnitInfo(int id, int sensorID, string label, bool onActiveChip = true)
     {
       ID = id;
 
@@ -46,7 +46,7 @@ namespace Branelor.CMOS.Base
 
       Label = label;
 
-      Selected = selected;
+      Selected = onActiveChip;
     }
 
     /// <summary>
@@ -59,12 +59,12 @@ namespace Branelor.CMOS.Base
     }
 
     /// <summary>
-    /// Creates a deep copy of TimestampSourceInfo component.
+    /// Creates a deep copy of UnitInfo component.
     /// </summary>
     /// <returns></returns>
-    public TimestampSourceInfo Copy()
+    public UnitInfo Copy()
     {
-      return new TimestampSourceInfo(ID, SensorID, Label, Selected);
+      return new UnitInfo(ID, SensorID, Label, Selected);
     }
 
     #region Comparative operator
@@ -82,15 +82,15 @@ namespace Branelor.CMOS.Base
       }
 
       // An exact type check: a derived type never equals a base instance.
-      if (obj.GetType() != typeof(TimestampSourceInfo))
+      if (obj.GetType() != typeof(UnitInfo))
       {
         return false;
       }
 
-      return Equals((TimestampSourceInfo)obj);
+      return Equals((UnitInfo)obj);
     }
 
-    private bool Equals(TimestampSourceInfo other)
+    private bool Equals(UnitInfo other)
     {
       // Equality includes Selected, so toggling the selection changes equality and the hash code;
       // do not change it while the object is a key in a hash set or dictionary.
@@ -117,7 +117,7 @@ namespace Branelor.CMOS.Base
     /// <summary>
     /// Compares the same four fields as Equals; keep both in step if fields are added.
     /// </summary>
-    public static bool operator ==(TimestampSourceInfo x, TimestampSourceInfo other)
+    public static bool operator ==(UnitInfo x, UnitInfo other)
     {
       if (ReferenceEquals(x, other))
       {
@@ -137,7 +137,7 @@ namespace Branelor.CMOS.Base
       return x.ID == other.ID && x.SensorID == other.SensorID && string.Equals(x.Label, other.Label) && x.Selected == other.Selected;
     }
 
-    public static bool operator !=(TimestampSourceInfo x, TimestampSourceInfo other)
+    public static bool operator !=(UnitInfo x, UnitInfo other)
     {
       return !(x == other);
     }

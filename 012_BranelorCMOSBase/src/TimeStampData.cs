@@ -2,23 +2,23 @@ using System.Collections.Generic;
 
 namespace Branelor.CMOS.Base
 {
-  public class TimeStampInfo
+  public class TimeStampData
   {
     /// <summary>
     /// The parameterless constructor sets the shared Invalid instance here, so this is never null
     /// after default construction.
     /// </summary>
-    public TimestampSourceInfo SourceInfo { get; set; }
+    public UnitInfo SourceInfo { get; set; }
 
     public List<long> TimeStamps { get; set; }
 
-    public TimeStampInfo()
+    public TimeStampData()
     {
-      SourceInfo = TimestampSourceInfo.Invalid;
+      SourceInfo = UnitInfo.Invalid;
       TimeStamps = new List<long>();
     }
 
-    public TimeStampInfo(TimestampSourceInfo sourceInfo)
+    public TimeStampData(UnitInfo sourceInfo)
     {
       SourceInfo = sourceInfo;
       TimeStamps = new List<long>();
@@ -27,7 +27,7 @@ namespace Branelor.CMOS.Base
     /// <summary>
     /// The passed list is stored as given, not copied, so later changes by the caller show up here.
     /// </summary>
-    public TimeStampInfo(TimestampSourceInfo sourceInfo, List<long> timeStamps)
+    public TimeStampData(UnitInfo sourceInfo, List<long> timeStamps)
     {
       SourceInfo = sourceInfo;
       TimeStamps = timeStamps;
