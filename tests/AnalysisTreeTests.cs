@@ -30,9 +30,9 @@ namespace CMOSMEATools.Tests
                 Assert.Same(child, clicked);
 
                 AnalysisEdge edge = tree.GetEdge(tree.Root, child);
-                Assert.Equal(EdgeSettings.enState.Idle, tree.GetEdgeState(edge));
-                tree.Root.NodeState = NodeSettings.enState.Active;
                 Assert.Equal(EdgeSettings.enState.Active, tree.GetEdgeState(edge));
+                tree.Root.NodeState = NodeSettings.enState.Busy;
+                Assert.Equal(EdgeSettings.enState.Busy, tree.GetEdgeState(edge));
                 tree.Root.NodeState = NodeSettings.enState.Idle;
                 child.NodeState = NodeSettings.enState.Disabled;
                 child.Blocking = true;

@@ -510,7 +510,7 @@ namespace Branelor.CMOS.SpikeSorter
     {
       switch (OnlinePcaAlgorithm)
       {
-        case SettingsSorterGeneral.enOnlinePCAAlgorithm.EVD:
+        case SettingsSorterGeneral.enOnlinePCAAlgorithm.EvdBased:
           return new IncrementalPCAFromCovarianceEVD();
         default:
           return new IncrementalPCAFromSVD();

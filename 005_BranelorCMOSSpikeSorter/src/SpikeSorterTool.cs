@@ -1,6 +1,5 @@
 using MathNet.Numerics;
 using Branelor.CMOS.Base;
-using Branelor.CMOS.Base.RoiConverterUtil;
 using Branelor.CMOS.DeviceSettings;
 using Branelor.CMOS.GuiTools;
 using Branelor.CMOS.SpikeSorter.Caching;
@@ -29,7 +28,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
-using Branelor.CMOS.Tools.TypeConverter;
 
 namespace Branelor.CMOS.SpikeSorter
 {
@@ -500,7 +498,7 @@ namespace Branelor.CMOS.SpikeSorter
         {
             var settingsDialog = new DlgSettingsSorter(Settings)
             {
-                Location = Control.MousePosition
+                Location = System.Windows.Forms.Control.MousePosition
             };
             settingsDialog.ShowDialog();
 
@@ -549,10 +547,10 @@ namespace Branelor.CMOS.SpikeSorter
         public async Task MergeRois()
         {
             var merger = new RoiMerger(connectedComponents, totalDuration);
-            merger.MinEventsPerSecondForSeed = Settings.RoiDetection.EventsPerSec;
+            merger.MinEventsPerSecondForSeed = (double)Settings.RoiDetection.EventsPerSec;
             merger.MaxRoiSize = Settings.RoiDetection.MaxRoiSize;
-            merger.OverlapRejectionThreshold = Settings.RoiDetection.RejectThreshold;
-            merger.RoiOverlapThreshold = Settings.RoiDetection.OverlapThreshold;
+            merger.OverlapRejectionThreshold = (double)Settings.RoiDetection.RejectThreshold;
+            merger.RoiOverlapThreshold = (double)Settings.RoiDetection.OverlapThreshold;
 
             List<SpatialRoi> rois = await Task.Run(() => MergeRoisInternal(merger));
 
@@ -1182,33 +1180,33 @@ namespace Branelor.CMOS.SpikeSorter
                     // the recording's own grid.
                     control.UpsamplingTick = DataSource.SourceInfo.Tick;
                 }
-                control.PeakDetectorNoiseFactor = Settings.PeakDetection.PeakDetectionThreshold;
+                control.PeakDetectorNoiseFactor = (double)Settings.PeakDetection.PeakDetectionThreshold;
 
 
                 // SpikeTimeIdentification
                 if (roiProcessingIca != null)
                 {
-                    roiProcessingIca.PeakDetectionThreshold = Settings.PeakDetection.PeakDetectionThreshold;
+                    roiProcessingIca.PeakDetectionThreshold = (double)Settings.PeakDetection.PeakDetectionThreshold;
                     roiProcessingIca.MinPeaksPerSecond = Settings.PostProcessing.NoiseRejectionMinPeaksPerSecond;
                     roiProcessingIca.EnableMinPeaksCriterion = Settings.PostProcessing.NoiseRejectionEnableMinPeaksCriterion;
-                    roiProcessingIca.MinAbsoluteSkewness = Settings.PostProcessing.NoiseRejectionMinAbsoluteSkewness;
+                    roiProcessingIca.MinAbsoluteSkewness = (double)Settings.PostProcessing.NoiseRejectionMinAbsoluteSkewness;
                 }
 
                 // A new clustering object is set on every settings update, so its state from a
                 // previous run is dropped.
                 control.SpikeTimeIdentification.AmplitudeClustering = new ExponentialGMMClustering();
-                control.SpikeTimeIdentification.MaxRSTD = Settings.PostProcessing.NoiseRejectionMaxRSTD;
+                control.SpikeTimeIdentification.MaxRSTD = (double)Settings.PostProcessing.NoiseRejectionMaxRSTD;
                 control.SpikeTimeIdentification.ClusterMergeThreshold =
-                    Settings.PeakDetection.PeakDetectionClusterMergeThreshold;
+                    (double)Settings.PeakDetection.PeakDetectionClusterMergeThreshold;
                 control.SpikeTimeIdentification.CutoutWidth = Settings.PeakDetection.PeakDetectionCutoutWidth;
                 control.SpikeTimeIdentification.FixedSeed = Settings.SorterGeneral.IcaFixedInitialization;
 
                 // RedundancyRemoval
                 control.RedundancyRemoval.MaxDistance = Settings.PostProcessing.RedundancyRemovalMaxDistance;
                 control.RedundancyRemoval.FractionCoincidentSpikes =
-                    Settings.PostProcessing.RedundancyRemovalFractionCoincidentSpikes;
+                    (double)Settings.PostProcessing.RedundancyRemovalFractionCoincidentSpikes;
                 control.RedundancyRemoval.SimilarityAverageWaveforms =
-                    Settings.PostProcessing.RedundancyRemovalAverageWaveformSimilarity;
+                    (double)Settings.PostProcessing.RedundancyRemovalAverageWaveformSimilarity;
                 control.RedundancyRemoval.MaxShift = Settings.PostProcessing.RedundancyRemovalMaxSpikeShift;
                 control.RedundancyRemoval.Jitter = Settings.PostProcessing.RedundancyRemovalJitter;
                 control.RedundancyRemoval.MaxBatchDuration = Settings.SorterComputing.MaxPCABatchDuration;
@@ -1552,7 +1550,7 @@ namespace Branelor.CMOS.SpikeSorter
                         // Units missing from the result are rejected, not deleted, so they stay in
                         // the collection marked as rejected.
                         var removedUnitIds = unitDictionary.Keys.Except(result.Select(x => x.ID));
-                        sortedUnits.RejectUnits(x => removedUnitIds.Contains(x.Unit.ID),  sendUnitsChanged:true);
+                        sortedUnits.RejectUnits(x => removedUnitIds.Contains(x.Unit.ID),  reject:true);
                         
                         var numUnitsRemoved = numUnitsBefore - result.Count;
 

@@ -1,6 +1,7 @@
 namespace Branelor.CMOS.NetworkExplorer
 {
     using Branelor.CMOS.GuiTools;
+    using NeuronLayout = Branelor.CMOS.GuiTools.NeuronLayout;
     using Branelor.CMOS.NetworkExplorer.Properties;
     using Branelor.FormsTools;
     using System;

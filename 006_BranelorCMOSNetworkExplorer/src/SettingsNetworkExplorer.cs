@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Branelor.CMOS.Base;
-using Branelor.CMOS.GuiTools.NeuronFootprints;
 using Branelor.CMOS.GuiTools.NeuronLayout;
 using Branelor.Hdf5.FileIO;
 

@@ -10,6 +10,7 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using Steema.TeeChart.Tools;
 using Branelor.TChart.FastLine;
+using CursorTool = Steema.TeeChart.Tools.CursorTool;
 using System.Globalization;
 
 

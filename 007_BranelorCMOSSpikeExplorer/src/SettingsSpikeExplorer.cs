@@ -77,7 +77,7 @@ namespace Branelor.CMOS.SpikeExplorer
 
         public override List<string> SelectableExport
         {
-            get { return new List<string>() {enExport.Current.ToString(), enExport.Metadata.ToString()}; }
+            get { return new List<string>() {enExport.All.ToString(), enExport.Selected.ToString()}; }
         }
 
         public bool FindPeakActivity { get; set; }
@@ -88,7 +88,7 @@ namespace Branelor.CMOS.SpikeExplorer
             Version = 1;
             Notify = true;
             ExportFormat = enExportFormat.Csv;
-            Export = enExport.Current;
+            Export = enExport.All;
             FindPeakActivity = true;
             ExportWaveforms = true;
         }

@@ -212,7 +212,7 @@ namespace Branelor.CMOS.SpikeExplorer
         }
 
         /// <summary>
-        /// The tool's state is driven by SetTask; this source is not read anywhere in this class.
+        /// Cancels the detection run started from the view (StartProcess); StopProcess cancels it.
         /// </summary>
         private CancellationTokenSource processCancellationSource = new CancellationTokenSource();
 
@@ -607,7 +607,19 @@ namespace Branelor.CMOS.SpikeExplorer
 
         private async void OnViewEvtControl(SpikeExplorerView.ControlEventArgs obj)
         {
-            if (obj.Command == SpikeExplorerView.enCommand.ConfigSpikeDetection)
+            if (obj.Command == SpikeExplorerView.enCommand.StartProcess)
+            {
+                // As in the filter tool: a fresh source for the new run, then the program is asked
+                // for the data; it runs the detection once the data is there.
+                SetTask(enTask.ProcessData);
+                processCancellationSource = new CancellationTokenSource();
+                NotifyPredecessorDataRequired(processCancellationSource);
+            }
+            else if (obj.Command == SpikeExplorerView.enCommand.StopProcess)
+            {
+                processCancellationSource.Cancel();
+            }
+            else if (obj.Command == SpikeExplorerView.enCommand.Settings)
             {
                 ((Form)(new Tools.DlgSettingsSpikeDetector(Settings.SpikeDetector))).ShowDialog();
                 // The dialog may have changed the pre and post intervals, so the cutout size is
@@ -625,7 +637,7 @@ namespace Branelor.CMOS.SpikeExplorer
                 Form form = new GuiTools.DlgExportGT();
                 form.ShowDialog();
             }
-            else if (obj.Command == SpikeExplorerView.enCommand.ExportASCII)
+            else if (obj.Command == SpikeExplorerView.enCommand.Export)
             {
                 SaveFileDialog saveFile = new SaveFileDialog();
                 saveFile.InitialDirectory = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);

@@ -38,7 +38,15 @@ namespace Branelor.CMOS.SpikeExplorer
 			/// <summary>
 			/// Command to open the settings dialog.
 			/// </summary>
-			Settings
+			Settings,
+			/// <summary>
+			/// Command to open the sensor selection dialog.
+			/// </summary>
+			ConfigSensor,
+			/// <summary>
+			/// Command to open the ground truth export dialog.
+			/// </summary>
+			ExportGT
 		}
 
 		/// <summary>

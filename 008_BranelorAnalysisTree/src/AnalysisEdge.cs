@@ -87,7 +87,7 @@ namespace Branelor.AnalysisTree
             StartNode = start;
             EndNode = end;
 
-            State = EdgeSettings.enState.Idle;
+            State = EdgeSettings.enState.Active;
             FixedState = false;
         }       
 

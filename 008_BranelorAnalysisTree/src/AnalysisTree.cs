@@ -265,9 +265,9 @@ namespace Branelor.AnalysisTree
         {
             // Covers the start node and every ancestor reached over visible edges. This runs
             // nested inside the drawing traversal.
-            List<bool> upper = edge.StartNode.Map(x => x.NodeState == NodeSettings.enState.Active, towardsRoot: true);
+            List<bool> upper = edge.StartNode.Map(x => x.NodeState == NodeSettings.enState.Busy, towardsRoot: true);
             // Covers the end node and every descendant reached over visible edges.
-            List<bool> lower = edge.EndNode.Map(x => x.NodeState == NodeSettings.enState.Active);
+            List<bool> lower = edge.EndNode.Map(x => x.NodeState == NodeSettings.enState.Busy);
 
             // An active start node alone does not pass this test. The state switch in
             // UpdateEdgeState still marks its outgoing edges active.
@@ -316,7 +316,7 @@ namespace Branelor.AnalysisTree
             // If an edge is covered by an active analysis it is marked as active
             if (IsEdgeActive(edge))
             {
-                edge.State = EdgeSettings.enState.Active;
+                edge.State = EdgeSettings.enState.Busy;
                 return;
             }
 
@@ -333,11 +333,12 @@ namespace Branelor.AnalysisTree
             {
                 case NodeSettings.enState.Idle:
                 case NodeSettings.enState.Modified:
-                case NodeSettings.enState.Completed:
-                    edge.State = EdgeSettings.enState.Idle;
-                    break;
-                case NodeSettings.enState.Active:
+                case NodeSettings.enState.Finished:
                     edge.State = EdgeSettings.enState.Active;
+                    break;
+                case NodeSettings.enState.Busy:
+                case NodeSettings.enState.BusyBack:
+                    edge.State = EdgeSettings.enState.Busy;
                     break;
                 case NodeSettings.enState.Disabled:
                     // A disabled start node disables its outgoing edges only when it is blocking.
@@ -346,7 +347,7 @@ namespace Branelor.AnalysisTree
                         edge.State = EdgeSettings.enState.Disabled;
                     } else
                     {
-                        edge.State = EdgeSettings.enState.Idle;
+                        edge.State = EdgeSettings.enState.Active;
                     }
                     break;
                 default:
@@ -445,17 +446,17 @@ namespace Branelor.AnalysisTree
         {
             // Only active nodes with ShowsProgress get the split bar. All other nodes use their
             // state colour.
-            if (node.NodeState == NodeSettings.enState.Active && node.ShowsProgress)
+            if (node.NodeState == NodeSettings.enState.Busy && node.ShowsProgress)
             {
                 // Color progress area
                 int offset = (int)(((double)node.Progress / 100) * node.Width);
-                // Progress 0..100 maps to a left part of the width, filled in the Active colour:
-                // 40 % of 99 px is 39 px. The rest gets the Idle colour.
-                using (SolidBrush br = new SolidBrush(Settings.NodeSettings[NodeSettings.enState.Active].Color))
+                // Progress 0..100 maps to a left part of the width, filled in the Busy colour:
+                // 40 % of 99 px is 39 px. The rest gets the BusyBack colour.
+                using (SolidBrush br = new SolidBrush(Settings.NodeSettings[NodeSettings.enState.Busy].Color))
                 {
                     g.FillRectangle(br, new Rectangle(node.Location, new Size(offset, node.Height)));
                 }
-                using (SolidBrush br = new SolidBrush(Settings.NodeSettings[NodeSettings.enState.Idle].Color))
+                using (SolidBrush br = new SolidBrush(Settings.NodeSettings[NodeSettings.enState.BusyBack].Color))
                 {
                     g.FillRectangle(br, new Rectangle(node.Location + new Size(offset, 0), new Size(node.Width - offset, node.Height)));
                 }
@@ -610,7 +611,8 @@ namespace Branelor.AnalysisTree
             {
                 case NodeSettings.enState.Idle:
                     break;
-                case NodeSettings.enState.Active:
+                case NodeSettings.enState.Busy:
+                case NodeSettings.enState.BusyBack:
                     text += ": Analysis running";
                     // 0 % and 100 % are not shown.
                     if (node.Progress != 0 && node.Progress != 100)
@@ -624,7 +626,7 @@ namespace Branelor.AnalysisTree
                 case NodeSettings.enState.Disabled:
                     text += ": Disabled";
                     break;
-                case NodeSettings.enState.Completed:
+                case NodeSettings.enState.Finished:
                     text += ": Completed";
                     break;
                 default:

@@ -13,14 +13,14 @@ namespace Branelor.AnalysisTree
         public enum enState
         {
             /// <summary>
-            /// Edge is idle (not connected to or by an active analysis)
-            /// </summary>
-            Idle,
-
-            /// <summary>
-            /// Edge is ative (active analysis or depending on an active analysis)
+            /// Edge is connected but idle (not connected to or by an active analysis)
             /// </summary>
             Active,
+
+            /// <summary>
+            /// Edge is busy (active analysis or depending on an active analysis)
+            /// </summary>
+            Busy,
 
             /// <summary>
             /// Edge is invalid (selecting the edge is not possible)

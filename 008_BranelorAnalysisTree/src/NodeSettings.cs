@@ -20,7 +20,12 @@ namespace Branelor.AnalysisTree
             /// <summary>
             /// Node is actively analysing
             /// </summary>
-            Active,
+            Busy,
+
+            /// <summary>
+            /// Background of a busy node showing progress (the part not yet done)
+            /// </summary>
+            BusyBack,
 
             /// <summary>
             /// Node was modified and does not 100% represent the analysis node
@@ -35,7 +40,7 @@ namespace Branelor.AnalysisTree
             /// <summary>
             /// Node has finished its analysis
             /// </summary>
-            Completed
+            Finished
         }
 
         /// <summary>

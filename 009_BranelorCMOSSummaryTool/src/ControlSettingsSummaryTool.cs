@@ -118,7 +118,7 @@ namespace Branelor.CMOS.SummaryTool
         /// <param name="e"></param>
         private void OnNumericUpDownThresholdValueChanged(object sender, EventArgs e)
         {
-            settingsSpikeDetector.Threshold = (int)((NumericUpDown)sender).Value;
+            settingsSpikeDetector.Threshold = (double)((NumericUpDown)sender).Value;
         }
 
         /// <summary />
@@ -320,7 +320,7 @@ namespace Branelor.CMOS.SummaryTool
             this.Controls.Add(this.checkBoxColorMapInvert);
             this.Controls.Add(this.comboBoxColorMap);
             this.Controls.Add(this.label1);
-            this.Name = "DlgSettingsSummaryTool";
+            this.Name = "ControlSettingsSummaryTool";
             this.Text = "Summary Tool Settings";
             ((System.ComponentModel.ISupportInitialize) (this.numericUpDownThreshold)).EndInit();
             ((System.ComponentModel.ISupportInitialize) (this.numericUpDownDetectionDeadTime)).EndInit();

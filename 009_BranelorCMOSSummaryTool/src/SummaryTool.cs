@@ -312,6 +312,8 @@ namespace Branelor.CMOS.SummaryTool
                 var dataIO = new SummaryToolHdf5IO.DataIO();
                 dataIO.Settings = this.Settings;
                 dataIO.SpikeBuffer = this.OutSpikeData;
+                dataIO.From = this.SegmentFrom;
+                dataIO.To = this.SegmentTo;
 
                 var exporter = new SummaryToolHdf5IO(this.ID, dataIO);
                 exporter.Export(writer);
@@ -322,6 +324,8 @@ namespace Branelor.CMOS.SummaryTool
         {
             var dataIO = new SummaryToolHdf5IO.DataIO();
             dataIO.Settings = this.Settings;
+            dataIO.From = this.SegmentFrom;
+            dataIO.To = this.SegmentTo;
 
             SaveTemplateH5(writer, dataIO, ID);
         }
@@ -353,14 +357,14 @@ namespace Branelor.CMOS.SummaryTool
 
                 if (dataIO.HasError)
                 {
-                    return ResultTuple.CreateFailTuple("NetworkExplorerTool: " + Environment.NewLine + dataIO.ErrorMessage);
+                    return ResultTuple.CreateFailTuple("SummaryTool: " + Environment.NewLine + dataIO.ErrorMessage);
                 }
                 else
                 {
                     return ResultTuple.CreateOkTuple();
                 }
             }
-            return ResultTuple.CreateFailTuple("NetworkExplorerTool: Error loading data from file.");
+            return ResultTuple.CreateFailTuple("SummaryTool: Error loading data from file.");
         }
 
         public override void LoadTemplateH5(Hdf5Group group)
@@ -475,7 +479,7 @@ namespace Branelor.CMOS.SummaryTool
         //*********************************************************************************************************
         private void OnViewEvtControl(SummaryView.ControlEventArgs obj)
         {
-            if (obj.Command == SummaryView.enCommand.Process)
+            if (obj.Command == SummaryView.enCommand.StartCreateSummary)
             {
                 SetState(enState.Busy);
                 SendCommand(enCommand.StartCreateSummary);

@@ -12,7 +12,7 @@ using Branelor.CMOS.SummaryTool.Properties;
 using Branelor.DataStream;
 using Branelor.FormsTools;
 using Branelor.TChart.FastLine;
-using SummaryTool;
+using static Branelor.CMOS.SummaryTool.SummaryTool;
 using Svg;
 
 namespace Branelor.CMOS.SummaryTool

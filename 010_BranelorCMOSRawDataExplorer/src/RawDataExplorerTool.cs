@@ -389,7 +389,7 @@ namespace Branelor.CMOS.RawDataExplorer
 
         private void OnViewEvtControl (ExplorerView.ControlEventArgs obj)
         {
-            if (obj.Command == ExplorerView.enCommand.PlayMovie)
+            if (obj.Command == ExplorerView.enCommand.StartMovie)
             {
                 task = enTask.PlayMovie;
                 movieCancellationSource = new CancellationTokenSource();

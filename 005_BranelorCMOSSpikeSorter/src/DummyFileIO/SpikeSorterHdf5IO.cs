@@ -4,7 +4,6 @@ using Branelor.CMOS.FileIO;
 using Branelor.CMOS.SpikeSorter.Caching;
 using Branelor.CMOS.SpikeSorter.Properties;
 using Branelor.CMOS.SpikeSorter.Settings;
-using Branelor.CMOS.SpikeSorter.Spiking;
 using Branelor.DataStream;
 using Branelor.Hdf5.FileIO;
 using Branelor.InstrumentBase;

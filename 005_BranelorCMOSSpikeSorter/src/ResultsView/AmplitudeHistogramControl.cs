@@ -13,6 +13,7 @@ using MathNet.Numerics.Statistics;
 
 using Branelor.CMOS.Base;
 using Branelor.TChart.FastLine;
+using CursorTool = Steema.TeeChart.Tools.CursorTool;
 using Branelor.CMOS.Tools;
 using Branelor.Hdf5.FileIO;
 

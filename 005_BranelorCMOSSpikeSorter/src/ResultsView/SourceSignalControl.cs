@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.CMOS.Base;
 using Branelor.TChart.FastLine;
+using CursorTool = Steema.TeeChart.Tools.CursorTool;
 using Steema.TeeChart;
 using Steema.TeeChart.Styles;
 using Steema.TeeChart.Tools;

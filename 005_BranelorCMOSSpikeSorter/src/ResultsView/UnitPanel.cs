@@ -318,7 +318,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             overlayCreator.GenerateUnitOverlay(overlay, unit, pictureBoxUnitBitmap.Width - 2, pictureBoxUnitBitmap.Height - 2);
         }
 
-        public void UpdateUnitColormap(Mapping.enMapColor colorMap)
+        public void UpdateUnitColormap(IxvoVex.enMapColor colorMap)
         {
             overlayCreator.SetColormap(colorMap);
             overlayCreator.GenerateUnitOverlay(currentOverlay, unit, pictureBoxUnitBitmap.Width - 2, pictureBoxUnitBitmap.Height - 2);

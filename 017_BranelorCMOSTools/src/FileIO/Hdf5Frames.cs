@@ -13,6 +13,22 @@ namespace Branelor.CMOS.FileIO
     /// </summary>
     internal static class Hdf5Frames
     {
+        [ThreadStatic]
+        private static bool errorsSilenced;
+
+        /// <summary>
+        /// Turns off HDF5's printing of its error stack for the calling thread (a thread-safe HDF5
+        /// keeps this setting per thread); failures are reported as exceptions instead.
+        /// </summary>
+        public static void SilenceErrors()
+        {
+            if (!errorsSilenced)
+            {
+                H5E.set_auto(H5E.DEFAULT, IntPtr.Zero, IntPtr.Zero);
+                errorsSilenced = true;
+            }
+        }
+
         /// <summary>
         /// Reads the block of an int32 dataset that starts at <paramref name="start"/> and spans
         /// <paramref name="count"/> elements per dimension, in row-major order.

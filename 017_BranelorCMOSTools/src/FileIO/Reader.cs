@@ -272,6 +272,7 @@ namespace Branelor.CMOS.FileIO
         /// </summary>
         private void Open(string path, bool full)
         {
+            Hdf5Frames.SilenceErrors();
             if (!File.Exists(path))
             {
                 throw new FileNotFoundException("File not found: " + path, path);
@@ -523,6 +524,7 @@ namespace Branelor.CMOS.FileIO
         /// </summary>
         private Dictionary<int, DataBlock<double>> ReadSegment(SensorStreamMeta stream, long from, long to, CancellationToken cancellationToken)
         {
+            Hdf5Frames.SilenceErrors();
             var result = new Dictionary<int, DataBlock<double>>();
             bool correct = Settings.CorrectSensorOffsets;
             lock (fileLock)
@@ -572,6 +574,7 @@ namespace Branelor.CMOS.FileIO
         /// </summary>
         private DataBlock<T> ReadFrame<T>(SensorStreamMeta stream, Frame frame, long from, long to, T[] buffer)
         {
+            Hdf5Frames.SilenceErrors();
             bool correct = Settings.CorrectSensorOffsets;
             var span = GetFrameSpan(stream, from, to, long.MaxValue);
             int width = frame.Width;

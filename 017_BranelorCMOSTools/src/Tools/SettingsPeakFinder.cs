@@ -52,6 +52,7 @@ namespace Branelor.CMOS.Tools
         public SettingsPeakFinder(string name)
         {
             Version = 1;
+            Notify = true;
             ID = new Identifier(Type, TypeID, name, Guid.NewGuid());
             ExtractMethod = enExtractMethod.Sum;
             spatialFilterSmoothing = 1.0m;

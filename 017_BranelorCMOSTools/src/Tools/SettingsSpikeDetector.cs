@@ -67,6 +67,7 @@ namespace Branelor.CMOS.Tools
         public SettingsSpikeDetector(string name)
         {
             Version = 1;
+            Notify = true;
             ID = new Identifier(Type, TypeID, name, Guid.NewGuid());
             Polarity = enSpikePolarity.Negative;
             NoiseMeasure = enNoiseMeasure.MAD;

@@ -42,6 +42,7 @@ namespace Branelor.CMOS.Tools
         public SettingsStaCreator(string name)
         {
             Version = 1;
+            Notify = true;
             ID = new Identifier(Type, TypeID, name, Guid.NewGuid());
             preSpikeInterval = 1000;
             postSpikeInterval = 4000;

@@ -16,7 +16,7 @@ namespace Syncfusion.Windows.Forms.Grid
         private float? size;
 
         /// <summary>
-        /// Bold, italic, ... (default: the grid font's style).
+        /// Bold, italic, ...; until set, cells use the grid font's style (and this reads Regular).
         /// </summary>
         public FontStyle FontStyle
         {
@@ -25,7 +25,7 @@ namespace Syncfusion.Windows.Forms.Grid
         }
 
         /// <summary>
-        /// The size in points (default: the grid font's size).
+        /// The size in points; until set, cells use the grid font's size (and this reads 0).
         /// </summary>
         public float Size
         {

@@ -33,6 +33,7 @@ namespace Branelor.CMOS.Tools
         public SettingsFootprintAnalyzer(string name)
         {
             Version = 1;
+            Notify = true;
             ID = new Identifier(Type, TypeID, name, Guid.NewGuid());
             SpikeDetector = new SettingsSpikeDetector(name + "SpikeDetector");
             ApplyGaussianFilter = false;

@@ -19,6 +19,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     {
         private const int GlyphSize = 9;
         private readonly GridGroupingControl owner;
+        private readonly ToolTip tip = new ToolTip();
+        private readonly Timer tipTimer = new Timer();
+        private Point tipCell = new Point(-1, -1);
+        private Point tipPosition;
         private bool resizedDuringPress;
 
         /// <summary>
@@ -40,7 +44,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             RowHeadersVisible = false;
             BorderStyle = BorderStyle.None;
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
-            ShowCellToolTips = true;
+            ShowCellToolTips = false;
+            tipTimer.Interval = 500;
+            tipTimer.Tick += OnTipTimerTick;
             StandardTab = true;
             Model = new GridModel(new GridColWidthCollection(owner.ColumnWidth, owner.ColumnCount));
             if (VerticalScrollBar != null)
@@ -86,19 +92,70 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>
-        /// Shows a cell's CellTipText as its tooltip.
+        /// Starts the tooltip wait when the mouse moves onto another cell.
         /// </summary>
-        protected override void OnCellToolTipTextNeeded(DataGridViewCellToolTipTextNeededEventArgs e)
+        protected override void OnMouseMove(MouseEventArgs e)
         {
-            base.OnCellToolTipTextNeeded(e);
-            if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+            base.OnMouseMove(e);
+            HitTestInfo hit = HitTest(e.X, e.Y);
+            Point cell = hit.Type == DataGridViewHitTestType.Cell ? new Point(hit.ColumnIndex, hit.RowIndex) : new Point(-1, -1);
+            tipPosition = new Point(e.X, e.Y + Cursor.Size.Height / 2 + 4);
+            if (cell != tipCell)
             {
-                string tip = GetTableViewStyleInfo(e.RowIndex + 2, e.ColumnIndex + 1).CellTipText;
-                if (!string.IsNullOrEmpty(tip))
+                tipCell = cell;
+                HideTip();
+                if (cell.Y >= 0)
                 {
-                    e.ToolTipText = tip;
+                    tipTimer.Start();
                 }
             }
+        }
+
+        /// <summary>
+        /// Hides the tooltip when the mouse leaves.
+        /// </summary>
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            tipCell = new Point(-1, -1);
+            HideTip();
+        }
+
+        /// <summary>
+        /// Releases the tooltip.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                tipTimer.Dispose();
+                tip.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Shows the CellTipText of the cell the mouse has rested on (DataGridView's own cell
+        /// tooltips are off: Mono shows none).
+        /// </summary>
+        private void OnTipTimerTick(object sender, EventArgs e)
+        {
+            tipTimer.Stop();
+            if (tipCell.Y < 0 || tipCell.Y >= RowCount)
+            {
+                return;
+            }
+            string text = GetTableViewStyleInfo(tipCell.Y + 2, tipCell.X + 1).CellTipText;
+            if (!string.IsNullOrEmpty(text))
+            {
+                tip.Show(text, this, tipPosition.X, tipPosition.Y, 5000);
+            }
+        }
+
+        private void HideTip()
+        {
+            tipTimer.Stop();
+            tip.Hide(this);
         }
 
         /// <summary>
