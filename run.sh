@@ -15,6 +15,7 @@ install() {
     local need=()
     command -v mono >/dev/null || need+=(mono-complete)
     command -v Xvfb >/dev/null || need+=(xvfb)
+    command -v ffmpeg >/dev/null || need+=(ffmpeg)
     [ -e /usr/include/hdf5/serial/hdf5.h ] || need+=(libhdf5-dev)
     if [ ${#need[@]} -gt 0 ]; then
         apt-get update -qq

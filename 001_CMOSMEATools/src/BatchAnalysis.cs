@@ -15,6 +15,7 @@ namespace CMOS_MEA_Tools
 
         public enum enFileAnalysisState
         {
+            Undefined = 0,
             InProcess = 1,
             Complete = 2,
             Incomplete = 3,

@@ -117,7 +117,7 @@ namespace CMOS_MEA_Tools
       tools.Add(RawDataExplorerTool);
       // This map translates tool instance IDs into summary-view instruments for progress and state
       // updates. The reader is added under its own generated ID.
-      toolIDToInstrument.Add(RawDataExplorerTool.ID.InstanceID, SummaryTool.enTool.RawDataExplorerTool);
+      toolIDToInstrument.Add(RawDataExplorerTool.ID.InstanceID, SummaryTool.enTool.RawDataExplorer);
 
       FilterTool = new FilterTool("Filter Tool");
       FilterTool.EvtState += OnToolEvtState;
@@ -126,7 +126,7 @@ namespace CMOS_MEA_Tools
       FilterTool.EvtExport += OnFilterToolEvtExport;
       FilterTool.EvtImport += OnFilterToolEvtImport;
       tools.Add(FilterTool);
-      toolIDToInstrument.Add(FilterTool.ID.InstanceID, SummaryTool.enTool.FilterTool);
+      toolIDToInstrument.Add(FilterTool.ID.InstanceID, SummaryTool.enTool.Filter);
 
       SpikeExplorerTool = new SpikeExplorerTool("Spike Explorer");
       SpikeExplorerTool.EvtState += OnToolEvtState;
@@ -134,7 +134,7 @@ namespace CMOS_MEA_Tools
       SpikeExplorerTool.EvtPredecessorDataRequired += OnToolEvtPredecessorDataRequired;
       SpikeExplorerTool.EvtExport += OnSpikeExplorerToolEvtExport;
       tools.Add(SpikeExplorerTool);
-      toolIDToInstrument.Add(SpikeExplorerTool.ID.InstanceID, SummaryTool.enTool.SpikeExplorerTool);
+      toolIDToInstrument.Add(SpikeExplorerTool.ID.InstanceID, SummaryTool.enTool.SpikeExplorer);
 
       SpikeSorterTool = new SpikeSorterTool("Spike Sorter");
       SpikeSorterTool.EvtState += OnToolEvtState;
@@ -145,7 +145,7 @@ namespace CMOS_MEA_Tools
       SpikeSorterTool.EvtSortingInProgress += OnSpikeSorterUpdateInProgress;
       SpikeSorterTool.EvtError += OnSpikeSorterError;
       tools.Add(SpikeSorterTool);
-      toolIDToInstrument.Add(SpikeSorterTool.ID.InstanceID, SummaryTool.enTool.SpikeSorterTool);
+      toolIDToInstrument.Add(SpikeSorterTool.ID.InstanceID, SummaryTool.enTool.SpikeSorter);
 
       NetworkExplorerTool = new NetworkExplorerTool("Network Explorer");
       // Only the spike explorer and the spike sorter can provide time stamps to the network
@@ -157,9 +157,9 @@ namespace CMOS_MEA_Tools
       NetworkExplorerTool.EvtExport += OnNetworkExplorerToolEvtExport;
       NetworkExplorerTool.EvtReanalyzeTimeRange += OnNetworkExplorerReanalyze;
       tools.Add(NetworkExplorerTool);
-      toolIDToInstrument.Add(NetworkExplorerTool.ID.InstanceID, SummaryTool.enTool.NetworkExplorerTool);
+      toolIDToInstrument.Add(NetworkExplorerTool.ID.InstanceID, SummaryTool.enTool.NetworkExplorer);
 
-      toolIDToInstrument.Add(dataSourceInstanceID, SummaryTool.enTool.DataReader);
+      toolIDToInstrument.Add(dataSourceInstanceID, SummaryTool.enTool.DataSource);
 
       ResetProgress();
 
@@ -317,7 +317,7 @@ namespace CMOS_MEA_Tools
 
       // The spike sorter reads through a wrapper around the reader. It is set even when opening
       // failed, and it is replaced after every open.
-      SpikeSorterTool.DataSource = new ReaderWrapper(DataReader);
+      SpikeSorterTool.DataSource = new ReaderWrapper(DataReader, null, null);
 
       if (isFileOpen)
       {
@@ -361,7 +361,7 @@ namespace CMOS_MEA_Tools
       string rawDataFile = fileInfo.FileType == CmosFileParser.FileInfo.enFileType.RawDataFile ? fileName : fileInfo.RawDataLinkLocation;
       string rawDataFileInfo = "";
       rawDataFileInfo += linkedToRawData ? rawDataFile : "";
-      rawDataFileInfo += fileInfo.FileType == CmosFileParser.FileInfo.enFileType.ResultsFile ? "   " + fileName : "";
+      rawDataFileInfo += fileInfo.FileType == CmosFileParser.FileInfo.enFileType.ResultFile ? "   " + fileName : "";
       RawDataAvailable(linkedToRawData);
       EnableTools(true);
       SetTaskState(enState.Idle);
@@ -433,42 +433,42 @@ namespace CMOS_MEA_Tools
 
     private void SetToolStatesAfterOpen(CmosFileParser.FileInfo fileInfo)
     {
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Idle);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Idle);
 
       bool isRawDataFile = (fileInfo.FileType == CmosFileParser.FileInfo.enFileType.RawDataFile);
 
       SummaryTool.On = true;
       RawDataExplorerTool.On = isRawDataFile;
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorerTool, GetInstrumentState(isRawDataFile));
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorer, GetInstrumentState(isRawDataFile));
 
       // For result files, only the tools whose results the file contains are switched on. The
       // network explorer is reconnected to the time-stamp source that was saved in its settings.
       if (!isRawDataFile)
       {
-        SummaryTool.SetInstrumentState(SummaryTool.enTool.FilterTool, GetInstrumentState(fileInfo.HasFilter));
+        SummaryTool.SetInstrumentState(SummaryTool.enTool.Filter, GetInstrumentState(fileInfo.HasFilter));
         FilterTool.On = fileInfo.HasFilter;
 
-        SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeExplorerTool, GetInstrumentState(fileInfo.HasSpikes));
+        SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeExplorer, GetInstrumentState(fileInfo.HasSpikes));
         SpikeExplorerTool.On = fileInfo.HasSpikes;
 
-        SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeSorterTool, GetInstrumentState(fileInfo.HasUnits));
+        SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeSorter, GetInstrumentState(fileInfo.HasUnits));
         SpikeSorterTool.On = fileInfo.HasUnits;
 
-        SummaryTool.SetInstrumentState(SummaryTool.enTool.NetworkExplorerTool, GetInstrumentState(fileInfo.HasSTAs));
+        SummaryTool.SetInstrumentState(SummaryTool.enTool.NetworkExplorer, GetInstrumentState(fileInfo.HasSTAs));
 
         if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeExplorerTool.TypeID)
         {
           NetworkExplorerTool.InTimeStampData = SpikeExplorerTool.OutTimeStampData;
-          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.ActiveSpike);
+          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.ConnectedToSpikeExplorer);
         }
         else if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeSorterTool.TypeID)
         {
           NetworkExplorerTool.InTimeStampData = SpikeSorterTool.OutTimeStampData;
-          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.ActiveUnit);
+          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.ConnectedToSorter);
         }
         else
         {
-          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.Inactiv);
+          SummaryTool.View.SetNetworkExplorerState(SummaryView.enNetworkExplorerState.Disabled);
         }
         NetworkExplorerTool.On = fileInfo.HasSTAs;
       }
@@ -476,17 +476,17 @@ namespace CMOS_MEA_Tools
 
     private void SetSummaryViewToolsOnOffState()
     {
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Idle);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Idle);
       
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.FilterTool, GetInstrumentState(FilterTool.On));
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeExplorerTool, GetInstrumentState(SpikeExplorerTool.On));
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.NetworkExplorerTool, GetInstrumentState(NetworkExplorerTool.On));
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeSorterTool, GetInstrumentState(SpikeSorterTool.On));
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.Filter, GetInstrumentState(FilterTool.On));
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeExplorer, GetInstrumentState(SpikeExplorerTool.On));
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.NetworkExplorer, GetInstrumentState(NetworkExplorerTool.On));
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.SpikeSorter, GetInstrumentState(SpikeSorterTool.On));
     }
 
     private SummaryTool.enInstrumentStates GetInstrumentState(bool isPresent)
     {
-      return isPresent ? SummaryTool.enInstrumentStates.Idle : SummaryTool.enInstrumentStates.NotPresent;
+      return isPresent ? SummaryTool.enInstrumentStates.Idle : SummaryTool.enInstrumentStates.Disabled;
     }
 
     public async Task SaveResults(string fileName)
@@ -815,46 +815,46 @@ namespace CMOS_MEA_Tools
 
     private void SetInstrumentStatesAfterStaReanalysis()
     {
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Idle);
-      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.FilterTool, SummaryTool.enInstrumentStates.Finished);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Idle);
+      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.Filter, SummaryTool.enInstrumentStates.Finished);
 
       if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeExplorerTool.ID.TypeID)
       {
-        SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorerTool, SummaryTool.enInstrumentStates.Finished);
-        SummaryTool.SetInstrumentConnection(SummaryTool.enTool.FilterTool, SummaryTool.enTool.SpikeSorterTool, SummaryTool.enInstrumentConnectionStates.Inactiv, false);
+        SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorer, SummaryTool.enInstrumentStates.Finished);
+        SummaryTool.SetInstrumentConnection(SummaryTool.enTool.Filter, SummaryTool.enTool.SpikeSorter, SummaryTool.enInstrumentConnectionStates.Disabled, false);
       }
       else if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeSorterTool.ID.TypeID)
       {
-        SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorterTool, SummaryTool.enInstrumentStates.Finished);
-        SummaryTool.SetInstrumentConnection(SummaryTool.enTool.FilterTool, SummaryTool.enTool.SpikeExplorerTool, SummaryTool.enInstrumentConnectionStates.Inactiv, false);
+        SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorter, SummaryTool.enInstrumentStates.Finished);
+        SummaryTool.SetInstrumentConnection(SummaryTool.enTool.Filter, SummaryTool.enTool.SpikeExplorer, SummaryTool.enInstrumentConnectionStates.Disabled, false);
       }
 
-      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorerTool, SummaryTool.enInstrumentStates.Finished);
+      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorer, SummaryTool.enInstrumentStates.Finished);
     }
 
     private void SetInstrumentStatesBeforeStaReanalysis()
     {
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Processing);
-      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.FilterTool, SummaryTool.enInstrumentStates.Processing);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Busy);
+      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.Filter, SummaryTool.enInstrumentStates.Busy);
 
       if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeExplorerTool.ID.TypeID)
       {
-        SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorerTool, SummaryTool.enInstrumentStates.Processing);
+        SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorer, SummaryTool.enInstrumentStates.Busy);
         if (SpikeSorterTool.On)
         {
-          SummaryTool.SetInstrumentConnection(SummaryTool.enTool.FilterTool, SummaryTool.enTool.SpikeSorterTool, SummaryTool.enInstrumentConnectionStates.Inactiv, true);
+          SummaryTool.SetInstrumentConnection(SummaryTool.enTool.Filter, SummaryTool.enTool.SpikeSorter, SummaryTool.enInstrumentConnectionStates.Disabled, true);
         }
       }
       else if (NetworkExplorerTool.Settings.NetworkExplorer.InTimeStampDataSource.TypeID == SpikeSorterTool.ID.TypeID)
       {
-        SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorterTool, SummaryTool.enInstrumentStates.Processing);
+        SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorter, SummaryTool.enInstrumentStates.Busy);
         if (SpikeExplorerTool.On)
         {
-          SummaryTool.SetInstrumentConnection(SummaryTool.enTool.FilterTool, SummaryTool.enTool.SpikeExplorerTool, SummaryTool.enInstrumentConnectionStates.Inactiv, true);
+          SummaryTool.SetInstrumentConnection(SummaryTool.enTool.Filter, SummaryTool.enTool.SpikeExplorer, SummaryTool.enInstrumentConnectionStates.Disabled, true);
         }
       }
 
-      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorerTool, SummaryTool.enInstrumentStates.Processing);
+      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorer, SummaryTool.enInstrumentStates.Busy);
     }
 
     internal async Task ReanalyzeNetworkExplorerAsync(long from, long to, CancellationToken cancellationToken)
@@ -883,7 +883,7 @@ namespace CMOS_MEA_Tools
         SetInstrumentStatesAfterStaReanalysis();
 
         ResetProgress();
-        SummaryTool.SetTask(SummaryTool.enTask.Idle);
+        SummaryTool.SetTask(SummaryTool.enTask.None);
         SetSummaryToolInstrumentStates(false);
         batchAnalysisControl.SetOperatingState(BatchAnalysis.enOperatingState.Idle);
         EnableTools(true);
@@ -945,7 +945,7 @@ namespace CMOS_MEA_Tools
       finally
       {
         ResetProgress();
-        SummaryTool.SetTask(SummaryTool.enTask.Idle);
+        SummaryTool.SetTask(SummaryTool.enTask.None);
         SetSummaryToolInstrumentStates(false);
         batchAnalysisControl.SetOperatingState(BatchAnalysis.enOperatingState.Idle);
         EnableTools(true);
@@ -1043,7 +1043,7 @@ namespace CMOS_MEA_Tools
       finally
       {
         ResetProgress();
-        SummaryTool.SetTask(SummaryTool.enTask.Idle);
+        SummaryTool.SetTask(SummaryTool.enTask.None);
         SetSummaryToolInstrumentStates(false);
         batchAnalysisControl.SetOperatingState(BatchAnalysis.enOperatingState.Idle);
         EnableTools(true);
@@ -1062,7 +1062,7 @@ namespace CMOS_MEA_Tools
         // A full file run is not shown in the raw data explorer, so that tool is switched off and
         // marked NotPresent in the summary.
         RawDataExplorerTool.On = false;
-        SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorerTool, SummaryTool.enInstrumentStates.NotPresent);
+        SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorer, SummaryTool.enInstrumentStates.Disabled);
         SetTaskState(enState.ProcessFile);
         SetProcessingMode(enProcessingMode.FromResult);
         EnableTools(false);
@@ -1125,7 +1125,7 @@ namespace CMOS_MEA_Tools
       finally
       {
         ResetProgress();
-        SummaryTool.SetTask(SummaryTool.enTask.Idle);
+        SummaryTool.SetTask(SummaryTool.enTask.None);
         SetSummaryToolInstrumentStates(false);
       }
     }
@@ -1138,7 +1138,7 @@ namespace CMOS_MEA_Tools
       }
 
       RawDataExplorerTool.On = false;
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorerTool, SummaryTool.enInstrumentStates.NotPresent);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.RawDataExplorer, SummaryTool.enInstrumentStates.Disabled);
       SetTaskState(enState.ProcessBatch);
       batchAnalysisControl.SetOperatingState(BatchAnalysis.enOperatingState.Running);
       EnableTools(false);
@@ -1190,7 +1190,7 @@ namespace CMOS_MEA_Tools
           string outputPath = MakeBatchOutputFileName(fileInfo);
           if (await DataReader.OpenFile(fileInfo.InputPath, true))
           {
-            SpikeSorterTool.DataSource = new ReaderWrapper(DataReader);
+            SpikeSorterTool.DataSource = new ReaderWrapper(DataReader, null, null);
             SetSummaryViewToolsOnOffState();
             await Task.Run(() => ProcessFileAsync(true, processCancellationTokenSource.Token));
             // The results are saved only when the file was processed completely. A cancelled file
@@ -1294,14 +1294,14 @@ namespace CMOS_MEA_Tools
       SummaryTool.enInstrumentStates state = SummaryTool.enInstrumentStates.Idle;
       if (isProcessing)
       {
-        state = SummaryTool.enInstrumentStates.Processing;
+        state = SummaryTool.enInstrumentStates.Busy;
       }
-      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, state);
-      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.FilterTool, state);
-      SetSummaryToolInstrumentState(RawDataExplorerTool, RawDataExplorerTool.On, SummaryTool.enTool.RawDataExplorerTool, state);
-      SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorerTool, state);
-      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorerTool, state);
-      SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorterTool, state);
+      SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, state);
+      SetSummaryToolInstrumentState(FilterTool, FilterTool.On, SummaryTool.enTool.Filter, state);
+      SetSummaryToolInstrumentState(RawDataExplorerTool, RawDataExplorerTool.On, SummaryTool.enTool.RawDataExplorer, state);
+      SetSummaryToolInstrumentState(SpikeExplorerTool, SpikeExplorerTool.On, SummaryTool.enTool.SpikeExplorer, state);
+      SetSummaryToolInstrumentState(NetworkExplorerTool, NetworkExplorerTool.On, SummaryTool.enTool.NetworkExplorer, state);
+      SetSummaryToolInstrumentState(SpikeSorterTool, SpikeSorterTool.On, SummaryTool.enTool.SpikeSorter, state);
     }
 
     private void SetSummaryToolInstrumentState(CMosToolBase tool, bool active, SummaryTool.enTool toolEnum, SummaryTool.enInstrumentStates state)
@@ -1476,12 +1476,12 @@ namespace CMOS_MEA_Tools
         SetTaskState(enState.ToolBusy);
         if (obj.State == CMosToolBase.enState.Busy)
         {
-          SummaryTool.SetInstrumentState(toolIDToInstrument[toolID], SummaryTool.enInstrumentStates.Processing);
+          SummaryTool.SetInstrumentState(toolIDToInstrument[toolID], SummaryTool.enInstrumentStates.Busy);
           // The filter pulls its data from the reader, so the reader is shown as busy while the
           // filter is busy.
           if (obj.ID.InstanceID == FilterTool.ID.InstanceID)
           {
-            SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Processing);
+            SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Busy);
           }
         }
         foreach (CMosToolBase tool in tools)
@@ -1496,7 +1496,7 @@ namespace CMOS_MEA_Tools
       {
         if (obj.ID.InstanceID == FilterTool.ID.InstanceID)
         {
-          SummaryTool.SetInstrumentState(SummaryTool.enTool.DataReader, SummaryTool.enInstrumentStates.Idle);
+          SummaryTool.SetInstrumentState(SummaryTool.enTool.DataSource, SummaryTool.enInstrumentStates.Idle);
         }
         // Only the three analysis tools can be marked Finished, and only when their interval is
         // complete. Any other tool returning to Idle, including the filter, is shown as Idle.
@@ -1529,17 +1529,17 @@ namespace CMOS_MEA_Tools
 
     private void OnSummaryToolEvtToolTreeSelectionChanged(SummaryTool.ToolTreeSelectionEventArgs obj)
     {
-      FilterTool.On = obj.ToolStates[SummaryTool.enTool.FilterTool];
-      RawDataExplorerTool.On = obj.ToolStates[SummaryTool.enTool.RawDataExplorerTool];
-      SpikeExplorerTool.On = obj.ToolStates[SummaryTool.enTool.SpikeExplorerTool];
-      NetworkExplorerTool.On = obj.ToolStates[SummaryTool.enTool.NetworkExplorerTool];
-      SpikeSorterTool.On = obj.ToolStates[SummaryTool.enTool.SpikeSorterTool];
+      FilterTool.On = obj.ToolStates[SummaryTool.enTool.Filter];
+      RawDataExplorerTool.On = obj.ToolStates[SummaryTool.enTool.RawDataExplorer];
+      SpikeExplorerTool.On = obj.ToolStates[SummaryTool.enTool.SpikeExplorer];
+      NetworkExplorerTool.On = obj.ToolStates[SummaryTool.enTool.NetworkExplorer];
+      SpikeSorterTool.On = obj.ToolStates[SummaryTool.enTool.SpikeSorter];
       EvtPossibleActions?.Invoke(new PossibleActionEventArgs(CanProcessSegment(), CanProcessFile()));
     }
 
     void OnSummaryToolEvtToolTreeConnectionChanged(SummaryTool.ToolTreeConnectionEventArgs obj)
     {
-      if (obj.Sink == SummaryTool.enTool.NetworkExplorerTool)
+      if (obj.Sink == SummaryTool.enTool.NetworkExplorer)
       {
         SetNetworkExplorerTimeStampData(obj.Connected, obj.Source);
       }
@@ -1549,11 +1549,11 @@ namespace CMOS_MEA_Tools
     {
       if (connected)
       {
-        if (source == SummaryTool.enTool.SpikeExplorerTool)
+        if (source == SummaryTool.enTool.SpikeExplorer)
         {
           NetworkExplorerTool.InTimeStampData = SpikeExplorerTool.OutTimeStampData;
         }
-        if (source == SummaryTool.enTool.SpikeSorterTool)
+        if (source == SummaryTool.enTool.SpikeSorter)
         {
           NetworkExplorerTool.InTimeStampData = SpikeSorterTool.OutTimeStampData;
         }
@@ -1575,12 +1575,12 @@ namespace CMOS_MEA_Tools
     {
       switch (obj.Command)
       {
-        case SummaryTool.enCommand.Run:
+        case SummaryTool.enCommand.StartCreateSummary:
           processCancellationTokenSource = new CancellationTokenSource();
           await ProcessSummaryAsync(processCancellationTokenSource.Token);
           processCancellationTokenSource?.Dispose();
           break;
-        case SummaryTool.enCommand.Cancel:
+        case SummaryTool.enCommand.Stop:
           CancelProcessing();
           break;
       }
@@ -1817,6 +1817,10 @@ namespace CMOS_MEA_Tools
             {
               CmosFileParser fileParser = new CmosFileParser();
               CmosFileParser.FileInfo fileInfo = await fileParser.GetInfoFromFile(filename);
+              if (fileInfo == null)
+              {
+                throw new InvalidDataException("The file is no CMOS-MEA data file.");
+              }
               await OpenDataFile(fileInfo);
             }
             catch (Exception ex)

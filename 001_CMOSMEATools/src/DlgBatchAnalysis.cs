@@ -1,4 +1,4 @@
-using BatchAnalysis;
+using static CMOS_MEA_Tools.BatchAnalysis;
 using CMOS_MEA_Tools.Properties;
 using Branelor.CMOS.Base;
 using Syncfusion.Collections;
@@ -776,7 +776,7 @@ namespace CMOS_MEA_Tools
 
 		private void OnButtonStartStopClick(object sender, EventArgs e)
 		{
-			if (state == enOperatingState.Enabled)
+			if (state == enOperatingState.Idle)
 			{
 				// The state is set to Running before the start event is raised, so the inputs and
 				// the grid are disabled before any analysis begins.

@@ -15,15 +15,9 @@ using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using Syncfusion.Windows.Forms.Tools;
-using Branelor.Cinj;
-using Branelor.Cinj.CMOS;
-using Branelor.Core;
-using Branelor.Core.Instrument;
-using Branelor.Core.IO.DataStreaming;
 using Branelor.CMOS.Base;
 using Branelor.Hdf5.FileIO;
 using Branelor.Hdf5.FileIO.Helpers;
-using Branelor.Core.Setup;
 using Branelor.Tools.SetupDefinitions;
 
 namespace CMOS_MEA_Tools

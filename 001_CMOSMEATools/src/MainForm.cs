@@ -64,7 +64,7 @@ namespace CMOS_MEA_Tools
                     "Initialize Docking failed: " + ex.Message, ex.ToString());
             }
 
-            Task.Run(() => control.CheckLoadFileFromCommandLine());
+            _ = control.CheckLoadFileFromCommandLine();
             Task.Run(CheckForUpdate);
         }
 
@@ -631,7 +631,7 @@ namespace CMOS_MEA_Tools
             {
                 control.CloseDataFile();
                 control.SetProcessingMode(enProcessingMode.Batch);
-                control.SummaryTool.View.SetState(Branelor.CMOS.SummaryTool.SummaryView.enState.None);
+                control.SummaryTool.View.SetState(Branelor.CMOS.SummaryTool.SummaryView.enState.Idle);
                 control.RawDataExplorerTool.EnableUI(false);
                 dlgBatchAnalysis = new DlgBatchAnalysis(control.BatchAnalysisOrganizer);
                 dlgBatchAnalysis.StartPosition = FormStartPosition.CenterParent;
@@ -738,7 +738,7 @@ namespace CMOS_MEA_Tools
 
         private async void OnMenuHelpOnlineHelp(object sender, EventArgs e)
         {
-            string helpFileUrl = "http://www.vendor.example/documents/manuals/CMOS-MEA5000-System_Manual.pdf";
+            string helpFileUrl = System.Configuration.ConfigurationManager.AppSettings["OnlineHelpUrl"] ?? "http://www.vendor.example/documents/manuals/CMOS-MEA5000-System_Manual.pdf";
             ResultTuple uriExists = await Task.Run(() => CheckRemoteHelpExists(helpFileUrl));
             string defaultBrowserPath = GetDefaultBrowserPath();
 
@@ -807,6 +807,11 @@ namespace CMOS_MEA_Tools
             string mappedClass = string.Empty;
             using (RegistryKey sk = Registry.ClassesRoot.OpenSubKey(@"HTTP\shell\open\command", false))
             {
+                if (sk == null)
+                {
+                    // No browser in the registry (Mono on Linux): the desktop's opener.
+                    return "xdg-open";
+                }
                 urlAssociation = (string)sk.GetValue(null, null);
                 urlAssociation = urlAssociation.Split('"')[1];
             }

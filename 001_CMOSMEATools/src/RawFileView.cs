@@ -1,4 +1,4 @@
-using CmosFileParser;
+using static CMOS_MEA_Tools.CmosFileParser;
 
 
 namespace CMOS_MEA_Tools

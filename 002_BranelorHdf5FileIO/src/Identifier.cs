@@ -5,8 +5,9 @@ namespace Branelor.Hdf5.FileIO
     /// <summary>
     /// Names an HDF5 object by type and instance. On disk it is the four string attributes
     /// "ID.Type", "ID.TypeID", "ID.Instance" and "ID.InstanceID" (GUIDs as strings); readers find
-    /// objects by TypeID.
+    /// objects by TypeID. Serializable, because settings that hold it are sent to other processes.
     /// </summary>
+    [Serializable]
     public class Identifier
     {
         private const string prefix = "ID.";

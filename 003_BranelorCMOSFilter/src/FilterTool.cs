@@ -82,6 +82,7 @@ namespace Branelor.CMOS.Filter
                     View.SetState(FilterView.enState.ProcessData);
                     break;
 
+                case enState.Disabled:
                 case enState.BusyPredecessor:
                     View.SetState(FilterView.enState.Disabled);
                     break;

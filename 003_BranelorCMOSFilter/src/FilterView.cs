@@ -322,6 +322,12 @@ namespace Branelor.CMOS.Filter
 
         public void SetRawDataAvailable(bool rawDataAvailable)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool>(SetRawDataAvailable), rawDataAvailable);
+                return;
+            }
+
             this.isRawDataAvailable = rawDataAvailable;
             EnableStartStopProcessButton();
         }

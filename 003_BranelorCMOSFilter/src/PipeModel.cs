@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Forms;
 using Branelor.Hdf5.FileIO;
 using Branelor.DataStream;
@@ -118,9 +119,9 @@ namespace Branelor.CMOS.Filter
 
             if(identifier.TypeID == TypeID)
             {
-                // Filters are appended in the order the group lists its datasets; the stored
-                // PipeIndex is read but not used for ordering.
-                foreach(Hdf5Dataset dataset in group.Datasets)
+                // The group lists its datasets in name order ("10 ..." before "2 ..."), so the
+                // filters are appended in the order of their stored PipeIndex.
+                foreach(Hdf5Dataset dataset in group.Datasets.OrderBy(d => (int)d.Attributes["PipeIndex"].Value))
                 {
                     identifier.Read(dataset);
                     DatasetPacket<byte> data = dataset.ReadByteArray();
@@ -131,6 +132,8 @@ namespace Branelor.CMOS.Filter
                     // class to create.
                     IFilterItem filter = itemProvider.CreateFilterItem(identifier.TypeID.ToString());
                     filter.ToObject(data.Data, version);
+                    // A setting that raises no change event (the family) takes effect only here.
+                    filter.InitializeFilterAlgorithm();
 
                     PipeData.Add(filter);
 
@@ -156,6 +159,7 @@ namespace Branelor.CMOS.Filter
                 var bytes = i.ToArray();
                 var di = itemProvider.CreateFilterItem(i.Meta.Guid);
                 di.ToObject(bytes, i.Meta.Version);
+                di.InitializeFilterAlgorithm();
                 PipeData.Add(di);
             }
         }

@@ -133,7 +133,7 @@ namespace Branelor.CMOS.SpikeSorter
             // loading.
             if( e.Command == SorterRoiView.enCommand.Settings)
                 SendCommand(enCommand.Settings);
-            else if (e.Command == SorterRoiView.enCommand.Start )
+            else if (e.Command == SorterRoiView.enCommand.StartProcess )
                 SendCommand(enCommand.StartRoiProcess);
             else if(e.Command == SorterRoiView.enCommand.StopProcess )
                 SendCommand(enCommand.StopRoiProcess);

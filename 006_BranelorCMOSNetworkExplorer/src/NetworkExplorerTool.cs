@@ -124,6 +124,7 @@ namespace Branelor.CMOS.NetworkExplorer
             Settings.MapCreatorStaMovie = mapCreatorStaMovie.Settings;
 
             videoCreator = new VideoCreator();
+            Settings.VideoCreator = videoCreator.Settings;
 
             footprintAnalyzer = new FootprintAnalyzer();
             footprintAnalyzer.Settings.ApplyGaussianFilter = true;
@@ -658,42 +659,31 @@ namespace Branelor.CMOS.NetworkExplorer
         /// <param name="obj">Event arguments</param>
         private async void OnViewEvtControl(NetworkExplorerView.ControlEventArgs obj)
         {
-            if (obj.Command == NetworkExplorerView.enCommand.ProcessData)             // Preprocess data
+            if (obj.Command == NetworkExplorerView.enCommand.StartProcess)             // Preprocess data
             {
                 SetTask(enTask.ProcessData);
                 var timestampsRange = GetRangeOfTimestamps();
-                var taskProgressHandler = new Progress<int>((value) => View.ShowProgress(value));
-                await Task.Run(() => staCreator.Process(inTimeStampData, inSensorData, 
-                                                        OutStaData, processCancellationSource.Token, taskProgressHandler));
-                SetTask(enTask.None);
+                processCancellationSource = new CancellationTokenSource();
+                EvtReanalyzeTimeRange?.Invoke(new ReanalyzeEventArgs(timestampsRange.Item1, timestampsRange.Item2, processCancellationSource));
             }
-            else if (obj.Command == NetworkExplorerView.enCommand.ImportData)
+            else if (obj.Command == NetworkExplorerView.enCommand.StopProcess)
             {
-                SetTask(enTask.ProcessData);
-
-                ImportH5(View.FindForm());
-
-                SetTask(enTask.None);
-                View.UpdateHdf5Tree(this.Owner.Root);
+                processCancellationSource.Cancel();
             }
-            else if (obj.Command == NetworkExplorerView.enCommand.ExportData) //Export data
+            else if (obj.Command == NetworkExplorerView.enCommand.Export) //Export data
             {
-                DlgExport dlgExport = new DlgExport();
-                dlgExport.TotalRange = new ValueRange(inSensorData.From, inSensorData.BufferedTo);
-                if (dlgExport.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                {
-                    ExportH5(dlgExport.FilePath, dlgExport.Range);
-                }
+                NotifyExport(Base.SettingsToolBase.enExportFormat.ToolsExport);
             }
-            else if (obj.Command == NetworkExplorerView.enCommand.ClearAll) // Clear off
+            else if (obj.Command == NetworkExplorerView.enCommand.RemoveSelectedUnit) // Remove the selected unit
             {
-                SetTask(enTask.None);
-                Clear();
+                RemoveUnit(selectedUnit);
             }
-            else if (obj.Command == NetworkExplorerView.enCommand.AlgoSettings) // Settings
+            else if (obj.Command == NetworkExplorerView.enCommand.Settings) // Settings
             {
                 var dlgAlgoSettings = new DlgSettingsNetworkExplorer(Settings);
                 if (dlgAlgoSettings.ShowDialog() == System.Windows.Forms.DialogResult.OK) { }
+                currrentNeuronFootprintControlThreshold = footprintAnalyzer.Settings.SpikeDetector.Threshold;
+                View.FootprintControl.SetToolStripSpikeThreshold((decimal)currrentNeuronFootprintControlThreshold);
             }
         }
 
@@ -1042,8 +1032,10 @@ namespace Branelor.CMOS.NetworkExplorer
         }
         private void OnSettingsStaCreatorEvtSpikeInterval()
         {
+            View.MovieControl.SensorTrace.Settings.UpdateXAxes = true;
             View.MovieControl.SensorTrace.SetXAxisMinimum(-staCreator.Settings.PreSpikeInterval);
             View.MovieControl.SensorTrace.Settings.XAxesSpan = staCreator.Settings.PreSpikeInterval + staCreator.Settings.PostSpikeInterval;
+            View.MovieControl.SensorTrace.Settings.UpdateXAxes = false;
             SetViewMovieControlSensorDataTraceCursor();
         }
 

@@ -29,7 +29,7 @@ namespace Branelor.CMOS.NetworkExplorer
         public bool LoopMovie { get; set; }
 
         public override List<string> SelectableExportFormats { get { return new List<string>() { enExportFormat.CSV.ToString() }; } }
-        public override List<string> SelectableExport { get { return new List<string>() { enExport.Sensor.ToString(), enExport.Neurons.ToString() }; } }
+        public override List<string> SelectableExport { get { return new List<string>() { enExport.All.ToString(), enExport.Selected.ToString() }; } }
 
         public List<enNeuronFootprintSource> SelectableNeuronFootprintSources { get { return Enum.GetValues(typeof(enNeuronFootprintSource)).Cast<enNeuronFootprintSource>().ToList(); } }
         public enNeuronFootprintSource NeuronFootprintSource
@@ -71,7 +71,7 @@ namespace Branelor.CMOS.NetworkExplorer
             InTimeStampDataSource = new Identifier();
             InSensorDataSource = new Identifier();
             ExportFormat = enExportFormat.CSV;
-            Export = enExport.Sensor;
+            Export = enExport.All;
             ActivityThresholdFactorSta = 0;
             ActivityThresholdFactorSpikes = 0;
             LoopMovie = true;

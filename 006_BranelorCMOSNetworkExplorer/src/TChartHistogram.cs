@@ -150,6 +150,11 @@ namespace Branelor.CMOS.NetworkExplorer
         }
         public void Draw(List<double> values)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action<List<double>>(this.Draw), values);
+                return;
+            }
             histogramSeries.Clear();
             // With no values the series stays cleared and the axes keep their previous ranges.
             // ComputeBins would fail on an empty list because it reads the first element.

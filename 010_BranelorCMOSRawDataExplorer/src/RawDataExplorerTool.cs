@@ -319,8 +319,36 @@ namespace Branelor.CMOS.RawDataExplorer
             }
         }
 
+        /// <summary>
+        /// Writes the buffered raw data to a new HDF5 file: the tool's source group spans the
+        /// buffered time (µs) and holds one Double dataset [frames, columns, rows] in nV per sensor
+        /// stream. Nothing is written without data.
+        /// </summary>
         public void ExportResults (string fileName)
         {
+            if (inSensorData == null || !inSensorData.HasData())
+            {
+                return;
+            }
+
+            using (var writer = new Writer())
+            {
+                writer.Create(fileName);
+                Hdf5Group group = writer.AddSourceGroup(ID, new DataSourceMeta(1, inSensorData.BufferedFrom, inSensorData.BufferedTo));
+
+                foreach (int streamID in inSensorData.Entities.Keys)
+                {
+                    DataBlock<double> entity = inSensorData.Entities[streamID];
+                    var bytes = new byte[entity.Data.Length * sizeof(double)];
+                    System.Buffer.BlockCopy(entity.Data, 0, bytes, 0, bytes.Length);
+                    writer.WriteCustomDataset(group,
+                                              new Identifier("SensorData", TypeID, "SensorData" + streamID, Guid.NewGuid()),
+                                              1,
+                                              enRawDataType.Double,
+                                              Array.ConvertAll(entity.Dims, d => (ulong)d),
+                                              bytes);
+                }
+            }
         }
 
         public void SetRoi (Roi roi)
@@ -471,9 +499,13 @@ namespace Branelor.CMOS.RawDataExplorer
             {
                 SaveFileDialog sfd = new SaveFileDialog();
 
-                sfd.InitialDirectory = Convert.ToString(Environment.SpecialFolder.Personal);
+                sfd.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 sfd.Filter = "Export Files (*.h5)|*.h5";
-                sfd.ShowDialog();
+
+                if (sfd.ShowDialog() == DialogResult.OK)
+                {
+                    ExportResults(sfd.FileName);
+                }
             }
             else if(obj.Command == ExplorerView.enCommand.VideoRecording)
             {
@@ -481,7 +513,7 @@ namespace Branelor.CMOS.RawDataExplorer
                 {
                     SaveFileDialog sfd = new SaveFileDialog();
 
-                    sfd.InitialDirectory = Convert.ToString(Environment.SpecialFolder.Personal);
+                    sfd.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     sfd.Filter = "Video files (*.mp4)|*.mp4";
                     var result = sfd.ShowDialog();
 

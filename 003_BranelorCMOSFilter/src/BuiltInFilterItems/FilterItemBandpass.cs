@@ -78,8 +78,13 @@ namespace Branelor.CMOS.Filter.BuiltInFilterItems
       var reader = new BinaryReader(new MemoryStream(buffer));
       familyType.Value = (FamilyType)Enum.Parse(typeof(FamilyType), Marshal.PtrToStringAnsi(new IntPtr(reader.ReadInt64())));
       order.Value = reader.ReadInt32();
-      lowCutOffFrequency.Value = reader.ReadDouble();
-      highCutOffFrequency.Value = reader.ReadDouble();
+      var low = reader.ReadDouble();
+      var high = reader.ReadDouble();
+      // The bound that keeps High-Cut above Low-Cut at each step goes first, so a load never
+      // passes an invalid pair, whose rebuild would show the warning.
+      if (low >= highCutOffFrequency.Value) highCutOffFrequency.Value = high;
+      lowCutOffFrequency.Value = low;
+      highCutOffFrequency.Value = high;
     }
     public override List<Tuple<string, enRawDataType>> GetH5DataType()
     {

@@ -23,7 +23,7 @@ namespace Branelor.CMOS.Filter.BuiltInFilterItems
 
     public FilterItemNotch()
     {
-      cutOffFrequency = new DoubleParameter("Frequency", "Cut-off frequency of the low-pass filter.", 50, 1, 50000, 1, "Hz");
+      cutOffFrequency = new DoubleParameter("Frequency", "Centre frequency of the notch filter.", 50, 1, 50000, 1, "Hz");
       Filter = new GenericTimeFilter(FamilyType.Notch, FilterType.Notch, new ParamsNet() { Frequency = cutOffFrequency.Value });
 
       Parameters.Add(cutOffFrequency);

@@ -20,6 +20,17 @@ namespace Branelor.CMOS.SpikeSorter.BitmapLayerStack
         private bool dirty = true;
 
         /// <summary>
+        /// Distinct colours for neighbouring ROI indices.
+        /// </summary>
+        private static readonly Color[] palette =
+        {
+            Color.FromArgb(31, 119, 180), Color.FromArgb(255, 127, 14), Color.FromArgb(44, 160, 44),
+            Color.FromArgb(214, 39, 40), Color.FromArgb(148, 103, 189), Color.FromArgb(140, 86, 75),
+            Color.FromArgb(227, 119, 194), Color.FromArgb(127, 127, 127), Color.FromArgb(188, 189, 34),
+            Color.FromArgb(23, 190, 207)
+        };
+
+        /// <summary>
         /// The ROIs drawn; the list is kept by reference, so a caller may change it (under
         /// <see cref="Lock"/>) and then call <see cref="Update"/>.
         /// </summary>
@@ -192,24 +203,11 @@ namespace Branelor.CMOS.SpikeSorter.BitmapLayerStack
         }
 
         /// <summary>
-        /// A colour for the ROI of the given index: hues spread by the golden angle, so
-        /// neighbouring indices differ clearly.
+        /// A colour for the ROI of the given index, cycling through ten distinct colours.
         /// </summary>
         private static Color GetRoiColor(int index)
         {
-            double hue = (index * 137.508) % 360.0;
-            double s = 0.65, v = 0.9;
-            double c = v * s;
-            double x = c * (1 - Math.Abs((hue / 60.0) % 2 - 1));
-            double m = v - c;
-            double r, g, b;
-            if (hue < 60) { r = c; g = x; b = 0; }
-            else if (hue < 120) { r = x; g = c; b = 0; }
-            else if (hue < 180) { r = 0; g = c; b = x; }
-            else if (hue < 240) { r = 0; g = x; b = c; }
-            else if (hue < 300) { r = x; g = 0; b = c; }
-            else { r = c; g = 0; b = x; }
-            return Color.FromArgb(255, (int)((r + m) * 255), (int)((g + m) * 255), (int)((b + m) * 255));
+            return palette[index % palette.Length];
         }
     }
 }

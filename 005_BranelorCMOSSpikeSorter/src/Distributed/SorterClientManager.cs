@@ -21,13 +21,23 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
         /// </summary>
         public class ClientConnectionEventArgs : EventArgs
         {
+            /// <summary>
+            /// Constructor.
+            /// </summary>
             public ClientConnectionEventArgs(SortingClient sortingClient, bool connected)
             {
                 SortingClient = sortingClient;
                 Connected = connected;
             }
 
+            /// <summary>
+            /// The client.
+            /// </summary>
             public SortingClient SortingClient { get; set; }
+
+            /// <summary>
+            /// True on connection, false on disconnection.
+            /// </summary>
             public bool Connected { get; set; }
         }
 
@@ -36,12 +46,18 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
         /// </summary>
         public class NextRoiEventArgs : EventArgs
         {
+            /// <summary>
+            /// Constructor.
+            /// </summary>
             public NextRoiEventArgs(SortingClient sortingClient, bool sendData)
             {
                 SortingClient = sortingClient;
                 SendData = sendData;
             }
 
+            /// <summary>
+            /// The client asking.
+            /// </summary>
             public SortingClient SortingClient { get; set; }
 
             /// <summary>
@@ -55,6 +71,9 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
         /// </summary>
         public class RoiFinishedEventArgs : EventArgs
         {
+            /// <summary>
+            /// Constructor.
+            /// </summary>
             public RoiFinishedEventArgs(SortingClient sortingClient, int roiIndex, RoiSortingResult result)
             {
                 SortingClient = sortingClient;
@@ -62,8 +81,19 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
                 Result = result;
             }
 
+            /// <summary>
+            /// The client that sorted the ROI.
+            /// </summary>
             public SortingClient SortingClient { get; set; }
+
+            /// <summary>
+            /// Index of the ROI in the run.
+            /// </summary>
             public int RoiIndex { get; set; }
+
+            /// <summary>
+            /// The units found.
+            /// </summary>
             public RoiSortingResult Result { get; set; }
         }
 
@@ -72,11 +102,17 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
         /// </summary>
         public class ErrorEventArgs : EventArgs
         {
+            /// <summary>
+            /// Constructor.
+            /// </summary>
             public ErrorEventArgs(string message)
             {
                 Message = message;
             }
 
+            /// <summary>
+            /// What went wrong.
+            /// </summary>
             public string Message { get; set; }
         }
 
@@ -89,10 +125,29 @@ namespace Branelor.CMOS.SpikeSorter.Distributed
         private SettingsCMOSMea meaSettings;
         private DataSourceInfo sourceInfo;
 
+        /// <summary>
+        /// A client connected.
+        /// </summary>
         public event EventHandler<ClientConnectionEventArgs> EvtClientConnected;
+
+        /// <summary>
+        /// A client disconnected; its unfinished jobs are still in its <see cref="SortingClient.Jobs"/>.
+        /// </summary>
         public event EventHandler<ClientConnectionEventArgs> EvtClientDisconnected;
+
+        /// <summary>
+        /// A client asks for its next ROI (raised on the connection's thread).
+        /// </summary>
         public event EventHandler<NextRoiEventArgs> EvtClientRequestNextRoi;
+
+        /// <summary>
+        /// A client returned the units of a ROI (raised on the connection's thread).
+        /// </summary>
         public event EventHandler<RoiFinishedEventArgs> EvtClientFinishedRoi;
+
+        /// <summary>
+        /// The connections could not be set up (e.g. the TCP port is in use).
+        /// </summary>
         public event EventHandler<ErrorEventArgs> EvtConnectionError;
 
         /// <summary>

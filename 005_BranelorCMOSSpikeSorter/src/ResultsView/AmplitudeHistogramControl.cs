@@ -14,6 +14,7 @@ using MathNet.Numerics.Statistics;
 using Branelor.CMOS.Base;
 using Branelor.TChart.FastLine;
 using CursorTool = Steema.TeeChart.Tools.CursorTool;
+using Histogram = Steema.TeeChart.Styles.Histogram;
 using Branelor.CMOS.Tools;
 using Branelor.Hdf5.FileIO;
 
@@ -90,7 +91,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             // Prepare complete plot
             amplitudeHist.Header.Text = string.Empty;
             amplitudeHist.Legend.Visible = false;
-            amplitudeHist.Zoom.Direction = ZoomDirections.Both;
+            amplitudeHist.Zoom.Direction = Steema.TeeChart.ZoomDirections.Both;
 
             amplitudeHist.Axes.Bottom.Title.Caption = "Amplitude";
             amplitudeHist.Axes.Left.Title.Caption = "Count";

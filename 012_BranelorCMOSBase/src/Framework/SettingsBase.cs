@@ -10,7 +10,9 @@ namespace Branelor.CMOS.Base
     /// dataset: <see cref="GetH5DataType"/> names the members, <see cref="ToArray"/> packs the
     /// record and <see cref="ToObject"/> reads it back. String members are 8-byte char* pointers
     /// (from Marshal.StringToHGlobalAnsi), int and bool take 4 bytes, long and double 8.
+    /// Serializable (without its event handlers), because settings are sent to other processes.
     /// </summary>
+    [Serializable]
     public abstract class SettingsBase
     {
         /// <summary>
@@ -31,6 +33,7 @@ namespace Branelor.CMOS.Base
         /// <summary>
         /// Raised by <see cref="NotifyReset"/> after the settings were replaced as a whole.
         /// </summary>
+        [field: NonSerialized]
         public event Action EvtReset;
 
         /// <summary>

@@ -26,6 +26,16 @@ namespace Branelor.InstrumentBase
         public int GridY { get; set; }
 
         /// <summary>
+        /// Gets the horizontal position of the site, in sensor pitches.
+        /// </summary>
+        public double X => GridX;
+
+        /// <summary>
+        /// Gets the vertical position of the site, in sensor pitches.
+        /// </summary>
+        public double Y => GridY;
+
+        /// <summary>
         /// Initializes an empty site.
         /// </summary>
         public InfoSite()

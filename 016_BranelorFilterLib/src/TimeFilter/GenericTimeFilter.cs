@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Branelor.DataStream;
 using Branelor.DspFilterNet;
 
@@ -7,15 +8,16 @@ namespace BranelorFilterLib.TimeFilter
     /// <summary>
     /// Filters every sensor trace of a block along time, in place, with an IIR filter of one family
     /// and response type. The sampling rate comes from the block (1e6 / Meta.Tick, Tick in µs). Each
-    /// sensor keeps its filter state from one <see cref="Apply(DataBlock{double})"/> to the next, so
-    /// consecutive chunks of a recording are filtered as one signal; a new instance starts afresh.
+    /// sensor of each region (Meta.Region) keeps its filter state from one <see cref="Apply(DataBlock{double})"/>
+    /// to the next, so consecutive chunks of a recording are filtered as one signal per region; a new
+    /// instance starts afresh.
     /// </summary>
     public class GenericTimeFilter : IFilter
     {
         private readonly FamilyType family;
         private readonly FilterType type;
         private readonly ParamsNet parameters;
-        private FilterNet[] channels;
+        private readonly Dictionary<Tuple<int, int, int, int>, FilterNet[]> regions = new Dictionary<Tuple<int, int, int, int>, FilterNet[]>();
         private FilterNet design;
         private long tick;
 
@@ -62,13 +64,23 @@ namespace BranelorFilterLib.TimeFilter
 
             int rows = source.Dims[2];
             int count = source.Dims[1] * rows;
-            // A block of another sensor count or sampling rate is another signal: start afresh.
-            if (channels == null || channels.Length != count || tick != source.Meta.Tick)
+            // Another sampling rate needs another design: start afresh.
+            if (design == null || tick != source.Meta.Tick)
             {
                 tick = source.Meta.Tick;
                 parameters.SampleRate = 1e6 / tick;
-                channels = new FilterNet[count];
+                regions.Clear();
                 design = new FilterNet(family, type, parameters);
+            }
+
+            // Each region is a signal of its own; a region of another sensor count starts afresh.
+            Frame region = source.Meta.Region;
+            var key = Tuple.Create(region.Left, region.Top, region.Right, region.Bottom);
+            FilterNet[] channels;
+            if (!regions.TryGetValue(key, out channels) || channels.Length != count)
+            {
+                channels = new FilterNet[count];
+                regions[key] = channels;
             }
 
             // The filter is designed once; each channel gets its own copy of it with its own state.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Linq;
 using Branelor.CMOS.Tools;
 using Branelor.DataStream;
@@ -12,9 +13,10 @@ namespace Branelor.CMOS.GuiTools
     /// <summary>
     /// Makes colour maps of a sensor chip from data packets. Each packet holds the frames of one
     /// sensor region (<see cref="SensorRois"/>); its value per sensor follows
-    /// <see cref="SettingsMapCreator.ActivityType"/>. The map is drawn by IxvoVex's MapCreator with
-    /// one square cell per sensor of <see cref="ChipRegion"/>; sensors outside every region stay
-    /// transparent. Each map goes out through <see cref="EvtData"/>.
+    /// <see cref="SettingsMapCreator.ActivityType"/>. IxvoVex's MapCreator colours the values (range,
+    /// palette, inversion); the map has one pixel per sensor of <see cref="ChipRegion"/>, for the
+    /// views to scale, and sensors outside every region stay transparent. Each map goes out
+    /// through <see cref="EvtData"/>.
     /// </summary>
     public class MapCreator
     {
@@ -24,7 +26,8 @@ namespace Branelor.CMOS.GuiTools
         public class DataEventArgs : EventArgs
         {
             /// <summary>
-            /// Gets the map, one square cell per chip sensor, column 1 at the left, row 1 at the top.
+            /// Gets the map, one pixel per chip sensor, the chip's first column at the left and its
+            /// first row at the top.
             /// </summary>
             public Bitmap Map { get; private set; }
 
@@ -69,10 +72,10 @@ namespace Branelor.CMOS.GuiTools
         }
 
         /// <summary>
-        /// Side of the map bitmap (pixels) along the chip's longer side; each sensor cell gets a whole
-        /// number of pixels, at least one.
+        /// Pixels per sensor of IxvoVex's rendering, which the sensor colours are read from; its
+        /// nearest-neighbour field is exact at the sensor centres from 3 up.
         /// </summary>
-        private const int mapSide = 512;
+        private const int renderScale = 4;
 
         private readonly object sync = new object();
         private readonly IxvoVex.MapCreator map;
@@ -185,12 +188,14 @@ namespace Branelor.CMOS.GuiTools
                 {
                     return;
                 }
-                lastBitmap.Tag = new MapGeometry(chipRegion, CreateMask(values, false), CreateMask(values, true));
+                Bitmap sensorMap = ReadSensorColors(lastBitmap, values);
+                lastBitmap.Dispose();
+                sensorMap.Tag = new MapGeometry(chipRegion, CreateMask(values, false), CreateMask(values, true));
 
                 string colorKey = min + "|" + max + "|" + Settings.ColorMap + "|" + Settings.InvertMap;
                 bool updateColors = colorKey != lastColorKey;
                 lastColorKey = colorKey;
-                args = new DataEventArgs(lastBitmap, updateColors, min, max, lastColors, packets.Values.First().From);
+                args = new DataEventArgs(sensorMap, updateColors, min, max, lastColors, packets.Values.First().From);
             }
             EvtData?.Invoke(args);
         }
@@ -262,7 +267,7 @@ namespace Branelor.CMOS.GuiTools
             }
             channelIDs = channels.Select(c => c.ID).ToList();
             property.Notify = false;
-            property.ScaleFactor = Math.Max(1, mapSide / Math.Max(chipRegion.Width, chipRegion.Height));
+            property.ScaleFactor = renderScale;
             property.Notify = true;
             map.SetChannelLayout(chipRegion.Width, chipRegion.Height, channels, false);
             layoutRegion = new Frame(chipRegion);
@@ -320,6 +325,27 @@ namespace Branelor.CMOS.GuiTools
                 default:
                     return samples[samples.Count - 1];
             }
+        }
+
+        /// <summary>
+        /// Makes the one-pixel-per-sensor map: each sensor with a value gets the colour of IxvoVex's
+        /// rendering at the sensor's centre. The field between the centres of the first and last
+        /// sensor starts half a cell in, so the last sensor is read at the field's last pixel.
+        /// </summary>
+        private Bitmap ReadSensorColors(Bitmap rendering, Dictionary<int, long> values)
+        {
+            int width = chipRegion.Width;
+            int height = chipRegion.Height;
+            var sensorMap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            foreach (int id in values.Keys)
+            {
+                int x = id / height;
+                int y = id % height;
+                int px = renderScale / 2 + Math.Min(x * renderScale, Math.Max(0, (width - 1) * renderScale - 1));
+                int py = renderScale / 2 + Math.Min(y * renderScale, Math.Max(0, (height - 1) * renderScale - 1));
+                sensorMap.SetPixel(x, y, rendering.GetPixel(Math.Min(px, rendering.Width - 1), Math.Min(py, rendering.Height - 1)));
+            }
+            return sensorMap;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 using Branelor.DataStream;
@@ -184,8 +185,9 @@ namespace Branelor.CMOS.GuiTools
         internal Frame Chip => geometry?.Chip;
 
         /// <summary>
-        /// Shows a map (a copy of it is kept). A map from <see cref="MapCreator"/> tells which chip it
-        /// covers; any other bitmap is taken as one pixel per sensor from (1, 1).
+        /// Shows a map of one pixel per sensor (a copy of it is kept). A map from
+        /// <see cref="MapCreator"/> tells which chip it covers; any other bitmap is taken as a chip
+        /// from sensor (1, 1).
         /// </summary>
         internal void SetMap(Bitmap bitmap)
         {
@@ -491,10 +493,7 @@ namespace Branelor.CMOS.GuiTools
             Rectangle r = MapRectangle;
             if (map != null)
             {
-                g.InterpolationMode = BitMapInterpolationMode;
-                g.PixelOffsetMode = PixelOffsetMode.Half;
-                g.DrawImage(map, r);
-                g.PixelOffsetMode = PixelOffsetMode.Default;
+                DrawScaled(g, map, r, BitMapInterpolationMode);
             }
             using (var pen = new Pen(Color.Gray))
             {
@@ -526,6 +525,22 @@ namespace Branelor.CMOS.GuiTools
             if (LegendVisible && legendColors != null && legendColors.Count > 0)
             {
                 DrawLegend(g, new Rectangle(r.X, r.Bottom + margin + 2, r.Width, legendHeight - margin - 2));
+            }
+        }
+
+        /// <summary>
+        /// Scales a map into a rectangle; the edges are mirrored outwards so that smooth modes do not
+        /// fade them.
+        /// </summary>
+        internal static void DrawScaled(Graphics g, Image image, Rectangle target, InterpolationMode mode)
+        {
+            using (var attributes = new ImageAttributes())
+            {
+                attributes.SetWrapMode(WrapMode.TileFlipXY);
+                g.InterpolationMode = mode;
+                g.PixelOffsetMode = PixelOffsetMode.Half;
+                g.DrawImage(image, target, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+                g.PixelOffsetMode = PixelOffsetMode.Default;
             }
         }
 

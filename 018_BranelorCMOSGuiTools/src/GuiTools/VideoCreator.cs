@@ -121,13 +121,13 @@ namespace Branelor.CMOS.GuiTools
                 {
                     if (pending != null)
                     {
-                        // The last frame stays for its own duration, and at least once.
-                        do
+                        // The last frame fills the slots of its own duration; a video gets at
+                        // least one frame.
+                        while (outputFrames * (double)InputRate < inputFrames * (double)OutputRate || outputFrames == 0)
                         {
                             recorder.AddFrame(pending);
                             outputFrames++;
                         }
-                        while (outputFrames * (double)InputRate < inputFrames * (double)OutputRate);
                         pending.Dispose();
                         pending = null;
                     }
@@ -207,10 +207,7 @@ namespace Branelor.CMOS.GuiTools
                 double scale = Math.Min(area.Width / (double)map.Width, area.Height / (double)map.Height);
                 int w = (int)(map.Width * scale);
                 int h = (int)(map.Height * scale);
-                g.InterpolationMode = InterpolationMode.NearestNeighbor;
-                g.PixelOffsetMode = PixelOffsetMode.Half;
-                g.DrawImage(map, area.X + (area.Width - w) / 2, area.Y + (area.Height - h) / 2, w, h);
-                g.PixelOffsetMode = PixelOffsetMode.Default;
+                MeaField.DrawScaled(g, map, new Rectangle(area.X + (area.Width - w) / 2, area.Y + (area.Height - h) / 2, w, h), InterpolationMode.NearestNeighbor);
                 if (Settings.ShowTimestamp)
                 {
                     g.DrawString((timeStamp / 1000.0).ToString("0.000") + " ms", font, Brushes.White, 6, 5);

@@ -77,17 +77,16 @@ namespace Branelor.MeaTrace
 
         /// <summary>
         /// The rectangle of the image the cutouts of the given sample count are drawn in: inside a small margin,
-        /// its width a whole multiple of samples so that every sample gets equally many pixels (0 when the image is
-        /// narrower than samples).
+        /// with width 0 when it has fewer pixel columns than samples.
         /// </summary>
         public Rectangle GetDrawArea(int samples)
         {
             lock (sync)
             {
                 int width = Math.Max(0, size.Width - 2 * Margin);
-                if (samples > 0)
+                if (width < samples)
                 {
-                    width = width / samples * samples;
+                    width = 0;
                 }
                 return new Rectangle(Margin, Margin, width, Math.Max(0, size.Height - 2 * Margin));
             }

@@ -70,7 +70,7 @@ namespace Branelor.TChart.FastLine
                 item.Color = DistinguishableColors.Create(Items.Count + 1)[Items.Count];
             }
             Series series = Owner.Style == FastLine.enStyle.Envelope
-                ? (Series)new Histogram { Origin = 0 }
+                ? (Series)new Histogram { Origin = 0, LinePen = { Visible = false } }
                 : new Steema.TeeChart.Styles.FastLine();
             series.Color = item.Color;
             series.Title = item.Label;

@@ -73,7 +73,7 @@ namespace Branelor.TChart.FastLine
         public Unit SignalTimeUnit
         {
             get { return signalTimeUnit; }
-            set { signalTimeUnit = value; owner?.OnSettingsChanged(true); }
+            set { signalTimeUnit = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Branelor.TChart.FastLine
         public Unit XAxesUnit
         {
             get { return xAxesUnit; }
-            set { xAxesUnit = value; owner?.OnSettingsChanged(true); }
+            set { xAxesUnit = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Branelor.TChart.FastLine
         public Unit SignalUnit
         {
             get { return signalUnit; }
-            set { signalUnit = value; owner?.OnSettingsChanged(true); }
+            set { signalUnit = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Branelor.TChart.FastLine
         public Unit YAxesUnit
         {
             get { return yAxesUnit; }
-            set { yAxesUnit = value; owner?.OnSettingsChanged(true); }
+            set { yAxesUnit = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace Branelor.TChart.FastLine
         public string EnforceYAxesLabel
         {
             get { return enforceYAxesLabel; }
-            set { enforceYAxesLabel = value ?? string.Empty; owner?.OnSettingsChanged(false); }
+            set { enforceYAxesLabel = value ?? string.Empty; owner.OnSettingsChanged(false); }
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace Branelor.TChart.FastLine
         public int TraceDistance
         {
             get { return traceDistance; }
-            set { traceDistance = value; owner?.OnSettingsChanged(true); }
+            set { traceDistance = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Branelor.TChart.FastLine
         public enStackDirection StackDirection
         {
             get { return stackDirection; }
-            set { stackDirection = value; owner?.OnSettingsChanged(true); }
+            set { stackDirection = value; owner.OnSettingsChanged(true); }
         }
 
         /// <summary>
