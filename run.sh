@@ -41,6 +41,9 @@ display() {
     fi
 }
 
+# Builds the solution unless the program $1 is there
+built() { EXE=$1; [ -e "$EXE" ] || build; }
+
 runner() { ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe; }
 
 case "${1:-test}" in
@@ -62,8 +65,8 @@ for path in sys.argv[1:]:
 print(f"{p} passed, {f} failed")
 PY
         exit $status ;;
-    start) shift; display; exec mono 001_CMOSMEATools/bin/Debug/CMOS_MEA_Tools.exe "$@" ;;
-    client) shift; display; exec mono 011_BranelorCMOSSpikeSorterClient/bin/Debug/Branelor.CMOS.SpikeSorterClient.exe "$@" ;;
-    sample) shift; exec mono stubs/RecordingStandIn/bin/Debug/RecordingStandIn.exe "$@" ;;
+    start) shift; built 001_CMOSMEATools/bin/Debug/CMOS_MEA_Tools.exe; display; mono "$EXE" "$@" ;;
+    client) shift; built 011_BranelorCMOSSpikeSorterClient/bin/Debug/Branelor.CMOS.SpikeSorterClient.exe; display; mono "$EXE" "$@" ;;
+    sample) shift; built stubs/RecordingStandIn/bin/Debug/RecordingStandIn.exe; exec mono "$EXE" "$@" ;;
     *) echo "usage: $0 [test|build|start|client|sample]" >&2; exit 2 ;;
 esac

@@ -1215,7 +1215,7 @@ namespace Branelor.CMOS.SpikeSorter
             View.ProcessingView.ShowRemoteProcessing(Settings.SorterComputing.EnableRemoteSorting);
         }
 
-        private int GetSensorArea(enChipType chip)
+        internal static int GetSensorArea(enChipType chip)
         {
             switch (chip)
             {

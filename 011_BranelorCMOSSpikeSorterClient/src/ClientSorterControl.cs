@@ -37,7 +37,7 @@ namespace Branelor.CMOS.SpikeSorterClient
         /// </summary>
         public void ApplySettings(SettingsSorterGeneral general, SettingsPeakDetection peakDetection, SettingsPostProcessing postProcessing)
         {
-            RoiProcessing.UnitNumberBounds = new UnitsPerRoiBoundProvider(general, GetSensorArea(DataSource.SourceInfo.Type));
+            RoiProcessing.UnitNumberBounds = new UnitsPerRoiBoundProvider(general, SpikeSorterTool.GetSensorArea(DataSource.SourceInfo.Type));
             OnlinePcaAlgorithm = general.OnlinePcaAlgorithm;
 
             var roiProcessingIca = RoiProcessing as RoiProcessingIca;
@@ -83,30 +83,6 @@ namespace Branelor.CMOS.SpikeSorterClient
         protected override Task UpdateSourceSignalSource(NeuronUnit unit)
         {
             return Task.FromResult(0);
-        }
-
-        /// <summary>
-        /// The sensor area the unit bounds use for a chip type (the same values as the spike
-        /// sorter tool).
-        /// </summary>
-        private static int GetSensorArea(enChipType chip)
-        {
-            switch (chip)
-            {
-                case enChipType.MEA256:
-                case enChipType.MEA256HD:
-                    return 0;
-                case enChipType.MEA1K:
-                    return 256;
-                case enChipType.MEA1kHD:
-                    return 1024;
-                case enChipType.MEA1kHDr110:
-                    return 1296;
-                case enChipType.MEA4kHD:
-                    return 4096;
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(chip), chip, null);
-            }
         }
     }
 }
