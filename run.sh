@@ -52,14 +52,18 @@ case "${1:-test}" in
         build
         display
         mkdir -p tests/results
+        rm -f tests/results/*.xml
         status=0
         for dll in tests/bin/Debug/CMOSMEATools.Tests.dll; do
             mono "$(runner)" "$dll" -noshadow -xml tests/results/"$(basename "$dll" .dll)".xml || status=1
         done
         python3 - tests/results/*.xml <<'PY'
-import sys, xml.etree.ElementTree as ET
+import os, sys, xml.etree.ElementTree as ET
 p = f = 0
 for path in sys.argv[1:]:
+    if not os.path.exists(path):  # the runner died before writing its results
+        f += 1
+        continue
     for a in ET.parse(path).getroot().iter("assembly"):
         p += int(a.get("passed", 0)); f += int(a.get("failed", 0)) + int(a.get("errors", 0))
 print(f"{p} passed, {f} failed")

@@ -25,9 +25,6 @@ namespace CMOSMEATools.Tests
 
         public ExplorerTests()
         {
-            // The views are made on the test thread, which has no message loop: the awaits must not
-            // be sent back to a Windows Forms context.
-            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             Directory.CreateDirectory(dir);
         }
 

@@ -29,10 +29,7 @@ namespace CMOSMEATools.Tests
 
         public SummaryToolTests()
         {
-            // A new control installs the WinForms synchronization context, whose queue nothing pumps here.
-            var context = SynchronizationContext.Current;
             tool = new SummaryTool("Activity Summary");
-            SynchronizationContext.SetSynchronizationContext(context);
             truth = Recording.Write(path, new RecordingOptions { Duration = 1000000 });
             Task.Run(() => reader.OpenFile(path, true)).Wait();
             tool.InSensorData = reader.OutSensorData;

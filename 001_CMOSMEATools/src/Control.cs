@@ -1467,6 +1467,14 @@ namespace CMOS_MEA_Tools
       {
         return;
       }
+      // The program's own runs set the task and tool states themselves: the Busy and Idle of each
+      // processing step would unlock the program mid-run and take its Stop away. A switched-off
+      // tool that is locked or unlocked has no state to show.
+      if (currentState == enState.ProcessSegment || currentState == enState.ProcessFile || currentState == enState.ProcessBatch ||
+        currentState == enState.CreateSummary || !tools.Find(t => t.ID.InstanceID == obj.ID.InstanceID).On)
+      {
+        return;
+      }
 
       Guid toolID = obj.ID.InstanceID;
       // While any tool is busy, all other tools are locked. This includes tools that are only

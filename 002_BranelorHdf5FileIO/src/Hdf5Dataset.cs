@@ -190,6 +190,8 @@ namespace Branelor.Hdf5.FileIO
                     // H5Dget_type marks variable-length members as memory types, so reading with
                     // it gives the record layout the data were written with.
                     memoryType = H5Types.Check(H5D.get_type(Id), "H5Dget_type " + Name);
+                    // The type is no object of the file: the file's Close closes it (and this dataset).
+                    LinkedObjects?.Add(this);
                 }
                 return memoryType;
             }
@@ -223,6 +225,7 @@ namespace Branelor.Hdf5.FileIO
                 throw new InvalidOperationException("Dataset " + Name + " exists already");
             }
             memoryType = type;
+            LinkedObjects?.Add(this);
             long space = H5Types.Check(H5S.create_simple(dims.Length, dims, maxDims), "H5Screate_simple " + Name);
             long dcpl = H5P.create(H5P.DATASET_CREATE);
             try

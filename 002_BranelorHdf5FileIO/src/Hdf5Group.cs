@@ -43,8 +43,9 @@ namespace Branelor.Hdf5.FileIO
         public abstract void Close();
 
         /// <summary>
-        /// The file's list of objects that lie in other files, reached through external links; the
-        /// file closes them when it closes, so that they do not keep those files open.
+        /// The file's list of objects that lie in other files, reached through external links, and of
+        /// datasets that hold a data type; the file closes them when it closes, so that they do not
+        /// keep those files open nor leave their types open.
         /// </summary>
         internal List<Hdf5Object> LinkedObjects { get; set; }
 

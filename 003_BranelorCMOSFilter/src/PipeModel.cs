@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Branelor.Hdf5.FileIO;
 using Branelor.DataStream;
@@ -210,26 +213,28 @@ namespace Branelor.CMOS.Filter
                 IFilterItem item1 = PipeData[i];
                 IFilterItem item2 = model.PipeData[i];
 
-                byte[] bytes1 = item1.ToArray();
-                byte[] bytes2 = item2.ToArray();
-
-                if (bytes1.Length != bytes2.Length)
+                // Chains are equal when the filters' types and stored values match in order.
+                if (item1.Meta.Guid != item2.Meta.Guid || !FieldValues(item1).SequenceEqual(FieldValues(item2)))
                 {
                     return false;
-                }
-
-                // The first two bytes of each serialised filter are left out of the comparison;
-                // chains are equal when all remaining bytes and lengths match in order.
-                for (int j = 2; j < bytes1.Length; j++)
-                {
-                    if (bytes1[j] != bytes2[j])
-                    {
-                        return false;
-                    }
                 }
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// A filter's stored values in field order. A string field holds a pointer to native text
+        /// (new for every serialisation), so its text is compared, not its bytes.
+        /// </summary>
+        private static IEnumerable<string> FieldValues(IFilterItem item)
+        {
+            BinaryReader reader = new BinaryReader(new MemoryStream(item.ToArray()));
+            foreach (Tuple<string, enRawDataType> field in item.GetH5DataType())
+            {
+                yield return field.Item2 == enRawDataType.String ? Marshal.PtrToStringAnsi(new IntPtr(reader.ReadInt64()))
+                    : field.Item2 == enRawDataType.Double ? reader.ReadDouble().ToString("R") : reader.ReadInt32().ToString();
+            }
         }
 
         public override int GetHashCode()

@@ -252,11 +252,14 @@ namespace Branelor.CMOS.SpikeSorter
             {
                 components.Dispose();
             }
-            // The child views are disposed even when disposing is false, i.e. also from a
-            // finalizer path; the null checks cover a failure in the constructor before they were
-            // created.
-            ProcessingView?.Dispose();
-            ResultsView?.Dispose();
+            // The child views are disposed only when disposing: from the finalizer their images,
+            // sockets and window handles may be finalized already. The null checks cover a failure
+            // in the constructor before they were created.
+            if (disposing)
+            {
+                ProcessingView?.Dispose();
+                ResultsView?.Dispose();
+            }
             
             base.Dispose(disposing);
         }

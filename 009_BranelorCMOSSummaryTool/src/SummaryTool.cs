@@ -427,6 +427,8 @@ namespace Branelor.CMOS.SummaryTool
         /// </summary>
         private void UpdateSensorArrayView(Dictionary<int, List<DataSpike>> spikes)
         {
+            // Without an open file (a template loaded first) there is no sensor frame to draw on.
+            if (inSensorData?.CMosMeaMeta == null) return;
             var chipRegion = inSensorData.CMosMeaMeta.SensorFrame;
             var data = new Int32[chipRegion.Width * chipRegion.Height];
 

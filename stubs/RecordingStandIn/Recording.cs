@@ -26,6 +26,13 @@ namespace RecordingStandIn
 
         /// <summary>Gets or sets the standard deviation of the sensor noise in nV.</summary>
         public double NoiseNanoVolt { get; set; } = 10000;
+
+        /// <summary>
+        /// Gets or sets whether cells 1 to 3 sit close together in ROI 1, sharing sensors, fire at 15 Hz
+        /// and vary the amplitude of their spikes (by 10 % standard deviation); otherwise each sits on
+        /// sensors of its own and all its spikes are alike.
+        /// </summary>
+        public bool CellsShareSensors { get; set; }
     }
 
     /// <summary>
@@ -55,6 +62,9 @@ namespace RecordingStandIn
         public List<long> FiringTimes { get; } = new List<long>();
 
         internal Func<double, double> Waveform { get; set; }
+
+        /// <summary>Gets the factor each spike's amplitude is scaled by, per firing time (none: 1).</summary>
+        internal List<double> Scales { get; } = new List<double>();
     }
 
     /// <summary>
@@ -132,10 +142,21 @@ namespace RecordingStandIn
             {
                 ForEachSensor(roi, (x, y) => truth.SensorOffsets[SensorID(truth, x, y)] = random.Next(-2000, 2001));
             }
-            AddCell(truth, random, 1, "narrow biphasic", 6, 6, 250000, 6, t => -Gauss(t, 0, 150) + 0.35 * Gauss(t, 400, 250));
-            AddCell(truth, random, 2, "broad biphasic", 22, 8, 180000, 4, t => -Gauss(t, 0, 350) + 0.2 * Gauss(t, 900, 500));
-            AddCell(truth, random, 3, "triphasic", 11, 23, 220000, 3, t => 0.3 * Gauss(t, -350, 150) - Gauss(t, 0, 180) + 0.4 * Gauss(t, 500, 300));
+            // Column, row and rate of cells 1 to 3.
+            var sites = options.CellsShareSensors ? new[,] { { 5, 5, 15 }, { 8, 6, 15 }, { 6, 8, 15 } } : new[,] { { 6, 6, 6 }, { 22, 8, 4 }, { 11, 23, 3 } };
+            AddCell(truth, random, 1, "narrow biphasic", sites[0, 0], sites[0, 1], 250000, sites[0, 2], t => -Gauss(t, 0, 150) + 0.35 * Gauss(t, 400, 250));
+            AddCell(truth, random, 2, "broad biphasic", sites[1, 0], sites[1, 1], 180000, sites[1, 2], t => -Gauss(t, 0, 350) + 0.2 * Gauss(t, 900, 500));
+            AddCell(truth, random, 3, "triphasic", sites[2, 0], sites[2, 1], 220000, sites[2, 2], t => 0.3 * Gauss(t, -350, 150) - Gauss(t, 0, 180) + 0.4 * Gauss(t, 500, 300));
             AddCell(truth, random, 4, "sharp rebound", 16, 24, 300000, 8, t => -Gauss(t, 0, 120) + 0.6 * Gauss(t, 300, 180));
+            if (options.CellsShareSensors)
+            {
+                // A generator of its own, so that the noise and the firing times stay as without it.
+                var scales = new Random(options.Seed + 1);
+                foreach (var cell in truth.Cells.Take(3))
+                {
+                    cell.Scales.AddRange(cell.FiringTimes.Select(f => 1 + 0.1 * Math.Sqrt(-2 * Math.Log(1 - scales.NextDouble())) * Math.Cos(2 * Math.PI * scales.NextDouble())));
+                }
+            }
             AddEvents(truth, random);
 
             using (var writer = new Writer())
@@ -311,11 +332,13 @@ namespace RecordingStandIn
             foreach (var cell in truth.Cells.Where(c => c.Amplitudes.ContainsKey(sensor)))
             {
                 double amplitude = -cell.Amplitudes[sensor];
-                foreach (long firing in cell.FiringTimes)
+                for (int i = 0; i < cell.FiringTimes.Count; i++)
                 {
+                    long firing = cell.FiringTimes[i];
+                    double scale = i < cell.Scales.Count ? cell.Scales[i] : 1;
                     for (long time = firing - windowBefore; time <= firing + windowAfter; time += truth.Tick)
                     {
-                        trace[time / truth.Tick] += amplitude * cell.Waveform(time - firing);
+                        trace[time / truth.Tick] += scale * amplitude * cell.Waveform(time - firing);
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [assembly: AssemblyTitle("CMOS-MEA-Tools")]
@@ -7,3 +8,4 @@ using System.Runtime.InteropServices;
 // The version the update check compares with the update server's newest version.
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
+[assembly: InternalsVisibleTo("CMOSMEATools.Tests")]

@@ -74,7 +74,7 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts
             ApplyCutoff(euclideanDistances, MaxDistance);
 
             var clusters = NetworkComponents.Compute(euclideanDistances);
-            if (numThreads == 1)
+            if (numThreads <= 1)
             {
                 for (int clusterID = 0; clusterID < clusters.ClusterCount; clusterID++)
                 {

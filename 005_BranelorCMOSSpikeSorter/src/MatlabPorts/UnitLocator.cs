@@ -245,7 +245,10 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts
             var staData = await neuron.STA.GetAsync();
             foreach (var eachKey in staData.Keys)
             {
-                var maxStaValue = staData[eachKey].MaximumAbsolute();
+                // Measured from the STA's median, so that a sensor's DC offset (unfiltered data)
+                // does not count as the unit's signal.
+                var median = Statistics.Median(staData[eachKey]);
+                var maxStaValue = Math.Max(Statistics.Maximum(staData[eachKey]) - median, median - Statistics.Minimum(staData[eachKey]));
                 if (maxStaValue > max)
                 {
                     max = maxStaValue;

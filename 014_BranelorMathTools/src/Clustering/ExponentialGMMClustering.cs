@@ -7,8 +7,8 @@ namespace Branelor.MathTools.Clustering
     /// <summary>
     /// Clusters the magnitudes of values with a 1-D Gaussian mixture fitted by expectation
     /// maximisation. Mixtures of 1 to <see cref="MaxComponents"/> components are fitted (each from
-    /// several random starts) and the one with the lowest BIC is kept; each value gets the label
-    /// of its most likely component, labels ordered by the component means.
+    /// an evenly spread start and from random ones) and the one with the lowest BIC is kept; each
+    /// value gets the label of its most likely component, labels ordered by the component means.
     /// </summary>
     public class ExponentialGMMClustering : I1DClustering
     {
@@ -42,7 +42,7 @@ namespace Branelor.MathTools.Clustering
                     break;
                 for (int restart = 0; restart < (k == 1 ? 1 : Restarts); restart++)
                 {
-                    var m = Fit(x, k, random);
+                    var m = Fit(x, k, restart == 0 ? null : random);
                     if (best == null || m.Bic < best.Bic)
                         best = m;
                 }
@@ -59,6 +59,11 @@ namespace Branelor.MathTools.Clustering
             public double Bic;
         }
 
+        /// <summary>
+        /// Fits k components by EM, started from means at random values, or spread evenly from the
+        /// smallest to the largest value without <paramref name="random"/> (so that a group of large
+        /// values far from the rest gets a component of its own).
+        /// </summary>
         private static Mixture Fit(double[] x, int k, Random random)
         {
             int n = x.Length;
@@ -70,7 +75,7 @@ namespace Branelor.MathTools.Clustering
             for (int j = 0; j < k; j++)
             {
                 m.Weight[j] = 1.0 / k;
-                m.Mean[j] = k == 1 ? mean : x[random.Next(n)];
+                m.Mean[j] = k == 1 ? mean : random == null ? x.Min() + (x.Max() - x.Min()) * j / (k - 1) : x[random.Next(n)];
                 m.Variance[j] = Math.Max(variance, floor);
             }
 
@@ -87,6 +92,10 @@ namespace Branelor.MathTools.Clustering
 
             int parameters = 3 * k - 1;
             m.Bic = -2 * logLikelihood + parameters * Math.Log(n);
+            // A component that has shrunk onto fewer than 5 values (an outlier or two) fits them
+            // with a vanishing variance; such a mixture is not taken.
+            if (k > 1 && m.Weight.Any(w => w * n < 5))
+                m.Bic = double.PositiveInfinity;
             return m;
         }
 

@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
-using Branelor.MathTools.PeakDetection;
 using Branelor.MathTools.SignalProcessing;
 
 namespace Branelor.CMOS.SpikeSorter.MatlabPorts.Helpers
 {
     /// <summary>
     /// Finds the ICA sources that are noise rather than neurons: a neuron's source is skewed (its
-    /// spikes point one way) and, if the peak criterion is on, has enough spike-like peaks.
+    /// spikes point one way) and, if the peak criterion is on, crosses the threshold more often than
+    /// Gaussian noise would: <see cref="MinPeaks"/> counts the samples of noise beyond the threshold
+    /// plus the spikes wanted, so the samples beyond it are counted, not the local peaks (a smooth
+    /// source has fewer peaks than crossing samples, which would reject slowly firing cells).
     /// </summary>
     public class NoisyComponentsDetector
     {
@@ -54,18 +56,18 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts.Helpers
         public double MinAbsoluteSkewness { get; set; }
 
         /// <summary>
-        /// The fewest peaks a source must have.
+        /// The fewest samples beyond the threshold a source must have.
         /// </summary>
         public int MinPeaks { get; set; }
 
         /// <summary>
-        /// A peak must exceed this many times the noise (median absolute deviation estimate).
+        /// The threshold in multiples of the noise (median absolute deviation estimate).
         /// </summary>
         public double PeakDetectionThreshold { get; set; }
 
         /// <summary>
         /// Checks each source. The sources are expected with their spikes pointing down (negative
-        /// skewness), so the peaks are counted in the negated signal.
+        /// skewness), so the samples below minus the threshold are counted.
         /// </summary>
         /// <param name="sources">The source signals.</param>
         /// <param name="absSkewness">The absolute skewness of each source.</param>
@@ -86,7 +88,7 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts.Helpers
                     continue;
                 }
 
-                if (EnableMinPeaksCriterion && CountPeaks(sources[i]) < MinPeaks)
+                if (EnableMinPeaksCriterion && CountSamplesBeyondThreshold(sources[i]) < MinPeaks)
                 {
                     result.NumSourcesRejectedFromNumPeaks++;
                     continue;
@@ -97,15 +99,10 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts.Helpers
             return result;
         }
 
-        private int CountPeaks(Vector<double> source)
+        private int CountSamplesBeyondThreshold(Vector<double> source)
         {
-            var noise = NoiseEstimate.MedianAbsoluteDeviation(source);
-            var finder = new FindPeaksPython
-            {
-                Tick = Tick > 0 ? Tick : 1,
-                MinPeakHeight = PeakDetectionThreshold * noise
-            };
-            return finder.FindPeaks(source.Negate()).Count();
+            var threshold = -PeakDetectionThreshold * NoiseEstimate.MedianAbsoluteDeviation(source);
+            return source.Count(x => x < threshold);
         }
     }
 }

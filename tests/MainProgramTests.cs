@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Branelor.CMOS.Base;
+using CMOS_MEA_Tools;
+using RecordingStandIn;
+using Xunit;
+using Control = CMOS_MEA_Tools.Control;
+
+namespace CMOSMEATools.Tests
+{
+    /// <summary>
+    /// The main program's jobs (001) through Control, made and wired as MainForm does, on recordings of the stand-in.
+    /// </summary>
+    public class MainProgramTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "MainProgramTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<Control> controls = new List<Control>();
+        private readonly List<string> errors = new List<string>();
+
+        public MainProgramTests()
+        {
+            // Control reads its settings from the user's application data; a stored file whose folders exist keeps
+            // the settings dialog from opening.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
+            string settingsDir = Path.Combine(dir, "ZenraDex", "CMOS-MEA-Tools");
+            Directory.CreateDirectory(settingsDir);
+            new SettingsApp { DefaultRawDataFolder = dir, DefaultResultFolder = dir, DefaultExportFolder = dir }.Write(Path.Combine(settingsDir, "ApplicationSettings.xml"));
+        }
+
+        public void Dispose()
+        {
+            controls.ForEach(c => c.Finish());
+            System.Threading.Thread.Sleep(3000);
+            Directory.Delete(dir, true);
+        }
+
+        private Control NewControl()
+        {
+            var control = new Control();
+            control.EvtError += (s, e) => errors.Add(e.Caption + ": " + e.ErrorMessage + " " + e.FullException);
+            controls.Add(control);
+            return control;
+        }
+
+        private string Record(string name)
+        {
+            string path = Path.Combine(dir, name);
+            Recording.Write(path, new RecordingOptions { Duration = 1000000 });
+            return path;
+        }
+
+        private static Task<CmosFileParser.FileInfo> Info(string path)
+        {
+            return new CmosFileParser().GetInfoFromFile(path);
+        }
+
+        private static List<Tuple<int, long>> Spikes(Control control)
+        {
+            return control.SpikeExplorerTool.OutSpikeData.Get().Values.SelectMany(l => l).Select(s => Tuple.Create(s.SensorID, s.TimeStamp)).OrderBy(t => t).ToList();
+        }
+
+        [Fact]
+        public async Task ProcessedFileSavedAndLoadedIntoANewControlGivesTheSameSpikes()
+        {
+            var control = NewControl();
+            await control.OpenDataFile(await Info(Record("rec.cmcr")));
+            // What clicks on the filter and the spike explorer in the summary's tool tree switch on.
+            control.FilterTool.On = control.SpikeExplorerTool.On = true;
+            var states = new List<Control.enState>();
+            control.EvtTaskState += e => states.Add(e.State);
+            await control.StartStopProcessFile();
+            // The run keeps its state (and so its Stop button) until it ends.
+            Assert.Equal(new[] { Control.enState.ProcessFile, Control.enState.Idle }, states.ToArray());
+            var spikes = Spikes(control);
+            Assert.NotEmpty(spikes);
+
+            string result = Path.Combine(dir, "rec." + FileExtensions.ToolResults);
+            await control.SaveResults(result);
+            var loaded = NewControl();
+            await loaded.OpenDataFile(await Info(result));
+            Assert.Empty(errors);
+            Assert.True(loaded.FilterTool.On && loaded.SpikeExplorerTool.On);
+            Assert.Equal(spikes, Spikes(loaded));
+        }
+
+        [Fact]
+        public async Task TemplateSavedAndLoadedAtStartRestoresTheFilterPipeline()
+        {
+            var control = NewControl();
+            var settings = control.FilterTool.GetCompleteSettings();
+            settings.Item2.Insert(0, "51D922F1-4B28-4F49-B5FF-12D2B8A369AA");
+            settings.Item2.Insert(1, "24A41A1F-007F-4925-968A-285A65C75CCC");
+            // The band-pass gets other values than its defaults: family, order, corner frequencies.
+            var image = new BinaryWriter(new MemoryStream());
+            image.Write(Marshal.StringToHGlobalAnsi("Bessel").ToInt64());
+            image.Write(3);
+            image.Write(300.0);
+            image.Write(3000.0);
+            settings.Item2.PipeData[0].ToObject(((MemoryStream)image.BaseStream).ToArray(), 1);
+            control.FilterTool.SetCompleteSettings(settings.Item1, settings.Item2, settings.Item3);
+            string template = Path.Combine(dir, "t." + FileExtensions.ToolsTemplate);
+            await control.SaveTemplate(template);
+
+            // Loaded with no file open, as right after the program's start.
+            var loaded = NewControl();
+            await loaded.LoadTemplate(template);
+            Assert.Empty(errors);
+            Assert.Equal(settings.Item2, loaded.FilterTool.GetCompleteSettings().Item2);
+        }
+
+        [Fact]
+        public async Task BatchOverTwoRecordingsWritesOneResultFilePerInput()
+        {
+            var control = NewControl();
+            control.FilterTool.On = control.SpikeExplorerTool.On = true;
+            // What MainForm does before it shows the batch dialog, and what the dialog hands the organizer at Start.
+            control.SetProcessingMode(enProcessingMode.Batch);
+            var files = new[] { "a", "b" }.Select(name => new BatchAnalysis.FileInfo
+            {
+                InputPath = Record(name + ".cmcr"),
+                OutputPath = Path.Combine(dir, "out", name + "-L." + FileExtensions.ToolResults),
+                State = BatchAnalysis.enFileAnalysisState.Selected,
+            }).ToDictionary(f => f.InputPath);
+            control.BatchAnalysisOrganizer.SetFileInfo(files);
+            await control.ProcessBatchAsync();
+
+            Assert.Empty(errors);
+            foreach (var file in files.Values)
+            {
+                Assert.Equal(BatchAnalysis.enFileAnalysisState.Complete, file.State);
+                Assert.True((await Info(file.OutputPath)).HasSpikes);
+            }
+        }
+
+        [Fact]
+        public async Task OpeningAFileThatIsNoRecordingReportsTheError()
+        {
+            var control = NewControl();
+            string path = Path.Combine(dir, "text.cmcr");
+            File.WriteAllText(path, "no recording");
+            Assert.Null(await Info(path));
+            await control.OpenDataFile(new CmosFileParser.FileInfo { FullPath = path, FileName = "text.cmcr" });
+            Assert.StartsWith("Error opening file", Assert.Single(errors));
+            Assert.False(control.DataReader.IsFileOpen);
+        }
+    }
+}
