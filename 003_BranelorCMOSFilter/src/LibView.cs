@@ -36,6 +36,11 @@ namespace Branelor.CMOS.Filter
             Columns.Add(new ColumnHeader() { Text = "Description", Width = 150 });
             Columns.Add(new ColumnHeader() { Text = "Author", Width = -2 });
             Columns.Add(new ColumnHeader() { Text = "Version", Width = -2 });
+            // Mono spaces SmallIcon items by the narrowest column, so an auto-sized (-2) one overlaps them.
+            foreach (ColumnHeader column in Columns)
+            {
+                column.Width = Math.Max(column.Width, 140);
+            }
         }
 
         public void SetModel(LibModel model)

@@ -29,6 +29,8 @@ namespace Branelor.CMOS.Filter
             {
                 Dock = DockStyle.Fill,
                 AutoSize = true,
+                // Mono sizes a lone spin box (Notch) to its buttons only without a minimum width.
+                MinimumSize = new System.Drawing.Size(70, 0),
             };
             // ValueChanged also fires for changes made in code, so Parse and the Value setters
             // raise ParameterChanged too.

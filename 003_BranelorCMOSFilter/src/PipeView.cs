@@ -152,7 +152,10 @@ namespace Branelor.CMOS.Filter
             var item = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
             int old = item.Index;
             // A clone is inserted so the dragged item can still be removed from its source list.
-            Items.Insert(index, (ListViewItem)item.Clone());
+            var copy = (ListViewItem)item.Clone();
+            // Mono's Clone keeps the selection, which would show a config the model does not hold yet.
+            copy.Selected = false;
+            Items.Insert(index, copy);
 
             // A drag within this strip moves the existing filter object and keeps its settings.
             if (item.ListView == this)
@@ -208,6 +211,14 @@ namespace Branelor.CMOS.Filter
         private void OnItemDrag(object sender, ItemDragEventArgs e)
         {
             DoDragDrop(e.Item, DragDropEffects.Move);
+            // Mono's inner item control misses the release that ends the drag and keeps the dragged tile
+            // as clicked; a later click on the strip's empty end would then focus a tile that is gone.
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var inner = typeof(ListView).GetField("item_control", flags)?.GetValue(this);
+            if (inner != null)
+            {
+                typeof(Control).GetMethod("OnMouseUp", flags).Invoke(inner, new object[] { new MouseEventArgs(MouseButtons.None, 0, -1, -1, 0) });
+            }
         }
 
         private void OnKeyDown(object sender, KeyEventArgs e)

@@ -298,7 +298,9 @@ namespace Branelor.CMOS.SpikeExplorer
         {
             // Runs on a worker thread when called through ExtractActivityPeaksAsync. Set replaces
             // the whole selection at once, which raises EvtSetItems and rebuilds the unit
-            // selection of OutTimeStampData from the peak finder result.
+            // selection of OutTimeStampData from the peak finder result. The chip layout is taken
+            // again here: the reader gives the buffer a new one with every file.
+            this.sensorSelectionPeakFinder.SettingsCMosMea = this.inSensorData.CMosMeaMeta;
             Settings.SpikeExplorer.SelectedSensors.Set(this.sensorSelectionPeakFinder.Process(this.OutSpikeData.GetCount()));
             // The ROIs are rebuilt from the new selection, one 1x1 ROI at the grid position of
             // each selected sensor.

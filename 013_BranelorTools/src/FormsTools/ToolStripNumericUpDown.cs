@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Branelor.FormsTools
@@ -70,6 +71,15 @@ namespace Branelor.FormsTools
         {
             get => NumericUpDownControl.DecimalPlaces;
             set => NumericUpDownControl.DecimalPlaces = value;
+        }
+
+        /// <summary>
+        /// With AutoSize off, the size set on the item (Mono's tool strip would otherwise shrink the
+        /// control to its buttons and hide the number).
+        /// </summary>
+        public override Size GetPreferredSize(Size constrainingSize)
+        {
+            return AutoSize ? base.GetPreferredSize(constrainingSize) : Size;
         }
 
         /// <summary>

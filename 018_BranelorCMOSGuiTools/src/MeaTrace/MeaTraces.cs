@@ -118,6 +118,7 @@ namespace Branelor.MeaTrace
             canvas.MouseClick += OnCanvasMouseClick;
             Controls.Add(canvas);
             Controls.Add(toolStrip);
+            Dock = DockStyle.Fill;
         }
 
         /// <summary>
