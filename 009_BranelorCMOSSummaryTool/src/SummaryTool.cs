@@ -243,6 +243,12 @@ namespace Branelor.CMOS.SummaryTool
         protected override void OnModeChanged(enProcessingMode mode)
         {
             this.View.SetMode(mode);
+            // The view applies a mode on its next SetState only, and a summary run returns to Direct
+            // after this tool went idle: an idle view is refreshed so its chart takes the mode.
+            if (State == enState.Idle && task == enTask.None)
+            {
+                View.SetState(SummaryView.enState.Idle);
+            }
 
             if (mode == enProcessingMode.Direct)
             {

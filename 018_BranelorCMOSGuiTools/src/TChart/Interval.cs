@@ -174,7 +174,6 @@ namespace Branelor.TChart.FastLine
 
         private void OnChartMouseDown(object sender, MouseEventArgs e)
         {
-            System.Console.Error.WriteLine("TMPDBG down " + e.Location + " rect " + owner.Chart.Chart.ChartRect + " n=" + items.Count + " " + string.Join(";", System.Linq.Enumerable.Select(items.Values, i => i.Visible + "/" + i.Enabled + " " + Pixel(i.From) + "-" + Pixel(i.To))));
             if (e.Button != MouseButtons.Left || !owner.Chart.Chart.ChartRect.Contains(e.Location))
             {
                 return;
