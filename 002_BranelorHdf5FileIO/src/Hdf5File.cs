@@ -120,12 +120,14 @@ namespace Branelor.Hdf5.FileIO
         }
 
         /// <summary>
-        /// Closing the file closes every group and dataset still open in it.
+        /// The weak close degree, which HDF5 gives every file it opens through an external link: a
+        /// file open already (the raw data file a result file links to) is only reached with the same
+        /// degree. <see cref="Close"/> closes the objects left open itself.
         /// </summary>
         private static long CreateAccessList()
         {
             long fapl = H5Types.Check(H5P.create(H5P.FILE_ACCESS), "H5Pcreate");
-            H5P.set_fclose_degree(fapl, H5F.close_degree_t.STRONG);
+            H5P.set_fclose_degree(fapl, H5F.close_degree_t.WEAK);
             return fapl;
         }
 
@@ -139,6 +141,10 @@ namespace Branelor.Hdf5.FileIO
                 Root.LinkedObjects.ForEach(o => o.Close());
                 Root.LinkedObjects.Clear();
                 Root.Close();
+                const uint objects = H5F.OBJ_DATASET | H5F.OBJ_GROUP | H5F.OBJ_DATATYPE | H5F.OBJ_LOCAL;
+                var left = new long[H5F.get_obj_count(fileId, objects).ToInt64()];
+                H5F.get_obj_ids(fileId, objects, new IntPtr(left.Length), left);
+                Array.ForEach(left, id => H5O.close(id));
                 H5F.close(fileId);
                 fileId = -1;
             }

@@ -450,6 +450,7 @@ namespace Branelor.CMOS.NetworkExplorer
                 }
                 // Standard deviations and spikes are collected even after cancellation, and the
                 // token is passed on to those calls.
+                footprintAnalyzer.SettingsCMosMea = inSensorData.CMosMeaMeta;
                 footprintAnalyzer.CollectStdDevData(inTimeStampData, Settings.StaCreator.MinimumEventCount, sensorData, cancellationToken);
                 progressHandler.Report(75);
                 detectedStaSpikes = footprintAnalyzer.ExtractSpikes(OutStaData, cancellationToken);
@@ -553,6 +554,7 @@ namespace Branelor.CMOS.NetworkExplorer
                 networkExplorerDataIo.NetworkBuffer = OutNetworkData;
                 var loader = new NetworkExplorerHdf5IO(ID, networkExplorerDataIo);
                 loader.Import(group);
+                footprintAnalyzer.SettingsCMosMea = inSensorData.CMosMeaMeta;
                 // Conduction velocities are not read from the file. They are recomputed from the
                 // loaded spikes before the views are refreshed.
                 footprintAnalyzer.ExtractNetworkConductionVelocities(detectedStaSpikes, OutNetworkData);

@@ -14,6 +14,10 @@ namespace HDF.PInvoke
         public const uint ACC_RDWR = 0x0001u;
         public const uint ACC_TRUNC = 0x0002u;
         public const uint ACC_EXCL = 0x0004u;
+        public const uint OBJ_DATASET = 0x0002u;
+        public const uint OBJ_GROUP = 0x0004u;
+        public const uint OBJ_DATATYPE = 0x0008u;
+        public const uint OBJ_LOCAL = 0x0020u;
 
         /// <summary>
         /// H5F_close_degree_t values.
@@ -34,5 +38,11 @@ namespace HDF.PInvoke
 
         [DllImport(H5.DLLFileName, EntryPoint = "H5Fclose", CallingConvention = CallingConvention.Cdecl)]
         public static extern herr_t close(hid_t file_id);
+
+        [DllImport(H5.DLLFileName, EntryPoint = "H5Fget_obj_count", CallingConvention = CallingConvention.Cdecl)]
+        public static extern System.IntPtr get_obj_count(hid_t file_id, uint types);
+
+        [DllImport(H5.DLLFileName, EntryPoint = "H5Fget_obj_ids", CallingConvention = CallingConvention.Cdecl)]
+        public static extern System.IntPtr get_obj_ids(hid_t file_id, uint types, System.IntPtr max_objs, hid_t[] obj_id_list);
     }
 }

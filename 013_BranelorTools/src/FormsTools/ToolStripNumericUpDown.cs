@@ -74,12 +74,18 @@ namespace Branelor.FormsTools
         }
 
         /// <summary>
-        /// With AutoSize off, the size set on the item (Mono's tool strip would otherwise shrink the
-        /// control to its buttons and hide the number).
+        /// With AutoSize off, the size set on the item; with it on, at least the width set on the
+        /// item (Mono's tool strip would otherwise shrink the control to its buttons and hide the
+        /// number).
         /// </summary>
         public override Size GetPreferredSize(Size constrainingSize)
         {
-            return AutoSize ? base.GetPreferredSize(constrainingSize) : Size;
+            if (!AutoSize)
+            {
+                return Size;
+            }
+            Size preferred = base.GetPreferredSize(constrainingSize);
+            return new Size(Math.Max(preferred.Width, Width), preferred.Height);
         }
 
         /// <summary>

@@ -96,7 +96,10 @@ namespace Branelor.CMOS.Tools
                     newStas[roi.Key] = Average(roi.Value, unit.Value.TimeStamps, preInterval, postInterval, oldBlock, oldBlock == null ? 0 : oldSweeps, out sweeps);
                     newSweeps = Math.Max(newSweeps, sweeps);
                 }
-                if (newStas.Count > 0 && oldSweeps + newSweeps >= minimumEventCount)
+                // A unit with enough time stamps in all is kept from its first sweep on, so that STAs
+                // built chunk by chunk (fewer sweeps per chunk than the minimum) still add up.
+                int sweepsSoFar = oldSweeps + newSweeps;
+                if (newStas.Count > 0 && (sweepsSoFar >= minimumEventCount || (sweepsSoFar > 0 && unit.Value.TimeStamps.Count >= minimumEventCount)))
                 {
                     foreach (var sta in newStas)
                     {
