@@ -95,6 +95,8 @@ namespace CMOSMEATools.Tests
             long next = firings.Where((t, i) => i > 0 && t > recording.Truth.Duration / 2 && t - firings[i - 1] >= 6000).First();
             int cut = (int)((next - 1000) / recording.Truth.Tick);
             var segments = new DataBufferSta();
+            // The whole count reaches the minimum, though neither segment alone does.
+            creator.Settings.MinimumEventCount = whole.GetN(1);
             creator.Process(timeStamps, roi.Key, Slice(roi.Value, 0, cut), segments, CancellationToken.None);
             creator.Process(timeStamps, roi.Key, Slice(roi.Value, cut, roi.Value.Dims[0] - cut), segments, CancellationToken.None);
 
