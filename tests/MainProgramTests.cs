@@ -34,7 +34,6 @@ namespace CMOSMEATools.Tests
         public void Dispose()
         {
             controls.ForEach(c => c.Finish());
-            System.Threading.Thread.Sleep(3000);
             Directory.Delete(dir, true);
         }
 
@@ -80,8 +79,11 @@ namespace CMOSMEATools.Tests
 
             string result = Path.Combine(dir, "rec." + FileExtensions.ToolResults);
             await control.SaveResults(result);
+            // The result file links to the recording, which is still open.
+            var info = await Info(result);
+            Assert.True(info.HasRawData);
             var loaded = NewControl();
-            await loaded.OpenDataFile(await Info(result));
+            await loaded.OpenDataFile(info);
             Assert.Empty(errors);
             Assert.True(loaded.FilterTool.On && loaded.SpikeExplorerTool.On);
             Assert.Equal(spikes, Spikes(loaded));

@@ -147,7 +147,7 @@ namespace Branelor.CMOS.FileIO
                         return;
                     }
                 }
-                throw new InvalidDataException(reader.RawDataFileName + " holds no filter pipeline.");
+                throw new InvalidDataException(reader.RawDataFile + " holds no filter pipeline.");
             };
         }
 

@@ -17,7 +17,25 @@ namespace CMOS_MEA_Tools
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainForm());
+            MainForm form = new MainForm();
+            // Mono answers InvokeRequired with false for a control whose window does not exist yet
+            // (a tool view on a tab not shown so far), so a tool updating its view from a worker
+            // thread would draw and build controls there. The windows are made here, on the UI
+            // thread, once the views are docked (the form's own Load handler runs first).
+            form.Load += (sender, e) => CreateHandles(form);
+            Application.Run(form);
+        }
+
+        /// <summary>
+        /// Creates the window of the control and of all controls in it.
+        /// </summary>
+        private static void CreateHandles(System.Windows.Forms.Control control)
+        {
+            IntPtr handle = control.Handle;
+            foreach (System.Windows.Forms.Control child in control.Controls)
+            {
+                CreateHandles(child);
+            }
         }
     }
 }

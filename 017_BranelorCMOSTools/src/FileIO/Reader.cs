@@ -120,11 +120,12 @@ namespace Branelor.CMOS.FileIO
         public string RawDataFile { get; private set; } = string.Empty;
 
         /// <summary>
-        /// Gets the name of the open (or last opened) file.
+        /// Gets the name of the open (or last opened) file without its extension, which the program
+        /// offers as the name of an export (the save dialog adds the export's extension).
         /// </summary>
         public string RawDataFileName
         {
-            get { return Path.GetFileName(RawDataFile); }
+            get { return Path.GetFileNameWithoutExtension(RawDataFile); }
         }
 
         /// <summary>
