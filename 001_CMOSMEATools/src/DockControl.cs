@@ -4,8 +4,8 @@ using Syncfusion.Windows.Forms.Tools;
 namespace CMOS_MEA_Tools
 {
     /// <summary>
-    /// Host of the control views (the activity summary) at the left of the main window; its
-    /// docking manager docks the views into it.
+    /// Host of the control views (the activity summary) at the left of the main window (and the
+    /// base of DockData at the right); its docking manager docks the views into it.
     /// </summary>
     public class DockControl : UserControl
     {
