@@ -75,5 +75,14 @@ namespace CMOSMEATools.Tests
                 }
             }
         }
+
+        [Fact]
+        public void HighPassStartsEachSensorInTheSteadyStateOfItsFirstSample()
+        {
+            // Constant traces of 1 to 4 mV (a DC level per sensor) pass a 300 Hz high-pass as zero from the first sample.
+            var block = new DataBlock<double>(Enumerable.Range(0, 400).Select(i => 1e6 * (i % 4 + 1)).ToArray(), new[] { 100, 2, 2 }, new DataBlockMeta { Tick = 50 });
+            new GenericTimeFilter(FamilyType.Butterworth, FilterType.HighPass, new ParamsNet { Frequency = 300, Order = 4 }).Apply(block);
+            Assert.All(block.Data, v => Assert.Equal(0, v, 6));
+        }
     }
 }

@@ -62,12 +62,19 @@ namespace Branelor.Dsp
         }
 
         /// <summary>
-        /// Clears the state (as before the first sample).
+        /// Sets the state that a constant input of <paramref name="level"/> leaves (0: as before the
+        /// first sample), so that a signal starting at that level enters without a step.
         /// </summary>
-        public void Reset()
+        public void Reset(double level = 0)
         {
-            Array.Clear(z1, 0, z1.Length);
-            Array.Clear(z2, 0, z2.Length);
+            for (int s = 0; s < sections.Length; s++)
+            {
+                var c = sections[s];
+                double y = level * (c[0] + c[1] + c[2]) / (1 + c[3] + c[4]);
+                z2[s] = c[2] * level - c[4] * y;
+                z1[s] = c[1] * level - c[3] * y + z2[s];
+                level = y;
+            }
         }
     }
 }

@@ -79,11 +79,12 @@ namespace Branelor.DspFilterNet
         }
 
         /// <summary>
-        /// Clears the filter state.
+        /// Sets the filter state to the steady state of a constant input of <paramref name="level"/>
+        /// (0: cleared).
         /// </summary>
-        public void Reset()
+        public void Reset(double level = 0)
         {
-            cascade.Reset();
+            cascade.Reset(level);
         }
 
         private static IEnumerable<double[]> Design(FamilyType family, FilterType type, ParamsNet p)

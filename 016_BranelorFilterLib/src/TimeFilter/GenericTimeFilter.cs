@@ -83,13 +83,15 @@ namespace BranelorFilterLib.TimeFilter
                 regions[key] = channels;
             }
 
-            // The filter is designed once; each channel gets its own copy of it with its own state.
+            // The filter is designed once; each channel gets its own copy of it with its own state, starting
+            // in the steady state of its first sample so that the sensor's DC level enters without a step.
             source.ApplyAlongAxis((trace, col, row) =>
             {
                 int i = col * rows + row;
                 if (channels[i] == null)
                 {
                     channels[i] = new FilterNet(design);
+                    channels[i].Reset(trace[0]);
                 }
                 channels[i].Process(trace);
             }, 0, progress);
