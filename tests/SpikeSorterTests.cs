@@ -228,7 +228,7 @@ namespace CMOSMEATools.Tests
             Assert.Equal(SettingsToolBase.enExportFormat.CSVExport, Assert.Single(formats));
 
             var lines = new Dictionary<SettingsSpikeSorter.enExportData, string[]>();
-            foreach (var layout in new[] { SettingsSpikeSorter.enExportData.Aggregate, SettingsSpikeSorter.enExportData.Cutouts })
+            foreach (var layout in new[] { SettingsSpikeSorter.enExportData.Aggregate, SettingsSpikeSorter.enExportData.Cutouts, SettingsSpikeSorter.enExportData.Timestamps })
             {
                 sorted.Tool.Settings.SpikeSorter.ExportData = layout;
                 var stream = new MemoryStream();
@@ -248,6 +248,11 @@ namespace CMOSMEATools.Tests
             var cutouts = lines[SettingsSpikeSorter.enExportData.Cutouts];
             Assert.Equal(units.SelectMany((u, i) => u.Time.Select(t => i + "," + t)), cutouts.Skip(1).Select(l => string.Join(",", l.Split(',').Take(2))));
             Assert.All(cutouts, l => Assert.Equal(2 + units[0].Peaks.NumSamples, l.Split(',').Length));
+            // Timestamps: a column per unit holding its spike times, as many rows as the largest unit has spikes.
+            var timestamps = lines[SettingsSpikeSorter.enExportData.Timestamps];
+            Assert.Equal(units.Count, timestamps[0].Split(',').Length);
+            Assert.Equal(units.Max(u => u.Time.Count), timestamps.Length - 1);
+            Assert.Equal(units.Select(u => u.Time.Select(t => t.ToString())), units.Select((u, i) => timestamps.Skip(1).Select(l => l.Split(',')[i]).Where(c => c != "")));
         }
 
         [Fact]

@@ -201,9 +201,8 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 			var sb = new StringBuilder();
 			foreach (var unit in units.OrderBy(x => x.Index))
 			{
-				// Each column name ends with a separator, so this header has a trailing empty
-				// column that the data rows do not have.
-				sb.Append($"Unit {unit.Index} Timestamp [µs]{separator}");
+				// Separators only between the column names, as in the data rows.
+				sb.Append($"{(sb.Length > 0 ? separator : "")}Unit {unit.Index} Timestamp [µs]");
 			}
 			return sb.ToString();
 		}
@@ -348,9 +347,9 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 
 		private static async Task ExportTimestamps(StreamWriter writer, List<AnalysisUnit> units)
 		{
-			// The row count comes from the largest Peaks.Count, while the values are read from
-			// Time. A unit with fewer timestamps leaves an empty cell in that row.
-			var maxPeakCount = units.Max(x => x.Unit.Peaks.Count);
+			// The row count comes from the largest number of timestamps written. A unit with fewer
+			// timestamps leaves an empty cell in that row.
+			var maxPeakCount = units.Max(x => x.Unit.Time.Count);
 			// Columns follow ascending Index to match the order used by the multi-unit header.
 			var timeStampsList = units.OrderBy(x => x.Index).Select(x => x.Unit.Time).ToList();
 			for (int i = 0; i < maxPeakCount; i++)
