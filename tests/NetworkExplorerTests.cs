@@ -1,11 +1,14 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.CMOS.Base;
+using Branelor.CMOS.GuiTools;
 using Branelor.CMOS.NetworkExplorer;
 using Branelor.Hdf5.FileIO;
 using RecordingStandIn;
@@ -88,6 +91,13 @@ namespace CMOSMEATools.Tests
                 Assert.Equal(cell.SensorID, deepest.Item1);
             }
             Assert.Equal(truth.Cells.Select(c => c.ID), tool.OutNetworkData.Keys.OrderBy(id => id));
+
+            // A removed unit leaves the map's network overlay at once, and the file saved after it reads back.
+            var overlay = typeof(MeaField).GetField("network", BindingFlags.NonPublic | BindingFlags.Instance);
+            var field = tool.View.FootprintControl.SensorArray.Controls.OfType<MeaField>().Single();
+            Assert.True(((IDictionary)overlay.GetValue(field)).Contains(1));
+            tool.View.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripButton>().Single(b => b.ToolTipText == "Remove selected Unit").PerformClick();
+            Assert.False(((IDictionary)overlay.GetValue(field)).Contains(1));
 
             tool.Settings.NetworkExplorer.FramesPerSingleStep = 7;
             string result = Path.Combine(dir, "res.cmtr");

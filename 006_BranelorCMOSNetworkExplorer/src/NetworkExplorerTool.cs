@@ -702,7 +702,9 @@ namespace Branelor.CMOS.NetworkExplorer
                 networkLayout.Remove(unitID);
                 OutStaData.Remove(unitID);
                 OutNetworkData.Remove(unitID);
+                footprintAnalyzer.StaStdDevs.Remove(unitID);
                 View.StaSelection.RemoveItem(info);
+                UpdateFootprintSensorArrayNetwork();
 
                 // Velocities are recomputed from the remaining spikes, so the histogram no longer
                 // counts the removed unit.
