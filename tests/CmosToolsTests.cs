@@ -129,9 +129,12 @@ namespace CMOSMEATools.Tests
         [Fact]
         public void AxonFollowsRisingLatencyAndItsVelocityIsRecomputedForTheNetwork()
         {
-            // Soma at column 5, row 10; the spike runs to the right, one sensor per 100 µs.
+            // Soma at column 5, row 10; the spike runs to the right, one sensor per 100 µs. The sensor below
+            // the soma spikes with it, so it is no part of the axon.
             var chip = new SettingsCMOSMea(enChipType.MEA1K);
             var unitSpikes = new DataBufferSpike(new Identifier(), "Unit 1 Spikes");
+            int below = chip.GetSensorInfo(5, 11).ID;
+            unitSpikes.Add(below, new List<DataSpike> { new DataSpike(below, 0, new[] { 0, -500.0, 0 }) });
             for (int k = 0; k < 10; k++)
             {
                 int id = chip.GetSensorInfo(5 + k, 10).ID;

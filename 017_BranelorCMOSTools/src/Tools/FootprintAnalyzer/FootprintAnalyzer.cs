@@ -396,7 +396,7 @@ namespace Branelor.CMOS.Base
 
         /// <summary>
         /// Follows the spikes from the soma: each step goes to the sensor within <see cref="MaxPathStep"/>
-        /// of the last point whose latency is not earlier and smallest, preferring the one farthest from
+        /// of the last point whose latency is later and smallest, preferring the one farthest from
         /// the soma.
         /// </summary>
         private static List<SpikePoint> TraceAxon(List<SpikePoint> points, SpikePoint soma)
@@ -408,7 +408,7 @@ namespace Branelor.CMOS.Base
             while (true)
             {
                 var next = left
-                    .Where(p => p.Latency >= current.Latency && Distance(p, current) <= MaxPathStep)
+                    .Where(p => p.Latency > current.Latency && Distance(p, current) <= MaxPathStep)
                     .OrderBy(p => p.Latency)
                     .ThenByDescending(p => Distance(p, soma))
                     .FirstOrDefault();
