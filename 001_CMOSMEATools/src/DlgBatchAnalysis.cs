@@ -1269,7 +1269,7 @@ namespace CMOS_MEA_Tools
 			StartPosition = FormStartPosition.CenterParent;
 			Text = "Batch Analysis";
 			FormClosed += OnDlgBatchAnalysisFormClosed;
-			Load += OnDlgBatchAnalysisLoad;
+			Shown += OnDlgBatchAnalysisLoad;
 			panel1.ResumeLayout(false);
 			((ISupportInitialize)gridGroupingControlFiles).EndInit();
 			tableLayoutPanelMain.ResumeLayout(false);

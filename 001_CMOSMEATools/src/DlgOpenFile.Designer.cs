@@ -701,7 +701,7 @@ namespace CMOS_MEA_Tools
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "DlgOpenFile";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.OnDlgOpenFileFormClosed);
-            this.Load += new System.EventHandler(this.OnDlgOpenFileLoad);
+            this.Shown += new System.EventHandler(this.OnDlgOpenFileLoad);
             this.tableLayoutPanelMain.ResumeLayout(false);
             this.panel1.ResumeLayout(false);
             this.splitContainer.Panel1.ResumeLayout(false);
