@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Branelor.CMOS.Base;
 using CMOS_MEA_Tools;
@@ -57,9 +58,9 @@ namespace CMOSMEATools.Tests
             return new CmosFileParser().GetInfoFromFile(path);
         }
 
-        private static List<Tuple<int, long>> Spikes(Control control)
+        private static List<Tuple<int, long>> Spikes(DataBufferSpike buffer)
         {
-            return control.SpikeExplorerTool.OutSpikeData.Get().Values.SelectMany(l => l).Select(s => Tuple.Create(s.SensorID, s.TimeStamp)).OrderBy(t => t).ToList();
+            return buffer.Get().Values.SelectMany(l => l).Select(s => Tuple.Create(s.SensorID, s.TimeStamp)).OrderBy(t => t).ToList();
         }
 
         [Fact]
@@ -67,6 +68,10 @@ namespace CMOSMEATools.Tests
         {
             var control = NewControl();
             await control.OpenDataFile(await Info(Record("rec.cmcr")));
+            // What Create Summary in the summary's view runs; a single file's run keeps the summary.
+            await control.ProcessSummaryAsync(CancellationToken.None);
+            var summary = Spikes(control.SummaryTool.OutSpikeData);
+            Assert.NotEmpty(summary);
             // What clicks on the filter and the spike explorer in the summary's tool tree switch on.
             control.FilterTool.On = control.SpikeExplorerTool.On = true;
             var states = new List<Control.enState>();
@@ -74,7 +79,7 @@ namespace CMOSMEATools.Tests
             await control.StartStopProcessFile();
             // The run keeps its state (and so its Stop button) until it ends.
             Assert.Equal(new[] { Control.enState.ProcessFile, Control.enState.Idle }, states.ToArray());
-            var spikes = Spikes(control);
+            var spikes = Spikes(control.SpikeExplorerTool.OutSpikeData);
             Assert.NotEmpty(spikes);
 
             string result = Path.Combine(dir, "rec." + FileExtensions.ToolResults);
@@ -86,7 +91,8 @@ namespace CMOSMEATools.Tests
             await loaded.OpenDataFile(info);
             Assert.Empty(errors);
             Assert.True(loaded.FilterTool.On && loaded.SpikeExplorerTool.On);
-            Assert.Equal(spikes, Spikes(loaded));
+            Assert.Equal(spikes, Spikes(loaded.SpikeExplorerTool.OutSpikeData));
+            Assert.Equal(summary, Spikes(loaded.SummaryTool.OutSpikeData));
         }
 
         [Fact]
@@ -104,6 +110,7 @@ namespace CMOSMEATools.Tests
             image.Write(3000.0);
             settings.Item2.PipeData[0].ToObject(((MemoryStream)image.BaseStream).ToArray(), 1);
             control.FilterTool.SetCompleteSettings(settings.Item1, settings.Item2, settings.Item3);
+            control.FilterTool.On = control.SpikeExplorerTool.On = control.SpikeSorterTool.On = control.NetworkExplorerTool.On = true;
             string template = Path.Combine(dir, "t." + FileExtensions.ToolsTemplate);
             await control.SaveTemplate(template);
 
@@ -112,13 +119,18 @@ namespace CMOSMEATools.Tests
             await loaded.LoadTemplate(template);
             Assert.Empty(errors);
             Assert.Equal(settings.Item2, loaded.FilterTool.GetCompleteSettings().Item2);
+            // The tools the template switches on have usable panels.
+            Assert.True(loaded.FilterTool.View.Enabled && loaded.SpikeExplorerTool.View.Enabled && loaded.SpikeSorterTool.View.Enabled && loaded.NetworkExplorerTool.View.Enabled);
         }
 
-        [Fact]
-        public async Task BatchOverTwoRecordingsWritesOneResultFilePerInput()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task BatchOverTwoRecordingsWritesOneResultFilePerInput(bool spikeExplorer)
         {
             var control = NewControl();
-            control.FilterTool.On = control.SpikeExplorerTool.On = true;
+            // Without the spike explorer only the summary is on, the program's default.
+            control.FilterTool.On = control.SpikeExplorerTool.On = spikeExplorer;
             // What MainForm does before it shows the batch dialog, and what the dialog hands the organizer at Start.
             control.SetProcessingMode(enProcessingMode.Batch);
             var files = new[] { "a", "b" }.Select(name => new BatchAnalysis.FileInfo
@@ -134,7 +146,12 @@ namespace CMOSMEATools.Tests
             foreach (var file in files.Values)
             {
                 Assert.Equal(BatchAnalysis.enFileAnalysisState.Complete, file.State);
-                Assert.True((await Info(file.OutputPath)).HasSpikes);
+                var info = await Info(file.OutputPath);
+                Assert.Equal(spikeExplorer, info.HasSpikes);
+                // The summary written holds the recording's spikes.
+                var loaded = NewControl();
+                await loaded.OpenDataFile(info);
+                Assert.NotEmpty(Spikes(loaded.SummaryTool.OutSpikeData));
             }
         }
 

@@ -195,6 +195,7 @@ namespace CMOS_MEA_Tools
             else //run sorter first
             {
                 var analysis = CreateBasicSegmentWiseAnalysis(startPerc: 0, stopPerc: 100);
+                if (this.Batch && this.SummaryTool.ActiveInBatchMode) { analysis.Tools.Enqueue(SummaryTool); }
                 AddToolIfActive(analysis, SpikeSorterTool, SpikeSorterTool.Settings.SpikeSorter.On);
                 result.Add(analysis);
             }

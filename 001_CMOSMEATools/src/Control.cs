@@ -383,7 +383,7 @@ namespace CMOS_MEA_Tools
       string errorMessage = "";
 
       // All tool load errors are collected so that one failing tool does not stop the remaining
-      // tools from loading. The summary tool group is ignored.
+      // tools from loading.
       string UpdateErrorState(ResultTuple resultTuple)
       {
         if (!resultTuple.IsOK())
@@ -410,7 +410,8 @@ namespace CMOS_MEA_Tools
         }
         else if (toolId.TypeID == SummaryTool.TypeID)
         {
-          // In this case there is nothing to do!
+          ResultTuple resultTuple = SummaryTool.LoadH5(toolGroup);
+          errorMessage = UpdateErrorState(resultTuple);
         }
         else if (toolId.TypeID == FilterTool.TypeID)
         {
@@ -1742,6 +1743,7 @@ namespace CMOS_MEA_Tools
         CmosFileParser cmosFileParser = new CmosFileParser();
         await cmosFileParser.GetInfoFromFile(fileName);
 
+        tools.ForEach(tool => tool.On = tool.On); // The template's On is in the settings; its setter also enables the view.
         SetSummaryViewToolsOnOffState();
         EvtPossibleActions?.Invoke(new PossibleActionEventArgs(CanProcessSegment(), CanProcessFile()));
       }
