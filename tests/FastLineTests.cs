@@ -1,7 +1,10 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Linq;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.MeaTrace;
 using Branelor.TChart.FastLine;
@@ -43,6 +46,22 @@ namespace CMOSMEATools.Tests
                     }
             Assert.True(changed > 200, "changed pixels: " + changed);
             Assert.Equal(changed, upper);
+        }
+
+        [Fact]
+        public void CursorMovedFromAWorkerThreadMovesOnTheChartsThread()
+        {
+            var chart = new FastLine(0, FastLine.enStyle.Line);
+            var window = chart.Handle;   // made on this thread, which pumps its messages below
+            chart.Cursors.AddCursor(1, CursorTool.enCursorStyle.Vertical, DashStyle.Solid);
+            int movedOn = 0;
+            chart.Chart.Tools.OfType<Steema.TeeChart.Tools.CursorTool>().Single().Change += (s, e) => movedOn = Thread.CurrentThread.ManagedThreadId;
+
+            Task move = Task.Factory.StartNew(() => chart.Cursors.SetCursorX(1, 5000), TaskCreationOptions.LongRunning);
+            while (!move.Wait(10))
+                Application.DoEvents();
+
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, movedOn);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.CMOS.GuiTools;
 using Branelor.DataStream;
@@ -14,12 +16,30 @@ namespace CMOSMEATools.Tests
 {
     public class GuiToolsTests
     {
+        /// <summary>
+        /// The context of a view's UI thread: runs what is sent to it at once and counts it.
+        /// </summary>
+        private class ViewContext : SynchronizationContext
+        {
+            public int Sends;
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                Sends++;
+                d(state);
+            }
+        }
+
         [Fact]
         public void MapCreatorPutsTheLargestValuesColourAtItsSensor()
         {
             // A 4 x 3 chip, all 0 except sensor (3, 2) at 100; data column by column.
             var chip = new Frame(1, 1, 4, 3);
+            SynchronizationContext testContext = SynchronizationContext.Current;
+            var view = new ViewContext();
+            SynchronizationContext.SetSynchronizationContext(view);
             var creator = new MapCreator("Test") { ChipRegion = chip };
+            SynchronizationContext.SetSynchronizationContext(testContext);
             creator.SensorRois = new Dictionary<int, InfoFrame> { { 1, new InfoFrame { ID = 1, Frame = chip } } };
             creator.Settings.ColorMap = enColorMap.BlueWhiteRed;
             creator.Settings.AutoMinMax = true;
@@ -28,8 +48,10 @@ namespace CMOSMEATools.Tests
             MapCreator.DataEventArgs map = null;
             creator.EvtData += e => map = e;
             var chunks = new Dictionary<int, DataChunk<int>> { { 0, new DataChunk<int>(0, 0, false, data) } };
-            creator.Work(new Dictionary<int, RawDataPacket<int>> { { 1, new RawDataPacket<int>(0, 0, chunks) } });
+            // Asked for on a worker thread, the map is made through the context of the creator's (view's) thread.
+            Task.Factory.StartNew(() => creator.Work(new Dictionary<int, RawDataPacket<int>> { { 1, new RawDataPacket<int>(0, 0, chunks) } }), TaskCreationOptions.LongRunning).Wait();
 
+            Assert.Equal(1, view.Sends);
             Assert.True(map.UpdateColors);
             Assert.Equal(0, map.MapMin);
             Assert.Equal(100, map.MapMax);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,9 +10,11 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.CMOS.Base;
 using Branelor.CMOS.SpikeSorter;
+using Branelor.CMOS.SpikeSorter.BitmapLayerStack;
 using Branelor.CMOS.SpikeSorter.DummyFileIO;
 using Branelor.CMOS.SpikeSorter.MatlabPorts;
 using Branelor.CMOS.SpikeSorter.ResultsView;
+using Branelor.CMOS.SpikeSorter.RoiView;
 using Branelor.CMOS.SpikeSorter.Settings;
 using Branelor.Hdf5.FileIO;
 using RecordingStandIn;
@@ -329,6 +332,41 @@ namespace CMOSMEATools.Tests
                 Assert.Equal(ok ? new[] { 1m, 0.8m } : new[] { new SettingsSpikeSorterCollection().RoiDetection.EventsPerSec, new SettingsSpikeSorterCollection().RoiDetection.RejectThreshold },
                     new[] { settings.RoiDetection.EventsPerSec, settings.RoiDetection.RejectThreshold });
             }
+        }
+
+        [Fact]
+        public void RoiMapIsNeitherRebuiltNorFreedWhileItIsDrawn()
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var map = new RoiProcessingControl { Size = new Size(300, 300) };
+            map.Finish();   // the test draws in place of the map's render thread
+            Action setRois = () => typeof(RoiProcessingControl).GetMethod("SetRois", flags).Invoke(map, new object[] { sorted.Tool.OutRoiData.Get(), sorted.Reader.OutSensorData.CMosMeaMeta });
+            Func<string, IBitmapLayer> layer = name => (IBitmapLayer)typeof(RoiProcessingControl).GetField(name, flags).GetValue(map);
+            // True when the action waits while the layer is held (as a draw holds it) and ends once it is released.
+            Func<IBitmapLayer, Action, bool> waitsFor = (held, action) =>
+            {
+                Task run = Task.Factory.StartNew(action, TaskCreationOptions.LongRunning);
+                bool waited = !run.Wait(500);
+                held.Unlock();
+                return waited && run.Wait(5000);
+            };
+            setRois();
+
+            // A draw stopped at a layer it waits for: rebuilding the layers waits until the draw is done.
+            IBitmapLayer drawn = layer("activeOrFinished");
+            drawn.Lock();
+            Task draw = Task.Factory.StartNew(() => typeof(RoiProcessingControl).GetMethod("UpdateBitmap", flags).Invoke(map, null), TaskCreationOptions.LongRunning);
+            Thread.Sleep(500);
+            Assert.True(waitsFor(drawn, setRois));
+            Assert.True(draw.Wait(5000));
+
+            // Clearing the overlay and disposing the map free the overlay layer's bitmap only when no draw holds it.
+            map.SetOverlayBitmap(new Bitmap(8, 8));
+            IBitmapLayer overlay = layer("overlayBitmapLayer");
+            overlay.Lock();
+            Assert.True(waitsFor(overlay, map.ClearOverlay));
+            overlay.Lock();
+            Assert.True(waitsFor(overlay, map.Dispose));
         }
 
         private static IEnumerable<T> Find<T>(Control parent) where T : Control

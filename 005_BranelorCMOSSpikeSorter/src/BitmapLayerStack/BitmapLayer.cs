@@ -103,10 +103,12 @@ namespace Branelor.CMOS.SpikeSorter.BitmapLayerStack
         /// </summary>
         public void Dispose()
         {
+            // Taken like in SetBitmap, so a concurrent draw never uses the freed bitmap.
+            Lock();
             IsDisposed = true;
             bitmap?.Dispose();
-            // Disposing the event while another thread waits in Lock makes that wait fail.
-            accessLock?.Dispose();
+            // Released, not disposed: a thread already waiting in Lock would wait forever.
+            Unlock();
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 		private UnitLayer unitLayer;
 
 		private Task updateThread;
-		private volatile bool initInProgress;
+		private readonly object renderLock = new object();
 		private volatile bool halt;
 		private volatile bool updateBitmap;
 
@@ -94,7 +94,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 
 		private void UpdateBitmap()
 		{
-			if (this.pictureBoxRois == null || this.layeredBitmap == null || this.initInProgress ||
+			if (this.pictureBoxRois == null || this.layeredBitmap == null ||
 				this.layeredBitmap.IsDisposed)
 			{
 				return;
@@ -103,6 +103,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 			// A new bitmap is rendered off-screen each pass and then swapped in, so the PictureBox
 			// never shows a half-drawn frame.
 			var swapBitmap = new Bitmap(this.pictureBoxRois.Width, this.pictureBoxRois.Height);
+			lock (this.renderLock)
 			using (var g = Graphics.FromImage(swapBitmap))
 			{
 				this.layeredBitmap.DrawToGraphics(g);
@@ -210,7 +211,10 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 
 		public void ClearOverlay()
 		{
+			// The overlay layer may still hold this bitmap, so it is freed under the layer's lock.
+			this.overlayBitmapLayer?.Lock();
 			this.overlayBitmap?.Dispose();
+			this.overlayBitmapLayer?.Unlock();
 			this.overlayBitmap = null;
 
 			if (this.overlayBitmapLayer != null)
@@ -235,9 +239,9 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 			this.rois = rois;
 			this.meaSettings = meaSettings;
 
-			// While set, the update loop skips drawing, because the layer fields below are
+			// The update loop draws under this lock, because the layers below are disposed and
 			// replaced one by one and would be seen half-built.
-			this.initInProgress = true;
+			System.Threading.Monitor.Enter(this.renderLock);
 
 			// roiInfos keeps the order of rois, so an index into rois also indexes roiInfos in
 			// SelectRoi and the ShowRoiProcessing methods.
@@ -323,7 +327,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 			UpdateRoiMapSize();
 			this.updateBitmap = true;
 
-			this.initInProgress = false;
+			System.Threading.Monitor.Exit(this.renderLock);
 
 			return this.roiInfos;
 		}

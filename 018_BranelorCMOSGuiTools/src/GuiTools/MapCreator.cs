@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Threading;
 using Branelor.CMOS.Tools;
 using Branelor.DataStream;
 using IxvoVex;
@@ -78,6 +79,8 @@ namespace Branelor.CMOS.GuiTools
         private const int renderScale = 4;
 
         private readonly object sync = new object();
+        private readonly SynchronizationContext viewContext = SynchronizationContext.Current;
+        private readonly Thread viewThread = Thread.CurrentThread;
         private readonly IxvoVex.MapCreator map;
         private readonly MapCreatorProperty property;
         private Frame chipRegion;
@@ -89,7 +92,8 @@ namespace Branelor.CMOS.GuiTools
         private string lastColorKey;
 
         /// <summary>
-        /// Raised with every map that <see cref="Work"/> makes, on the calling thread.
+        /// Raised with every map that <see cref="Work"/> makes: through the context of the thread that
+        /// made this creator when it had one (the views' UI thread), else on the calling thread.
         /// </summary>
         public event Action<DataEventArgs> EvtData;
 
@@ -159,6 +163,18 @@ namespace Branelor.CMOS.GuiTools
         /// nothing without a chip region or without packets.
         /// </summary>
         public void Work(Dictionary<int, RawDataPacket<int>> packets)
+        {
+            // libgdiplus does not stand two threads drawing at once, so a worker thread's map is
+            // drawn through the context of the thread that made this creator (the views' UI thread).
+            if (viewContext != null && Thread.CurrentThread != viewThread)
+            {
+                viewContext.Send(state => MakeMap(packets), null);
+                return;
+            }
+            MakeMap(packets);
+        }
+
+        private void MakeMap(Dictionary<int, RawDataPacket<int>> packets)
         {
             DataEventArgs args;
             lock (sync)

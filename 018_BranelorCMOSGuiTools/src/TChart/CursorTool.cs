@@ -97,6 +97,12 @@ namespace Branelor.TChart.FastLine
         /// </summary>
         public void SetCursorX(int id, long xValue)
         {
+            // Moving the cursor redraws the chart, so a worker thread's call runs on the view's UI thread.
+            if (owner.InvokeRequired)
+            {
+                owner.Invoke(new Action<int, long>(SetCursorX), id, xValue);
+                return;
+            }
             if (!cursors.TryGetValue(id, out Steema.TeeChart.Tools.CursorTool cursor))
             {
                 return;
