@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
+using Branelor.AnalysisTree;
 using Branelor.CMOS.Base;
+using Branelor.CMOS.SummaryTool;
 using CMOS_MEA_Tools;
 using RecordingStandIn;
 using Xunit;
@@ -93,6 +97,42 @@ namespace CMOSMEATools.Tests
             Assert.True(loaded.FilterTool.On && loaded.SpikeExplorerTool.On);
             Assert.Equal(spikes, Spikes(loaded.SpikeExplorerTool.OutSpikeData));
             Assert.Equal(summary, Spikes(loaded.SummaryTool.OutSpikeData));
+        }
+
+        [Fact]
+        public async Task ResultLoadedInTheSameSessionKeepsTheNetworkExplorersUnitsFromTheSorter()
+        {
+            var control = NewControl();
+            await control.OpenDataFile(await Info(Record("rec.cmcr")));
+            // Clicks in the summary's tool tree: filter, sorter, and the network node twice, from the spike explorer to the sorter.
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var tree = (AnalysisTree)typeof(SummaryView).GetProperty("InstrumentTree", flags).GetValue(control.SummaryTool.View);
+            foreach (var tool in new[] { SummaryTool.enTool.Filter, SummaryTool.enTool.SpikeSorter, SummaryTool.enTool.NetworkExplorer, SummaryTool.enTool.NetworkExplorer })
+            {
+                var node = tree.Root.Map(n => n, false, false).First(n => n.ID == (int)tool);
+                typeof(SummaryView).GetMethod("OnInstrumentTreeEvtNodeClicked", flags).Invoke(control.SummaryTool.View, new object[] { tree, new AnalysisTree.NodeClickedEventArgs(node, MouseButtons.Left) });
+            }
+            // The sorter reads the filter's settings on the thread of the filter's view: made on this thread, which pumps
+            // its messages while the program works, up to the close at the end.
+            var window = control.FilterTool.View.Handle;
+            Action<Task> pump = run => { while (!run.Wait(10)) Application.DoEvents(); };
+            try
+            {
+                pump(control.StartStopProcessFile());
+                var units = control.NetworkExplorerTool.OutStaData.Keys.OrderBy(k => k).ToList();
+                Assert.NotEmpty(units);
+
+                string result = Path.Combine(dir, "rec." + FileExtensions.ToolResults);
+                pump(control.SaveResults(result));
+                pump(control.OpenDataFile(Info(result).Result));
+                Assert.Empty(errors);
+                Assert.True(control.NetworkExplorerTool.On && !control.SpikeExplorerTool.On);
+                Assert.Equal(units, control.NetworkExplorerTool.OutStaData.Keys.OrderBy(k => k));
+            }
+            finally
+            {
+                pump(Task.Run(() => control.Finish()));
+            }
         }
 
         [Fact]

@@ -323,6 +323,12 @@ namespace CMOS_MEA_Tools
       {
         try
         {
+          // A result file's tools load with the network explorer unconnected, so that the sorter's load does not clear its
+          // STAs; SetToolStatesAfterOpen connects it to its saved source afterwards.
+          if (fileInfo.FileType == CmosFileParser.FileInfo.enFileType.ResultFile)
+          {
+            NetworkExplorerTool.InTimeStampData = null;
+          }
           ResultTuple loadToolResult = LoadToolsFromH5File();
           if (!loadToolResult.IsOK())
           {

@@ -263,7 +263,7 @@ namespace Branelor.CMOS.NetworkExplorer
         {
             set
             {
-                if (value == null && inTimeStampData != null)
+                if (inTimeStampData != null)
                 {
                     Settings.NetworkExplorer.InTimeStampDataSource = new Hdf5.FileIO.Identifier();
                     inTimeStampData.EvtState -= OnInTimeStampDataEvtState;
