@@ -112,9 +112,12 @@ namespace CMOSMEATools.Tests
                 var node = tree.Root.Map(n => n, false, false).First(n => n.ID == (int)tool);
                 typeof(SummaryView).GetMethod("OnInstrumentTreeEvtNodeClicked", flags).Invoke(control.SummaryTool.View, new object[] { tree, new AnalysisTree.NodeClickedEventArgs(node, MouseButtons.Left) });
             }
-            // The sorter reads the filter's settings on the thread of the filter's view: made on this thread, which pumps
-            // its messages while the program works, up to the close at the end.
-            var window = control.FilterTool.View.Handle;
+            // The sorter reads the filter's settings on the thread of the filter's view and shows its progress on its own:
+            // their windows are made on this thread, which pumps their messages while the program works, up to the close.
+            Action<System.Windows.Forms.Control> make = null;
+            make = view => { var window = view.Handle; foreach (System.Windows.Forms.Control child in view.Controls) make(child); };
+            make(control.FilterTool.View);
+            make(control.SpikeSorterTool.View);
             Action<Task> pump = run => { while (!run.Wait(10)) Application.DoEvents(); };
             try
             {
