@@ -485,7 +485,8 @@ namespace CMOS_MEA_Tools
 		//	it is done processing.
 		private async Task RefreshFileList()
 		{
-			scanCancellationTokenSource = new CancellationTokenSource();
+			CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+			scanCancellationTokenSource = cancellationTokenSource;
 			Task task = Task.Run(delegate
 			{
 				ScanFolderAndPopulateGrid();
@@ -498,7 +499,7 @@ namespace CMOS_MEA_Tools
 			UpdateStartStopSelectAll();
 			// The token source is disposed only after the scan and the detail pass have both
 			// returned.
-			scanCancellationTokenSource.Dispose();
+			cancellationTokenSource.Dispose();
 		}
 
 		//	This function runs in an alternate thread. First populate the list with the files
@@ -508,10 +509,11 @@ namespace CMOS_MEA_Tools
 		{
 			// The bound list and the path-to-view map are rebuilt on every scan. Rows are added
 			// only through Populate, which marshals to the UI thread.
-			rawFileList.Clear();
+			CancellationToken cancelToken = scanCancellationTokenSource.Token;
+			Invoke(new Action(rawFileList.Clear));
 			Dictionary<string, CmosFileParser.FileInfo> dictionary = new Dictionary<string, CmosFileParser.FileInfo>();
 			fileViews = new Dictionary<string, BatchRawFileView>();
-			ScanInputFolderByExtension(batchOrganizer.Settings.InputPath, batchOrganizer.Settings.SearchInputPathRecursively, scanCancellationTokenSource.Token, dictionary);
+			ScanInputFolderByExtension(batchOrganizer.Settings.InputPath, batchOrganizer.Settings.SearchInputPathRecursively, cancelToken, dictionary);
 			// This shares the updateSettings lock with UpdateOutputPaths and
 			// UpdateStartStopSelectAll, so selection counts and output paths never read a
 			// half-replaced file set.
@@ -521,7 +523,7 @@ namespace CMOS_MEA_Tools
 			}
 			// After a cancel, the organizer still receives the scanned files, but no grid rows are
 			// created for them.
-			if (!scanCancellationTokenSource.Token.IsCancellationRequested)
+			if (!cancelToken.IsCancellationRequested)
 			{
 				Populate(batchOrganizer.FileInfo.ToDictionary((KeyValuePair<string, BatchAnalysis.FileInfo> k) => k.Key, (KeyValuePair<string, BatchAnalysis.FileInfo> v) => v.Value));
 			}
@@ -531,7 +533,7 @@ namespace CMOS_MEA_Tools
 			// at a time.
 			CloseBusyDialog();
 
-			ScanInputFolder(batchOrganizer.Settings.InputPath, batchOrganizer.Settings.SearchInputPathRecursively, scanCancellationTokenSource.Token);
+			ScanInputFolder(batchOrganizer.Settings.InputPath, batchOrganizer.Settings.SearchInputPathRecursively, cancelToken);
 		}
 
 		//	Iteratively scan for specific file extensions.
@@ -597,9 +599,7 @@ namespace CMOS_MEA_Tools
 				//	Check whether this "file" is really there. If not, remove it from the list of known files.
 				if (item.RawDataFileDetails == null)
 				{
-					BatchRawFileView view = fileViews[item.FullPath];
-					rawFileList.Remove(view);
-					fileViews.Remove(item.FullPath);
+					RemoveEntry(item.FullPath);
 					batchOrganizer.RemoveFileInfo(item.FullPath);
 				}
 				//	Update the details of files already in our collection.
@@ -608,6 +608,23 @@ namespace CMOS_MEA_Tools
 					batchOrganizer.UpdateFileInfo(item.FullPath, BatchAnalysis.FileInfo.FromInfo(item));
 					UpdateEntry(item.FullPath);
 				}
+			}
+		}
+
+		private delegate void DelegateRemoveEntry(string entryKey);
+
+		private void RemoveEntry(string entryKey)
+		{
+			if (InvokeRequired)
+			{
+				Invoke(new DelegateRemoveEntry(RemoveEntry), new object[] { entryKey });
+				return;
+			}
+			BatchRawFileView view;
+			if (fileViews.TryGetValue(entryKey, out view))
+			{
+				rawFileList.Remove(view);
+				fileViews.Remove(entryKey);
 			}
 		}
 
