@@ -297,6 +297,7 @@ namespace CMOS_MEA_Tools
 
             // Each refresh gets a fresh token source, so a cancel from an earlier busy dialog does
             // not stop this scan.
+            scanCancellationTokenSource?.Cancel();
             scanCancellationTokenSource?.Dispose();
             scanCancellationTokenSource = new CancellationTokenSource();
             var fileExtension = "";
@@ -332,17 +333,21 @@ namespace CMOS_MEA_Tools
         /// </summary>
         private void ScanFolderAndPopulateGrid(string fileExtension, CmosFileParser.FileInfo.enFileType type)
         {
-            rawFileList.Clear();
-            resultFileList.Clear();
+            var cancelToken = scanCancellationTokenSource.Token;
+            Invoke((MethodInvoker)delegate
+            {
+                rawFileList.Clear();
+                resultFileList.Clear();
+            });
             var files = new Dictionary<string, CmosFileParser.FileInfo>();
             fileViews = new Dictionary<string, FileViewBase>();
             if (Settings.ScanByExtension)
             {
-                ScanInputFolderByExtension(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, scanCancellationTokenSource.Token, type, files);
+                ScanInputFolderByExtension(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, cancelToken, type, files);
             }
             else
             {
-                ScanInputFolder(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, scanCancellationTokenSource.Token, files);
+                ScanInputFolder(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, cancelToken, files);
             }
 
             // fileInfos is swapped as a whole under the lock, so readers see either the old or the
@@ -355,7 +360,7 @@ namespace CMOS_MEA_Tools
 
             // After a cancel, the grid stays empty even though fileInfos was replaced, and the
             // open button follows the count of what was found.
-            if (!scanCancellationTokenSource.Token.IsCancellationRequested)
+            if (!cancelToken.IsCancellationRequested)
             {
                 Populate();
             }
@@ -370,7 +375,7 @@ namespace CMOS_MEA_Tools
             {
                 // It is passed the published fileInfos, not the local dictionary, so the
                 // replacement and removal of entries are visible to the UI.
-                ScanInputFolder(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, scanCancellationTokenSource.Token, fileInfos);
+                ScanInputFolder(fileExtension, Settings.InputPath, Settings.SearchInputPathRecursively, cancelToken, fileInfos);
             }
 
         }
@@ -495,6 +500,8 @@ namespace CMOS_MEA_Tools
 
                 // A file without raw data file details counts as unreadable, so it is removed from
                 // the grid, the view map and the file dictionary.
+                Invoke((MethodInvoker)delegate
+                {
                 if (info.RawDataFileDetails == null)
                 {
                     FileViewBase view;
@@ -527,6 +534,7 @@ namespace CMOS_MEA_Tools
                         files[info.FullPath] = info;
                     }
                 }
+                });
             }
         }
 
@@ -688,8 +696,6 @@ namespace CMOS_MEA_Tools
             {
                 if (selected.FileType == CmosFileParser.FileInfo.enFileType.ResultFile)
                 {
-                    if (!selected.HasRawData)
-                    {
                         if (selected.HasRawData)
                         {
                             if (!await CmosFileParser.CheckRawDataLinkGuid(selected.RawDataLinkLocation, selected.RawDataGuid)
@@ -721,7 +727,6 @@ namespace CMOS_MEA_Tools
                                 return;
                             }
                         }
-                    }
                 }
                 DialogResult = DialogResult.OK;
                 FileName = selected.FullPath;
