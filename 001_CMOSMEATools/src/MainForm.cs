@@ -65,7 +65,7 @@ namespace CMOS_MEA_Tools
             }
 
             _ = control.CheckLoadFileFromCommandLine();
-            Task.Run(CheckForUpdate);
+            _ = CheckForUpdate();
         }
 
 		#region Menu Handling
@@ -812,8 +812,9 @@ namespace CMOS_MEA_Tools
                     // No browser in the registry (Mono on Linux): the desktop's opener.
                     return "xdg-open";
                 }
-                urlAssociation = (string)sk.GetValue(null, null);
-                urlAssociation = urlAssociation.Split('"')[1];
+                string command = sk.GetValue(null, null) as string ?? string.Empty;
+                string[] parts = command.Split('"');
+                urlAssociation = parts.Length > 1 ? parts[1] : command.Trim().Split(' ')[0];
             }
 
             string userChoiceLocation = @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice";
