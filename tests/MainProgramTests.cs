@@ -199,6 +199,28 @@ namespace CMOSMEATools.Tests
         }
 
         [Fact]
+        public async Task SegmentWiseRunAdvancesTheTotalProgressPerSegment()
+        {
+            var reader = new Branelor.CMOS.FileIO.Reader();
+            await Task.Run(() => reader.OpenFile(Record("rec.cmcr"), true));
+            var totals = new List<int>();
+            // What the configurator builds for a whole-range run with the progress from 0 to 100, in 4 segments.
+            var analysis = new SegmentWiseAnalysisSettings
+            {
+                RawDataReader = reader, From = 0, To = 1000000, Interval = 250000,
+                TotalProgressStartPercentage = 0, TotalProgressStopPercentage = 100,
+                TotalProgressHandler = new Progress<int>(p => { lock (totals) totals.Add(p); }),
+            };
+            await analysis.CreateRunner().RunAsync();
+            reader.CloseFile();
+            // Progress<T> reports on the thread pool.
+            for (int i = 0; i < 500 && totals.Count < 4; i++)
+                await Task.Delay(10);
+            lock (totals)
+                Assert.Equal(new[] { 0, 25, 50, 75 }, totals.OrderBy(p => p));
+        }
+
+        [Fact]
         public async Task OpeningAFileThatIsNoRecordingReportsTheError()
         {
             var control = NewControl();

@@ -123,11 +123,10 @@ namespace CMOS_MEA_Tools
         /// <returns>The percentage between range</returns>
         private int TotalPercentDone(long currentTime)
         {
-            // The step uses integer division: 100 divided by the width of the range. For example,
-            // with start 0 and stop 50 the step is 2, and at 30000 µs of a 100000 µs Duration the
-            // result is 0 + 30000*2/100000 = 0. Equal start and stop percentages divide by zero.
+            // The step is the width of the range. For example, with start 0 and stop 50, at
+            // 30000 µs of a 100000 µs Duration the result is 0 + 30000*50/100000 = 15.
             return settings.TotalProgressStartPercentage + (int)(currentTime *
-                       (100 / (settings.TotalProgressStopPercentage - settings.TotalProgressStartPercentage)) /
+                       (settings.TotalProgressStopPercentage - settings.TotalProgressStartPercentage) /
                        settings.Duration);
         }
     }
