@@ -27,6 +27,7 @@ namespace Branelor.Hdf5.FileIO
 
         internal void Write<T>(DataSegment<T> segment) where T : struct
         {
+            sizeT = GetSegmentDataTypeSize();
             dataset.WriteToBuffer(ToArray(segment, sizeT), 1);
         }
 
@@ -115,9 +116,8 @@ namespace Branelor.Hdf5.FileIO
             start += 8;
 
             var analogs = new Dictionary<int, T[]>();
-            // The loop stops once the offset reaches segmentSize, so the time stamp and keys count
-            // against that same limit.
-            while (start < segmentSize)
+            // The loop stops once the offset reaches the end of the record.
+            while (start < array.Length)
             {
                 int analogId = BitConverter.ToInt32(array, start);
                 start += 4;
