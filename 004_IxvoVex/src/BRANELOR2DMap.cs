@@ -379,7 +379,8 @@ namespace IxvoVex
 
                 // Draw vector field.
                 if (thereIsData && ArrowMap == enMapArrow.Gradient)
-                    DrawArrows(dataInterpolatedValues, Color.Black, mapSize.ElectrodeGridOffset, gr);
+                    DrawArrows(dataInterpolatedValues, Color.Black,
+                        new Point(mapSize.Border.X - mapSize.ClipColorMap.X, mapSize.Border.Y - mapSize.ClipColorMap.Y), gr);
 
                 if (thereIsData && (ShowElectrodeMarker || ShowElectrodeLabels || ShowElectrodeValues))
                     AddElectrodesToBitmap(mapSize, gr);
@@ -392,6 +393,7 @@ namespace IxvoVex
                     DrawTimeStamp(timeStamp, ShowTimeStamp, mapSize.Total.Width / 2, mapSize.Total.Height - TimeStampRegionHeight, gr);
             }
 
+            bmCM.Dispose();
             return bm;
         }
 
@@ -825,6 +827,19 @@ namespace IxvoVex
             int drawX = electrodeGridTopLeft.X + electrodeDistance.X * electrode.Column - shift;
             int drawY = electrodeGridTopLeft.Y + electrodeDistance.Y * electrode.Row - shift;
 
+            if (DrawOuterRegions)
+            {
+                drawX -= electrodeDistance.X;
+                drawY -= electrodeDistance.Y;
+
+                if (ScaleSize % 2 == 0 || DrawBorder)
+                {
+                    // to fix rounding errors
+                    drawX--;
+                    drawY--;
+                }
+            }
+
             var r = new Rectangle(drawX, drawY, electrodeDiameter, electrodeDiameter);
 
             gr.DrawEllipse(new Pen(Color.Black, 2), r);
@@ -928,7 +943,9 @@ namespace IxvoVex
             GradientInfo gradientInfo = Gradient.Compute(data, arrowCenterPoints);
 
             // The longest gradient is scaled to 30 pixels and every other arrow in proportion. A
-            // zero maximum makes this factor infinite.
+            // zero maximum draws no arrows.
+            if (!(gradientInfo.MaxVectorLength > 0))
+                return;
             double scaleFactor = 30 / gradientInfo.MaxVectorLength;
 
             for (int r = 0; r < gradientInfo.Rows; r++)
