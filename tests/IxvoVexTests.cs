@@ -131,5 +131,24 @@ namespace CMOSMEATools.Tests
             Assert.All(bestPixels, p => Assert.True(Math.Abs(p.X - 100) <= 20 && Math.Abs(p.Y - 60) <= 20, p.ToString()));
             Assert.Equal(palette[0], map.GetPixel(20, 20));   // sensor 0 holds the smallest value
         }
+
+        [Fact]
+        public void ColorMapLegendOfACustomMapIsCreatedForConstantData()
+        {
+            // Constant data: Min equals Max, with a custom map of three ranges.
+            var property = new MapCreatorProperty(enMapParameter.Count);
+            property.ElectrodeGridRows = 3;
+            property.ScaleFactor = 40;
+            var custom = new CustomColorMap();
+            custom.AddColorDefinition(new CustomColorConstant(Color.Blue, 1));
+            custom.AddColorDefinition(new CustomColorConstant(Color.Green, 2));
+            custom.AddColorDefinition(new CustomColorConstant(Color.Red, 1));
+            property.CustomMapColors = custom;
+            property.ColorMap = enMapColor.Custom;
+            property.Min = property.Max = 5;
+
+            using (Bitmap legend = ColorMapLegend.Create(property))
+                Assert.Equal(property.MapHeight, legend.Height);
+        }
     }
 }

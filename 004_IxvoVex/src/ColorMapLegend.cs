@@ -26,7 +26,7 @@ namespace IxvoVex
       value2Label.Add(property.Min, GetLabel(property.Min, property.MapParameter));
 
       double label = (double)property.Min;
-      if (property.ColorMap == enMapColor.Custom)
+      if (property.ColorMap == enMapColor.Custom && property.Max != property.Min)
       {
         // Value span covered by one shade of the custom definition. Example: Min 0, Max 100 and 50
         // shades in total give 2 per shade, so a range with Ratio 10 moves the label by 20.
