@@ -164,15 +164,22 @@ namespace IxvoVex {
                     throw new System.FieldAccessException("Cannot read CustomColorMap");
                 }
 
-                // Clearing happens only after the element name and version check pass, so a file
-                // with a wrong root leaves the current definition untouched.
-                ClearColorDefinition();
-
                 int count = int.Parse(reader.GetAttribute("Count"));
+                List<CustomColorBase> readDefinitions = new List<CustomColorBase>();
 
                 for (int i = 0; i < count; i++) {
                     CustomColorBase colorDef = CustomColorBase.CreateFromFile(reader);
-                    
+                    if (colorDef == null) {
+                        throw new System.FieldAccessException("Cannot read CustomColorMap");
+                    }
+                    readDefinitions.Add(colorDef);
+                }
+
+                // Clearing happens only after the whole element has been read, so a file that
+                // fails to read leaves the current definition untouched.
+                ClearColorDefinition();
+
+                foreach (CustomColorBase colorDef in readDefinitions) {
                     AddColorDefinition(colorDef);
                 }
 

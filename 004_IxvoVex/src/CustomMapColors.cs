@@ -82,7 +82,7 @@ namespace IxvoVex
       }
       catch (System.Exception)
       {
-
+        result = null;
       }
 
       return result;
