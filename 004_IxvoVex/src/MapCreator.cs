@@ -508,13 +508,15 @@ namespace IxvoVex {
             { 
                 synchron = value;
                 // Switching to synchronous mode only signals the worker to stop and does not wait
-                // for it. Switching to asynchronous mode creates the thread but leaves starting it
-                // to CreateAsynchron.
+                // for it. Switching to asynchronous mode keeps a worker that is still alive, or else
+                // creates the thread but leaves starting it to CreateAsynchron.
                 if (synchron) {
                     runningThread = false;
                 } else {
                     runningThread = true;
-                    processData = new Thread(ProcessDataFunction);
+                    if (processData == null || !processData.IsAlive) {
+                        processData = new Thread(ProcessDataFunction);
+                    }
                 }
             } 
         }
