@@ -26,6 +26,8 @@ namespace IxvoVex
 
     private Thread workerThread;
 
+    private readonly object renderLock = new object();
+
     public event StateEventHandler EvtState;
 
     public long ConversionFactor { get; set; }
@@ -74,7 +76,10 @@ namespace IxvoVex
       long to = this.property.To;
       long sampleInterval = this.property.SampleInterval;
 
-      this.mapCreator.Update();
+      lock (this.renderLock)
+      {
+        this.mapCreator.Update();
+      }
 
 
       // To is excluded. From 0, To 5 and interval 2 give t = 0, 2, 4.
@@ -88,20 +93,29 @@ namespace IxvoVex
           continue;
         }
 
-        Dictionary<int, int> data = this.buffer.Get(this.ProcessDataChIDs, t);
-
-        Dictionary<int, long> dataProcessed = new Dictionary<int, long>();
-        Dictionary<int, long> X = new Dictionary<int, long>();
-
-        foreach (KeyValuePair<int, int> channelData in data)
+        lock (this.renderLock)
         {
-          // Each raw int is scaled into a long. A value of 250 with ConversionFactor 4 gives 1000.
-          dataProcessed.Add(channelData.Key, channelData.Value * this.ConversionFactor);
+          // A newer StartMovie has replaced this worker; end this run.
+          if (this.workerThread != Thread.CurrentThread)
+          {
+            break;
+          }
+
+          Dictionary<int, int> data = this.buffer.Get(this.ProcessDataChIDs, t);
+
+          Dictionary<int, long> dataProcessed = new Dictionary<int, long>();
+          Dictionary<int, long> X = new Dictionary<int, long>();
+
+          foreach (KeyValuePair<int, int> channelData in data)
+          {
+            // Each raw int is scaled into a long. A value of 250 with ConversionFactor 4 gives 1000.
+            dataProcessed.Add(channelData.Key, channelData.Value * this.ConversionFactor);
+          }
+
+          this.mapCreator.Create(t, this.ShowChIDs, dataProcessed, X);
+
+          t += sampleInterval;
         }
-
-        this.mapCreator.Create(t, this.ShowChIDs, dataProcessed, X);
-
-        t += sampleInterval;
       }
 
       this.NotifyState(enTask.CreateMovie, enTaskState.Finished);
