@@ -47,7 +47,7 @@ namespace Branelor.CMOS.SpikeSorter.Caching
                 {
                     // Without the flag, any existing file at this path is rewritten as an empty
                     // mat-file and every previously stored matrix is forgotten.
-                    using (var fs = File.Open(matFileName, FileMode.OpenOrCreate))
+                    using (var fs = File.Open(matFileName, FileMode.Create))
                         Formatter.FormatFileUncompressed(fs, new List<MatlabMatrix>());
                     // The index starts empty here, so each later write appends a new matrix
                     // instead of overwriting one.
