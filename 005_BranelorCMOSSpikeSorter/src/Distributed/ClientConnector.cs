@@ -29,8 +29,8 @@ namespace Branelor.CMOS.SpikeSorter.Distributed {
         }
 
         public void Start() {
-            // Cancelling the old source ends running accept loops after their next connection
-            // attempt.
+            // Running accept loops check the current source, so they keep accepting under the new
+            // one.
             cts?.Cancel();
             cts = new CancellationTokenSource();
             if (currentPipeServer == null) {
@@ -46,32 +46,43 @@ namespace Branelor.CMOS.SpikeSorter.Distributed {
         /// server after each connection so the next worker can connect.
         /// </summary>
         private async void DoPipeConnection(CancellationToken token) {
+            var result = enConnectionResult.Failed;
             do {
-                // Both loops share nextId; Interlocked keeps IDs distinct, though the value is
-                // read again after the increment.
-                Interlocked.Increment(ref nextId);
-                ClientCommunicator com = new ClientCommunicator(nextId);
+                // Both loops share nextId; Interlocked keeps IDs distinct, and the value it returns
+                // is the one used.
+                int id = Interlocked.Increment(ref nextId);
+                ClientCommunicator com = new ClientCommunicator(id);
                 var config = new PipeServerConfig("CMOS-MEA-Tools", "AldaTroIn", "AldaTroOut", -1);
                 currentPipeServer = new PipeServer(com, config);
                 currentPipeServer.EvtState += OnServerState;
-                var result = await currentPipeServer.Start(".");
+                result = await currentPipeServer.Start(".");
 
                 if (result == enConnectionResult.Success) {
                     // Pipe clients start Idle, while TCP clients keep the SortingClient default
                     // state.
                     var client = new SortingClient(com, currentPipeServer) { State = SortingClient.enState.Idle };
-                    clients.Add(com.ID, client);
+                    lock (clients) {
+                        clients.Add(com.ID, client);
+                    }
                     EvtClientConnected?.Invoke(this, new ClientConnectionEventArgs(client, true));
                 }
-            } while (!token.IsCancellationRequested);
-            ClosePipeServer();
+            } while (!cts.IsCancellationRequested);
+            if (result == enConnectionResult.Success) {
+                currentPipeServer = null;
+            }
+            else {
+                ClosePipeServer();
+            }
         }
 
         private void OnServerState(object sender, ProcessCommunication.StateEventArgs e) {
             if (e.State == ProcessCommunication.enState.Disconnected) {
                 // The client is found by its server object, because each connection has its own
                 // server.
-                var client = clients.Values.FirstOrDefault(x => ReferenceEquals(x.Server, sender));
+                SortingClient client;
+                lock (clients) {
+                    client = clients.Values.FirstOrDefault(x => ReferenceEquals(x.Server, sender));
+                }
                 if (client != null) {
                     client.State = SortingClient.enState.Disconnected;
                     EvtClientDisconnected?.Invoke(this, new ClientConnectionEventArgs(client, false));
@@ -79,31 +90,42 @@ namespace Branelor.CMOS.SpikeSorter.Distributed {
                     // The client is removed here, so Finish never reaches a worker that has
                     // disconnected.
                     client.Server.Dispose();
-                    clients.Remove(client.ID);
+                    lock (clients) {
+                        clients.Remove(client.ID);
+                    }
                 }
             }
         }
 
         private async void DoTcpConnection(CancellationToken token) {
+            var result = enConnectionResult.Failed;
             do {
-                Interlocked.Increment(ref nextId);
-                ClientCommunicator com = new ClientCommunicator(nextId);
+                int id = Interlocked.Increment(ref nextId);
+                ClientCommunicator com = new ClientCommunicator(id);
                 var config = new TcpServerConfig("CMOS-MEA-Tools", 56999);
                 currentTcpServer = new TCPServer(com, config);
                 currentTcpServer.EvtState += OnServerState;
-                var result = await currentTcpServer.Start(IPAddress.Any.ToString());
+                result = await currentTcpServer.Start(IPAddress.Any.ToString());
 
                 if (result == enConnectionResult.Success) {
-                    clients.Add(com.ID, new SortingClient(com, currentTcpServer));
-                    EvtClientConnected?.Invoke(this, new ClientConnectionEventArgs(clients[com.ID], true));
+                    var client = new SortingClient(com, currentTcpServer);
+                    lock (clients) {
+                        clients.Add(com.ID, client);
+                    }
+                    EvtClientConnected?.Invoke(this, new ClientConnectionEventArgs(client, true));
                 }
                 else if (result == enConnectionResult.Failed) {
                     CloseTcpServer();
                     EvtConnectionError?.Invoke(this, new ErrorEventArgs("Error setting up TCP connection: Port already in use?"));
                     return;
                 }
-            } while (!token.IsCancellationRequested);
-            CloseTcpServer();
+            } while (!cts.IsCancellationRequested);
+            if (result == enConnectionResult.Success) {
+                currentTcpServer = null;
+            }
+            else {
+                CloseTcpServer();
+            }
         }
 
         public void Stop() {
@@ -114,7 +136,11 @@ namespace Branelor.CMOS.SpikeSorter.Distributed {
             cts?.Cancel();
             // A copy of the values is iterated, because disconnect handling removes entries from
             // the dictionary.
-            foreach (var client in clients.Values.ToList()) {
+            List<SortingClient> current;
+            lock (clients) {
+                current = clients.Values.ToList();
+            }
+            foreach (var client in current) {
                 if (client != null) {
                     if (client.Server?.IsConnected == true) {
                         client.Server.Close(true);
