@@ -68,7 +68,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
                 // shared with the next segment in endFrame. This keeps two tasks from clearing the
                 // same samples in source.Data.
                 bool[] startFrame = from[i] > 0 ? source.Get(from[i]) : null;
-                bool[] endFrame = to[i] < nSamp ? source.Get(to[i]) : null;
+                bool[] endFrame = to[i] < nSamp ? source.Get(to[i] - 1) : null;
                 ccSegments[i] = DetectComponents(source, pf, from[i], to[i], startFrame, endFrame);
             });
             List<ConnectedComponent> ccs;
@@ -115,7 +115,18 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
                 localQueue.Enqueue(pos);
                 // The seed is cleared at once so it cannot be found again as a seed or as a
                 // neighbour.
-                source.Data[pos.Index] = false;
+                if (pos.Time == timeStart && startFrame != null)
+                {
+                    startFrame[pos.Index % ((long)nChanX * nChanY)] = false;
+                }
+                else if (pos.Time == timeEnd - 1 && endFrame != null)
+                {
+                    endFrame[pos.Index % ((long)nChanX * nChanY)] = false;
+                }
+                else
+                {
+                    source.Data[pos.Index] = false;
+                }
 
                 while (localQueue.Count > 0)
                 {
@@ -130,7 +141,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
                     {
                         cc.OnLeftFace = true;
                     }
-                    if (localPos.Time == timeEnd)
+                    if (localPos.Time == timeEnd - 1)
                     {
                         cc.OnRightFace = true;
                     }
@@ -172,7 +183,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
                     startFrame[sensorIndex] = false;
                 }
             }
-            else if (neighbour.Time == timeEnd && endFrame != null)
+            else if (neighbour.Time == timeEnd - 1 && endFrame != null)
             {
                 long sensorIndex = neighbour.Index % sensors;
                 if (endFrame[sensorIndex])
@@ -244,7 +255,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
                         return pf.CreatePoint(current1D);
                     }
                 }
-                else if (currentTime == timeEnd && endFrame != null)
+                else if (currentTime == timeEnd - 1 && endFrame != null)
                 {
                     if (endFrame[currentSensorIndex]) // is true
                     {
