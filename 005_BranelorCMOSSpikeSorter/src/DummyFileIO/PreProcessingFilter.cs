@@ -33,7 +33,7 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
             // the mean becomes 4.
             double avg = FilterMath.Mean(source);
             double sdev = FilterMath.Std(source, avg);
-            double sdevInv = 1.0 / (sdev);
+            double sdevInv = sdev > 0.0 ? 1.0 / (sdev) : 0.0;
 
             for (int i = 0; i < source.Length; ++i)
             {
