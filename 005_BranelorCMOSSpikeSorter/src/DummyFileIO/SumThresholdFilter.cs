@@ -72,22 +72,22 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO {
         }
 
         /// <summary>
-        /// The window is clipped at each border by the amount it would overhang; with nRow 2 at row
+        /// The window is clipped at each border by the amount it would overhang; with nCol 2 at row
         /// 0 the row count is 5 - 2 = 3.
         /// </summary>
         private int GetNumNeighbourChannels(int row, int col, int[] dims) {
-            int topDev = row - nRow;
+            int topDev = row - nCol;
             int topOffset = topDev < 0 ? topDev : 0;
-            int bottomDev = dims[1] - row - nRow - 1;
+            int bottomDev = dims[1] - row - nCol - 1;
             int bottomOffset = bottomDev < 0 ? bottomDev : 0;
-            int numNeighbourChannelRows = (2 * nRow + 1) + topOffset + bottomOffset;
+            int numNeighbourChannelRows = (2 * nCol + 1) + topOffset + bottomOffset;
 
-            int leftDev = col - nCol;
+            int leftDev = col - nRow;
             int leftOffest = leftDev < 0 ? leftDev : 0;
-            int rightDev = dims[2] - col - nCol - 1;
+            int rightDev = dims[2] - col - nRow - 1;
             int rightOffset = rightDev < 0 ? rightDev : 0;
 
-            int numNeighbourChannelCols = (2 * nCol + 1) + leftOffest + rightOffset;
+            int numNeighbourChannelCols = (2 * nRow + 1) + leftOffest + rightOffset;
             return numNeighbourChannelRows * numNeighbourChannelCols;
         }
 
