@@ -431,12 +431,14 @@ namespace Branelor.CMOS.SpikeSorter.DummyFileIO
 			{
 				var source = await unit.Unit.SourceSignal.GetAsync();
 				// The range end is clipped to the length of this unit's signal in time units, so a
-				// short source gives a shorter array rather than reading past its end. Because the
-				// clipped value is reused for the next unit, one short unit also shortens every
-				// unit after it.
-				to = Math.Min(to, source.Length * unit.Unit.SourceSignal.Tick);
-				var result = new double[(to - from) / unit.Unit.SourceSignal.Tick];
-				Array.Copy(source, from / unit.Unit.SourceSignal.Tick, result, 0, result.Length);
+				// short source gives a shorter array rather than reading past its end. Each unit
+				// is clipped on its own, and a source ending before from gives an empty array.
+				var unitTo = Math.Max(from, Math.Min(to, source.Length * unit.Unit.SourceSignal.Tick));
+				var result = new double[(unitTo - from) / unit.Unit.SourceSignal.Tick];
+				if (result.Length > 0)
+				{
+					Array.Copy(source, from / unit.Unit.SourceSignal.Tick, result, 0, result.Length);
+				}
 				sources.Add(result);
 			}
 			return sources;
