@@ -1338,6 +1338,11 @@ namespace Branelor.CMOS.SpikeSorter
                 }
 
                 var u = ConstructTemporaryUnit(unit, sti, channels);
+                if (u == null)
+                {
+                    unit.Rejected = true;
+                    continue;
+                }
 
                 // Tags are saved before the unit is replaced, because the rebuilt unit comes from
                 // ConstructTemporaryUnit without them.
@@ -1401,6 +1406,8 @@ namespace Branelor.CMOS.SpikeSorter
             };
 
             var u = sti.GetSpikeUnit(sourceSignal.ToVector(), cutous.Cast<Peak>().ToList(), unit.Unit.NoiseStd, info, unit.Unit.Peaks.Tick);
+            if (u == null)
+                return null;
             // The original source signal object is attached again to the rebuilt unit.
             u.SourceSignal = unit.Unit.SourceSignal;
             return u;
@@ -1461,6 +1468,11 @@ namespace Branelor.CMOS.SpikeSorter
                 }
 
                 var u = ConstructTemporaryUnit(unit, sti, roiChannels);
+                if (u == null)
+                {
+                    unit.Rejected = true;
+                    continue;
+                }
 
                 var tags = unit.Unit.Tags;
                 var t2 = UnitLocator.ExtractInformation(u, data, inSensorData.CMosMeaMeta);

@@ -94,6 +94,10 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts
                 clusterAnalysis = AnalyzeClusters(clusterScores, spikes);
             }
 
+            // Without spikes in the best cluster there is no unit
+            if (!spikes.Any(x => x.ClusterID == clusterAnalysis.BestCluster))
+                return null;
+
             // Calculate unit scores
             var unit = ComputeUnitScores(spikes, clusterAnalysis, noise, projectionInfo);
 
