@@ -124,6 +124,10 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts
 		        }
 		        unit.STA.Set(staData, staSettings.PreSpikeInterval, staSettings.PostSpikeInterval, tick);
 	        }
+	        else
+	        {
+		        return ResultTuple.CreateFailTuple("No STAs created!");
+	        }
 
 
 	        // Calculate stats
@@ -173,8 +177,11 @@ namespace Branelor.CMOS.SpikeSorter.MatlabPorts
                     staData.Add(each, staBatch.Get(position.Column, position.Row));
                 }
             }
-            // This call also runs when no STA exists for the ROI index, in which case an empty
-            // dictionary is stored.
+            else
+            {
+                return ResultTuple.CreateFailTuple("No STAs created!");
+            }
+            // This call runs only when an STA exists for the ROI index.
             unit.STA.Set(staData, staSettings.PreSpikeInterval, staSettings.PostSpikeInterval, dataSource.SourceInfo.Tick);
 
             // Calculate stats
