@@ -119,6 +119,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
                 // Marshals to the UI thread; every public entry that touches controls follows this
                 // pattern because the processing runs elsewhere.
                 Invoke(new DelegateSetState(SetState), newState);
+                return;
             }
             else
             {
@@ -156,8 +157,8 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
                         break;
                 }
             }
-            // Runs on the calling thread as well, after the UI-thread invocation has returned, so
-            // it executes twice when called from a worker thread.
+            // Runs on the UI thread only, after the state has been applied, so it executes once
+            // per call.
             EnableStartStopProcessButton();
         }
 
@@ -182,9 +183,9 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
 
         private void EnableStartStopProcessButton()
         {
-            // Runs after the switch in SetState, so it sets the threshold flag from raw-data
-            // availability alone, replacing the value the switch just set.
-            unitPanel.SetDetectionThresholdMovable(isRawDataAvailable);
+            // Runs after the switch in SetState, so it sets the threshold flag by the same rule
+            // as the switch: raw data available and idle.
+            unitPanel.SetDetectionThresholdMovable(isRawDataAvailable && state == enState.Idle);
             // Start/stop is usable while processing, to stop, or while idle in offline mode, to
             // start; without raw data it is always disabled.
             toolStripButtonUpdate.Enabled =
@@ -210,11 +211,14 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             UnitCollection = sortedUnits;
             UnitCollection.EvtViewChanged += OnUnitCollectionChanged;
 
-            // With no units the new collection is kept and subscribed, but the rest of the UI is
-            // not initialized and the history is left as it was.
+            // With no units the new collection is kept and subscribed, and only the overview, the
+            // list and the history are refreshed from it.
             if (UnitCollection.GetAllUnits().Count == 0)
             {
                 unitPanel.Visible = false;
+                sensorOverview.Initialize(meaSettings, UnitCollection);
+                unitList.FillUnitList(UnitCollection);
+                ClearHistory();
                 return;
             }
 
