@@ -28,6 +28,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
         private volatile bool userChangeCursor;
         private long duration;
         private bool drawSourceSignal;
+        private int sourceLoadId;
         private System.ComponentModel.IContainer components;
 
         public event EventHandler<CursorMovedEventArgs> EvtCursorMoved;
@@ -59,7 +60,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             set
             {
                 drawSourceSignal = value;
-                sourceCursor.Active = drawSourceSignal;
+                sourceCursor.Active = drawSourceSignal && cursorMovable;
                 // Positions are percentages of the chart height. With the signal shown the layout
                 // is signal 0–60, raster 65–75 and histogram 80–100; hidden, it is raster 0–10 and
                 // histogram 20–100.
@@ -143,7 +144,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             rasterAxis.EndPosition = 75d;
             rasterAxis.Visible = false;
             rasterAxis.Minimum = 0d;
-            rasterAxis.Maximum = 10d;
+            rasterAxis.Maximum = 1d;
             rasterLine.VertAxis = VerticalAxis.Custom;
             rasterLine.CustomVertAxis = rasterAxis;
             rasterLine.Color = Color.Black;
@@ -244,7 +245,12 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             // Cleared before the await so the previous unit's signal does not stay visible while
             // loading.
             ClearSourceSignal();
+            int loadId = ++sourceLoadId;
             double[] signal = await unit.SourceSignal.GetAsync();
+            if (loadId != sourceLoadId)
+            {
+                return;
+            }
             // Sample i lies at i * Tick / 1000 ms. For example, with Tick = 50, sample 20 is at 1
             // ms.
             var times = MathNet.Numerics.LinearAlgebra.Double.DenseVector.Create(signal.Length, i => i * unit.SourceSignal.Tick / 1000d).Values;
