@@ -195,7 +195,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
                 }
 
                 RejectCommand rejectCommand = new RejectCommand();
-                rejectCommand.IDs = ids;
+                rejectCommand.IDs = ids.Where(x => source.ContainsKey(x) && source[x].Rejected != reject).ToList();
                 rejectCommand.Reject = reject;
                 rejectCommand.EvtExecuteReject += OnExecuteReject;
                 History.Insert(rejectCommand);
