@@ -103,6 +103,7 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
 			toolStrip.SendToBack();
 			updateTimer = new System.Timers.Timer();
 			updateTimer.Interval = 200;
+			updateTimer.SynchronizingObject = this;
 			updateTimer.Start();
 			updateTimer.Elapsed += OnTimerElapsed;
 		}
@@ -122,8 +123,8 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
 		}
 
 		/// <summary>
-		/// Runs on a thread-pool thread, because System.Timers.Timer has no SynchronizingObject set
-		/// here. The timer is stopped on entry and restarted at the end so that ticks never
+		/// Runs on the UI thread, because the timer's SynchronizingObject is set to this panel.
+		/// The timer is stopped on entry and restarted at the end so that ticks never
 		/// overlap, even while the await below is pending.
 		/// </summary>
 		private async void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
