@@ -120,24 +120,33 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             // Wait until process peaks, which may come later.
             this.waitForDrawFinish.WaitOne();
 
-            this.unit = unit;
-            this.upsampledTick = upsampledTick;
-
-            if (unit.Peaks.Count > 0)
+            try
             {
-                // For a unit without peaks, the previous (or default 100) cutout width is kept.
-                this.cutoutWidth = unit.Peaks.NumSamples;
+                this.unit = unit;
+                this.upsampledTick = upsampledTick;
+
+                if (unit.Peaks.Count > 0)
+                {
+                    // For a unit without peaks, the previous (or default 100) cutout width is kept.
+                    this.cutoutWidth = unit.Peaks.NumSamples;
+                }
+
+                this.overlayTraceCreator.Tick = upsampledTick;
+                // The X span is cutout width times tick. For example, 100 samples at tick 50 give
+                // 5000.
+                this.overlayTraceCreator.AxisXSpan = this.cutoutWidth * this.upsampledTick;
+
+                await this.PrepareWaveformsForDisplay(unit);
+                this.CreateXAxis();
+
+                this.SwapBackgroundBitmap(new Bitmap(this.pictureBoxTraces.Width, this.pictureBoxTraces.Height));
             }
-
-            this.overlayTraceCreator.Tick = upsampledTick;
-            // The X span is cutout width times tick. For example, 100 samples at tick 50 give
-            // 5000.
-            this.overlayTraceCreator.AxisXSpan = this.cutoutWidth * this.upsampledTick;
-
-            await this.PrepareWaveformsForDisplay(unit);
-            this.CreateXAxis();
-
-            this.SwapBackgroundBitmap(new Bitmap(this.pictureBoxTraces.Width, this.pictureBoxTraces.Height));
+            catch
+            {
+                this.initInProgress = false;
+                this.waitForDrawFinish.Set();
+                throw;
+            }
 
             // This must be cleared before Set and before the flag check below. Otherwise a
             // deferred draw would just defer itself again.
@@ -254,47 +263,56 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
 
             this.waitForDrawFinish.WaitOne();
 
-            this.Invoke((DelegateAdjustAxes)delegate
+            Bitmap bm;
+            try
             {
-                this.overlayTraceCreator.Clear();
-            });
+                this.Invoke((DelegateAdjustAxes)delegate
+                {
+                    this.overlayTraceCreator.Clear();
+                });
 
-            // After a cancellation the event must be released before returning, or every later
-            // draw and init would wait forever.
-            if (token.IsCancellationRequested)
+                // After a cancellation the event must be released before returning, or every later
+                // draw and init would wait forever.
+                if (token.IsCancellationRequested)
+                {
+                    this.waitForDrawFinish.Set();
+                    return;
+                }
+
+                var originalPeaks = this.unit.Peaks.GetWithoutCutout();
+
+                // Excluded cutouts are added first in gray, so the included black ones are painted
+                // over them.
+                var filteredOutCutouts = this.orderedCutouts
+                    .Where(x => 
+                        !originalPeaks[x.OriginalIndex].IncludePeak 
+                        && x.Cutout != null)
+                    .Select(x => x.Cutout)
+                    .ToList();
+                var includedCutouts = this.orderedCutouts
+                    .Where(x => 
+                        originalPeaks[x.OriginalIndex].IncludePeak 
+                        && x.Cutout != null)
+                    .Select(x => x.Cutout)
+                    .ToList();
+
+                this.overlayTraceCreator.AddCutoutList(filteredOutCutouts, 0, Color.Gray);
+                this.overlayTraceCreator.AddCutoutList(includedCutouts, 0, Color.Black);
+
+                // The Y axis is refitted to the range of the cutouts just added.
+                this.overlayTraceCreator.AxisYMin = this.overlayTraceCreator.ConvertedYMin;
+                this.overlayTraceCreator.AxisYSpan = this.overlayTraceCreator.ConvertedYMax -
+                                                     this.overlayTraceCreator.ConvertedYMin;
+                this.CreateXAxis();
+                bm = new Bitmap(this.pictureBoxTraces.Width, this.pictureBoxTraces.Height);
+
+                this.overlayTraceCreator.PaintToGraphics(Graphics.FromImage(bm), token);
+            }
+            catch
             {
                 this.waitForDrawFinish.Set();
-                return;
+                throw;
             }
-
-            var originalPeaks = this.unit.Peaks.GetWithoutCutout();
-
-            // Excluded cutouts are added first in gray, so the included black ones are painted
-            // over them.
-            var filteredOutCutouts = this.orderedCutouts
-                .Where(x => 
-                    !originalPeaks[x.OriginalIndex].IncludePeak 
-                    && x.Cutout != null)
-                .Select(x => x.Cutout)
-                .ToList();
-            var includedCutouts = this.orderedCutouts
-                .Where(x => 
-                    originalPeaks[x.OriginalIndex].IncludePeak 
-                    && x.Cutout != null)
-                .Select(x => x.Cutout)
-                .ToList();
-
-            this.overlayTraceCreator.AddCutoutList(filteredOutCutouts, 0, Color.Gray);
-            this.overlayTraceCreator.AddCutoutList(includedCutouts, 0, Color.Black);
-
-            // The Y axis is refitted to the range of the cutouts just added.
-            this.overlayTraceCreator.AxisYMin = this.overlayTraceCreator.ConvertedYMin;
-            this.overlayTraceCreator.AxisYSpan = this.overlayTraceCreator.ConvertedYMax -
-                                                 this.overlayTraceCreator.ConvertedYMin;
-            this.CreateXAxis();
-            Bitmap bm = new Bitmap(this.pictureBoxTraces.Width, this.pictureBoxTraces.Height);
-
-            this.overlayTraceCreator.PaintToGraphics(Graphics.FromImage(bm), token);
             // This is released before the swap so the UI thread, which the swap invokes, never
             // waits on this event.
             this.waitForDrawFinish.Set();
