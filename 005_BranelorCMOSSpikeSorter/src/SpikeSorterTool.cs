@@ -847,7 +847,9 @@ namespace Branelor.CMOS.SpikeSorter
                         loaded = true;
                         // LoadH5 runs on a worker thread but touches View controls, so the view
                         // has to tolerate calls from another thread.
-                        await Task.Run(() => LoadH5(kvp.Value));
+                        var result = await Task.Run(() => LoadH5(kvp.Value));
+                        if (!result.IsOK())
+                            throw new Exception("SpikeSorterTool: Error loading data from file.");
                         // Only the first group whose TypeID matches this tool is loaded.
                         break;
                     }
@@ -1221,11 +1223,10 @@ namespace Branelor.CMOS.SpikeSorter
             {
                 case enChipType.MEA256:
                 case enChipType.MEA256HD:
-                    // The MEA256 variants map to 0, while the other chips use their listed values;
-                    // the bound provider gets this as its sensor area.
-                    return 0;
-                case enChipType.MEA1K:
+                    // Each chip maps to its listed value; the bound provider gets this as its
+                    // sensor area.
                     return 256;
+                case enChipType.MEA1K:
                 case enChipType.MEA1kHD:
                     return 1024;
                 case enChipType.MEA1kHDr110:
