@@ -312,9 +312,8 @@ namespace Branelor.CMOS.SpikeSorter.Utils
                     break;
                 case enOverlay.None:
                 case enOverlay.SpikeCount:
-                    // Makes a transparent bitmap; a single-row or single-column ROI gives a zero
-                    // size, which Bitmap rejects.
-                    Bitmap bitmap = new Bitmap(unitSensorWidth, unitSensorHeight);
+                    // Makes a transparent bitmap one pixel per sensor of the ROI's extent.
+                    Bitmap bitmap = new Bitmap(unitSensorWidth + 1, unitSensorHeight + 1);
                     using (Graphics graphics = Graphics.FromImage(bitmap))
                     {
                         graphics.FillRectangle(Brushes.Transparent, 0, 0, unitSensorWidth, unitSensorHeight);
