@@ -723,6 +723,8 @@ namespace Branelor.CMOS.NetworkExplorer
                 selectedUnit = e.Selected;
                 // The lock is taken on the old dictionary, and then the field is replaced by the
                 // buffer's dictionary, so later locks use the new object.
+                lock (sensorStdDev)
+                {
                 lock (selectedSta)
                 {
                     selectedSta = OutStaData.Get(selectedUnit.ID);
@@ -731,6 +733,7 @@ namespace Branelor.CMOS.NetworkExplorer
                 }
                 SetViewFootprintSensorArrayFootprint(selectedUnit.ID);
                 SetViewMovieControlSensorArray(selectedSta);
+                }
             }
             else
             {
@@ -1317,6 +1320,7 @@ namespace Branelor.CMOS.NetworkExplorer
             if (ValidSta)
             {
                 lastRawDataPackets = new Dictionary<int, RawDataPacket<int>>();
+                lock (sensorStdDev)
                 lock (selectedSta)
                 {
                     foreach (int ID in selectedSta.Keys)
