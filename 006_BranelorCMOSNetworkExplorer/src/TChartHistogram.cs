@@ -74,6 +74,8 @@ namespace Branelor.CMOS.NetworkExplorer
             histogramChart.MouseClick += OnAmplitudeHistogramClick;
             histogramChart.AfterDraw += OnAmplitudeHistogramAfterDraw;
             cursor = new CursorTool();
+            histogramChart.Tools.Add(cursor);
+            cursor.Active = false;
             cursor.Change += OnCursorChange;
             // The cursor starts as a fixed line drawn in AfterDraw, until SetCursorMovable(true)
             // is called.
@@ -270,8 +272,9 @@ namespace Branelor.CMOS.NetworkExplorer
                             }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, "Save", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
