@@ -304,7 +304,10 @@ namespace Branelor.CMOS.SpikeExplorer
             Settings.SpikeExplorer.SelectedSensors.Set(this.sensorSelectionPeakFinder.Process(this.OutSpikeData.GetCount()));
             // The ROIs are rebuilt from the new selection, one 1x1 ROI at the grid position of
             // each selected sensor.
-            UpdateSensoryArrayRois();
+            if (View.InvokeRequired)
+                View.Invoke(new Action(UpdateSensoryArrayRois));
+            else
+                UpdateSensoryArrayRois();
         }
 
         public async Task ExtractActivityPeaksAsync()
