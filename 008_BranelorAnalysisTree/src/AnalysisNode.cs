@@ -170,9 +170,24 @@ namespace Branelor.AnalysisTree
         /// <param name="ignoreInvisibleEdges"></param>
         private void MarkNonProcessed(Guid processID, bool towardsRoot, bool ignoreInvisibleEdges = true)
         {
-            // This walk neither respects nor sets flags, so each node is reached along every path
-            // and its flag removed.
-            TraverseInternal((node) => node.finishedProcesses.Remove(processID), false, false, processID, towardsRoot, ignoreInvisibleEdges);
+            // Only flagged nodes are entered, and each flag is removed before descending, so every
+            // node is cleared once and a cycle ends at the first cleared node.
+            if (!finishedProcesses.Remove(processID))
+            {
+                return;
+            }
+
+            IEnumerable<AnalysisNode> nodes = towardsRoot ? (IEnumerable<AnalysisNode>)Parents : Children;
+            foreach (var node in nodes)
+            {
+                AnalysisEdge edge = towardsRoot ? GetEdgeFrom(node) : GetEdgeTo(node);
+                if (ignoreInvisibleEdges && edge.State == EdgeSettings.enState.Invisible)
+                {
+                    continue;
+                }
+
+                node.MarkNonProcessed(processID, towardsRoot, ignoreInvisibleEdges);
+            }
         }
 
         /// <summary>
