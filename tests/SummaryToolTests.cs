@@ -126,6 +126,27 @@ namespace CMOSMEATools.Tests
         }
 
         [Fact]
+        public void ManualSteppingStopsAtTheRecordingsStartAndEnd()
+        {
+            // The windows the view reports (its event is internal), next to the tool's own handler.
+            var windows = new List<Tuple<double, double>>();
+            var reported = tool.View.GetType().GetEvent("EvtActivityDisplayRoiChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            Action<EventArgs> record = e => windows.Add(Tuple.Create((double)Get(e, "From"), (double)Get(e, "To")));
+            reported.AddMethod.Invoke(tool.View, new object[] { Delegate.CreateDelegate(reported.EventHandlerType, record.Target, record.Method) });
+            var dragged = (Action<Interval.IntervalChangedEventArgs>)Get(((FastLine)Get(tool.View, "OverallActivity")).Intervals, "EvtIntervalChanged");
+
+            // A 500 ms window at 300 ms, not a whole multiple of its length, stepped back, then forward.
+            dragged(new Interval.IntervalChangedEventArgs(300000, 800000));
+            for (int i = 0; i < 3; i++)
+                ((ToolStripButton)Get(tool.View, "toolStripButtonPreviousEvent")).PerformClick();
+            Assert.Equal(0, windows.Min(w => w.Item1));
+            dragged(new Interval.IntervalChangedEventArgs(300000, 800000));
+            for (int i = 0; i < 3; i++)
+                ((ToolStripButton)Get(tool.View, "toolStripButtonNextEvent")).PerformClick();
+            Assert.Equal(truth.Duration, windows.Max(w => w.Item2));
+        }
+
+        [Fact]
         public void SettingsDialogEditsTheDetectorBinningAndMap()
         {
             var control = new ControlSettingsSummaryTool(tool.Settings, false);

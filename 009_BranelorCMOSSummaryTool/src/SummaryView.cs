@@ -1340,8 +1340,8 @@ namespace Branelor.CMOS.SummaryTool
             }
             else if (currentExploreMode == enExploreMode.Manual)
             {
-                // Manual stepping back stops only when the window start truncates to exactly 0.
-                if ((long)manualIntervalFrom == 0)
+                // Manual stepping back stops once the window start has reached 0.
+                if (manualIntervalFrom <= 0)
                 {
                     return;
                 }
@@ -1349,6 +1349,7 @@ namespace Branelor.CMOS.SummaryTool
                 // The window moves by its own length. Example: 500000 to 1000000 µs becomes 0 to
                 // 500000 µs.
                 double span = manualIntervalTo - manualIntervalFrom;
+                span = Math.Min(span, manualIntervalFrom);
                 manualIntervalFrom = manualIntervalFrom - span;
                 manualIntervalTo = manualIntervalTo - span;
 
@@ -1380,15 +1381,16 @@ namespace Branelor.CMOS.SummaryTool
             }
             else if (currentExploreMode == enExploreMode.Manual)
             {
-                // Manual stepping forward stops only when the window end truncates to exactly the
+                // Manual stepping forward stops once the window end has reached the
                 // event chart's X-axis span.
-                if ((long)manualIntervalTo == OverallEvents.Settings.XAxesSpan)
+                if (manualIntervalTo >= OverallEvents.Settings.XAxesSpan)
                 {
                     return;
                 }
 
                 // Example: a 500000 µs window at 0 to 500000 moves to 500000 to 1000000.
                 double span = manualIntervalTo - manualIntervalFrom;
+                span = Math.Min(span, OverallEvents.Settings.XAxesSpan - manualIntervalTo);
                 manualIntervalFrom = manualIntervalFrom + span;
                 manualIntervalTo = manualIntervalTo + span;
 
@@ -1707,11 +1709,15 @@ namespace Branelor.CMOS.SummaryTool
             {
                 toolStripButtonNavigateEvents.Enabled = true;
                 // The index jumps back to the first event only when the previously shown time
-                // stamp disappeared from the selection. Otherwise the index is left unchanged.
+                // stamp disappeared from the selection. Otherwise the index follows that time stamp.
                 if (currentExploreMode == enExploreMode.EventBased && !eventTimeStamps.Contains(currentEventTimestamp))
                 {
                     currentEventTimeStampIndex = 0;
                     SetActivityIntervalToEvent(currentEventTimeStampIndex);
+                }
+                else if (currentExploreMode == enExploreMode.EventBased)
+                {
+                    currentEventTimeStampIndex = eventTimeStamps.IndexOf(currentEventTimestamp);
                 }
             }
             else
