@@ -113,5 +113,27 @@ namespace CMOSMEATools.Tests
             Assert.Equal(Enumerable.Range(0, frames.Count).Select(i => 10000 + i * truth.Tick), frames);
             Assert.Equal(reader.OutSensorData.BufferedTo, frames.Last());
         }
+
+        [Fact]
+        public async Task RawDataExplorerLoopWhoseStartLiesPastItsEndEndsOnCancel()
+        {
+            await LoadRecording(20000);
+            var tool = new RawDataExplorerTool("RawData Explorer");
+            tool.InSensorData = reader.OutSensorData;
+            tool.InEventData = reader.OutEventData;
+            tool.HandleOpenFile();
+            var cancel = new CancellationTokenSource();
+            var finished = new TaskCompletionSource<bool>();
+            tool.EvtState += e =>
+            {
+                if (e.State == CMosToolBase.enState.ProcessData)
+                    cancel.Cancel();   // stopped as soon as it plays
+                if (e.State == CMosToolBase.enState.Idle)
+                    finished.TrySetResult(true);
+            };
+
+            tool.PlayMovieAsync(15000, 10000, true, cancel.Token);
+            Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(5000)));
+        }
     }
 }

@@ -796,7 +796,7 @@ namespace Branelor.CMOS.RawDataExplorer
                     ShowFrame(t);
                 }
             }
-            while (loop && !canceled);
+            while (loop && !canceled && tmin <= tmax);
 
             if(videoCreator.State == VideoCreator.enState.Running)
             {
