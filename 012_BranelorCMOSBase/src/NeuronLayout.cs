@@ -176,7 +176,7 @@ namespace Branelor.CMOS.Base
         int spatialXSize = bitmapSize.Width / SensorFrame.Width;
         int spatialYSize = bitmapSize.Height / SensorFrame.Height;
 
-        if (Axon.Count > 0)
+        if (Axon.Count > 1)
         {
           PointF[] points = new PointF[Axon.Count];
 
