@@ -210,8 +210,8 @@ namespace Branelor.CMOS.Base
 
       while (!halt)
       {
-        // The count is read under the lock but the packet is taken in a second lock; this holds
-        // because only this thread removes packets, apart from Clear.
+        // The count is read under the lock but the packet is taken in a second lock; the count is
+        // checked again there, since Clear may empty the queue in between.
         lock (dataQueue)
         {
           num = dataQueue.Count;
@@ -225,6 +225,8 @@ namespace Branelor.CMOS.Base
 
             lock (dataQueue)
             {
+              if (dataQueue.Count == 0)
+                continue;
               data = dataQueue.Dequeue();
               queueFrom = data.From;
             }
@@ -247,6 +249,8 @@ namespace Branelor.CMOS.Base
 
             lock (dataQueue)
             {
+              if (dataQueue.Count == 0)
+                continue;
               data = dataQueue.Peek();
               // While not dispatching, at most one packet per pass is dropped, and only once it
               // has aged past the buffer window; the queue therefore holds roughly BufferDuration
@@ -274,11 +278,14 @@ namespace Branelor.CMOS.Base
 
       // The timer is stopped here by the worker, so the last watchdog tick may still arrive just
       // before Idle is raised.
-      if (watchdogTimer != null)
+      lock (dataQueue)
       {
-        watchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
-        watchdogTimer.Dispose();
-        watchdogTimer = null;
+        if (watchdogTimer != null)
+        {
+          watchdogTimer.Change(Timeout.Infinite, Timeout.Infinite);
+          watchdogTimer.Dispose();
+          watchdogTimer = null;
+        }
       }
 
       State = enQueueState.Idle;
@@ -303,8 +310,11 @@ namespace Branelor.CMOS.Base
         // The reported timestamp advances by the nominal tick, not by measured time.
         watchdogTimeStamp += WatchdogTick;
 
-        if (watchdogTimer != null)
-          watchdogTimer.Change(WatchdogTick / 1000, -1);
+        lock (dataQueue)
+        {
+          if (watchdogTimer != null)
+            watchdogTimer.Change(WatchdogTick / 1000, -1);
+        }
       }
     }
 
