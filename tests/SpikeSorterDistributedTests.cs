@@ -15,6 +15,7 @@ using Branelor.CMOS.SpikeSorter.Distributed;
 using Branelor.CMOS.SpikeSorter.DummyFileIO;
 using Branelor.CMOS.SpikeSorter.ResultsView;
 using Branelor.CMOS.SpikeSorter.Settings;
+using Branelor.CMOS.SpikeSorter.Utils;
 using Branelor.CMOS.SpikeSorterClient;
 using RecordingStandIn;
 using Xunit;
@@ -149,6 +150,45 @@ namespace CMOSMEATools.Tests
                 Assert.Equal(new[] { 0, 1, 2 }, units.View.Select(x => x.Index));
                 Assert.False(units.History.CanUndo());
             }
+        }
+
+        [Fact]
+        public void UndoingARejectionOfSeveralUnitsKeepsAUnitRejectedBeforeRejected()
+        {
+            var units = new AnalysisUnitCollection(Enumerable.Range(0, 3).Select(i => new AnalysisUnit(i) { Unit = MakeUnit(6 + 8 * i, 6) }).ToList());
+            units.RejectUnit(0);
+            // As the results view does when one of two selected units is already rejected.
+            units.RejectUnits(new List<int> { 0, 1 }, true);
+            units.History.Undo();
+            Assert.Equal(new[] { true, false, false }, units.GetAllUnits().OrderBy(x => x.Index).Select(x => x.Rejected));
+        }
+
+        [Fact]
+        public void AnEmptySortingResultAfterUnitsEmptiesTheUnitList()
+        {
+            var mea = new SettingsCMOSMea(enChipType.MEA1K);
+            var info = new DataSourceInfo(mea.SensorFrame, 10, 1000000, mea.Type, Guid.NewGuid());
+            using (var view = new SorterResultsView(new SettingsSpikeSorterCollection()))
+            {
+                var units = new AnalysisUnitCollection(Enumerable.Range(0, 3).Select(i => new AnalysisUnit(i) { Unit = MakeUnit(6 + 8 * i, 6) }).ToList());
+                view.SetSortingResult(units, new RoiDataSource(info, null), mea);
+                var list = Find<ListBox>(view).Single();
+                Assert.Equal(3, list.Items.Count);
+                view.SetSortingResult(new AnalysisUnitCollection(new List<AnalysisUnit>()), new RoiDataSource(info, null), mea);
+                Assert.Empty(list.Items);
+            }
+        }
+
+        [Fact]
+        public void UnitOverlayWithoutContentOfASingleRowRoiIsMade()
+        {
+            var creator = new OverlayCreator();
+            creator.Initialize(new SettingsCMOSMea(enChipType.MEA1K));
+            OverlayCreator.OverlayEventArgs made = null;
+            creator.EvtNewMap += (s, e) => made = e;
+            var unit = new NeuronUnit(0, new SpatialRoi(Enumerable.Range(4, 3).Select(x => new Point2(x, 5))), new Dictionary<int, double[]>());
+            creator.GenerateUnitOverlay(OverlayCreator.enOverlay.None, unit, 100, 100);
+            Assert.NotNull(made?.Bitmap);
         }
 
         private static IEnumerable<T> Find<T>(Control parent) where T : Control
