@@ -16,8 +16,10 @@ using Branelor.CMOS.SpikeSorter.MatlabPorts;
 using Branelor.CMOS.SpikeSorter.ResultsView;
 using Branelor.CMOS.SpikeSorter.RoiView;
 using Branelor.CMOS.SpikeSorter.Settings;
+using Branelor.DataStream;
 using Branelor.Hdf5.FileIO;
 using RecordingStandIn;
+using Peak = Branelor.MathTools.Clustering.Peak;
 using Reader = Branelor.CMOS.FileIO.Reader;
 using Xunit;
 
@@ -259,6 +261,26 @@ namespace CMOSMEATools.Tests
         }
 
         [Fact]
+        public async Task SourceExportKeepsTheWholeColumnOfAUnitAfterOneWithAShorterSignal()
+        {
+            var tool = sorted.LoadResults();
+            var units = tool.View.ResultsView.UnitCollection.GetAllUnits().OrderBy(u => u.Index).ToList();
+            // The first unit's source signal ends halfway through the recording.
+            var first = units[0].Unit.SourceSignal;
+            var signal = await first.GetAsync();
+            first.Set(signal.Take(signal.Length / 2).ToArray(), first.Tick);
+            tool.Settings.SpikeSorter.ExportData = SettingsSpikeSorter.enExportData.Source;
+            var stream = new MemoryStream();
+            using (var writer = new StreamWriter(stream, new UTF8Encoding(false)))
+            {
+                await tool.SaveCsv(writer);
+            }
+            var rows = Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(l => l.Split(',')).ToList();
+            // A column per unit after the time: the first unit's ends with its signal, the second unit's does not.
+            Assert.Equal(new[] { signal.Length / 2, rows.Count }, new[] { 1, 2 }.Select(c => rows.Count(r => r[c] != "")));
+        }
+
+        [Fact]
         public void UnitsSavedAsXmlAndMatAndRoisSavedAsXmlReadBackTheSame()
         {
             var units = sorted.Tool.OutSortedUnits.Get();
@@ -314,6 +336,39 @@ namespace CMOSMEATools.Tests
             Assert.DoesNotContain(rejected.Unit, units);
             var rebuilt = units.Single(u => u.Time.SequenceEqual(kept));
             Assert.Equal(new[] { sorted.Truth.Cells[0].Column, sorted.Truth.Cells[0].Row }, new[] { rebuilt.Column, rebuilt.Row });
+        }
+
+        [Fact]
+        public void SpikeTimeIdentificationGivesNoUnitWithoutPeaksAwayFromTheSignalEdges()
+        {
+            // As SorterControl.DetectPeaks calls it, on the 10 µs grid (cutouts 500 µs either side of a peak).
+            var sti = new SpikeTimeIdentification { FixedSeed = true };
+            var signal = MathNet.Numerics.LinearAlgebra.Vector<double>.Build.Dense(1000);
+            var info = new SorterControl.ProjectionInfo();
+            Assert.Null(sti.GetSpikeUnit(signal, new List<Peak>(), 1, info, 50));
+            var edges = new List<Peak> { new Peak(100, 8), new Peak(9900, 9) };
+            Assert.Null(sti.GetSpikeUnit(signal, edges, 1, info, 50));
+        }
+
+        [Fact]
+        public void PreprocessingGivesZeroForASensorWhoseSamplesAreAllEqual()
+        {
+            // Twenty frames of two sensors, the first flat. The filter is internal: it is made by reflection, along time as the tool makes it.
+            var block = new DataBlock<double>(Enumerable.Range(0, 40).Select(i => i % 2 == 0 ? 5.0 : i % 7).ToArray(), new[] { 20, 1, 2 }, new DataBlockMeta());
+            var type = typeof(ConnectedComponentsFilter).Assembly.GetType("Branelor.CMOS.SpikeSorter.DummyFileIO.PreprocessingFilter");
+            ((BranelorFilterLib.IFilter)Activator.CreateInstance(type, 0)).Apply(block);
+            Assert.Equal(Enumerable.Repeat(0.0, 20), block.Data.Where((v, i) => i % 2 == 0));
+            Assert.DoesNotContain(block.Data, double.IsNaN);
+        }
+
+        [Fact]
+        public void AComponentReachingTheLastFrameIsFlaggedOnTheRightFace()
+        {
+            // Two sensors by two over three frames, true in the last two: one component, in one segment (one core).
+            var block = new DataBlock<bool>(Enumerable.Range(0, 12).Select(i => i >= 4).ToArray(), new[] { 3, 2, 2 }, new DataBlockMeta());
+            var component = Assert.Single(new ConnectedComponentsFilter(0, 1).Apply(block));
+            Assert.False(component.OnLeftFace);
+            Assert.True(component.OnRightFace);
         }
 
         [Fact]
