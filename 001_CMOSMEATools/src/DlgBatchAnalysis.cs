@@ -485,8 +485,10 @@ namespace CMOS_MEA_Tools
 		//	it is done processing.
 		private async Task RefreshFileList()
 		{
-			CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
-			scanCancellationTokenSource = cancellationTokenSource;
+			// A new refresh stops the detail pass of an earlier one.
+			scanCancellationTokenSource?.Cancel();
+			scanCancellationTokenSource?.Dispose();
+			scanCancellationTokenSource = new CancellationTokenSource();
 			Task task = Task.Run(delegate
 			{
 				ScanFolderAndPopulateGrid();
@@ -497,9 +499,6 @@ namespace CMOS_MEA_Tools
 			ShowBusyDialog();
 			await task;
 			UpdateStartStopSelectAll();
-			// The token source is disposed only after the scan and the detail pass have both
-			// returned.
-			cancellationTokenSource.Dispose();
 		}
 
 		//	This function runs in an alternate thread. First populate the list with the files
@@ -932,9 +931,7 @@ namespace CMOS_MEA_Tools
 		{
 			try
 			{
-				// This stops a scan that is still running when the form closes. Exceptions are
-				// ignored, because the source may already have been disposed after an earlier scan
-				// finished.
+				// This stops a scan that is still running when the form closes.
 				scanCancellationTokenSource?.Cancel();
 			}
 			catch (Exception)
