@@ -155,12 +155,9 @@ namespace Branelor.CMOS.SpikeSorter.ResultsView
             listBox.Items.Clear();
             foreach (var unit in units.View)
             {
-                // The first fill leaves rejected units out, while a later rebuild from a view
-                // change adds every unit in View.
-                if (!unit.Rejected)
-                {
-                    listBox.Items.Add(unit);
-                }
+                // Every unit in View is added, as a rebuild from a view change does; rejected
+                // units are drawn grayed.
+                listBox.Items.Add(unit);
             }
             listBox.EndUpdate();
         }
