@@ -424,6 +424,21 @@ namespace CMOSMEATools.Tests
             Assert.True(waitsFor(overlay, map.Dispose));
         }
 
+        [Fact]
+        public void RoiMapKeepsDrawingAfterADrawFails()
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            using (var map = new RoiProcessingControl { Size = new Size(300, 300) })
+            {
+                typeof(RoiProcessingControl).GetMethod("SetRois", flags).Invoke(map, new object[] { sorted.Tool.OutRoiData.Get(), sorted.Reader.OutSensorData.CMosMeaMeta });
+                // Shrunk below its margin, the map's picture box has no size, and drawing it fails.
+                map.Size = new Size(10, 10);
+                Thread.Sleep(500);
+                Assert.False(((Task)typeof(RoiProcessingControl).GetField("updateThread", flags).GetValue(map)).IsCompleted);
+                map.Finish();
+            }
+        }
+
         private static IEnumerable<T> Find<T>(Control parent) where T : Control
         {
             foreach (Control child in parent.Controls)

@@ -78,6 +78,12 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 							// Happens if form is closed while the update is running.
 							// That's ok. The update is stopped and the PictureBox no longer exists.
 						}
+						catch (Exception ex)
+						{
+							// Only this frame is lost (e.g. a picture box of no size while the
+							// control is shrunk); the next request draws again.
+							Console.WriteLine(ex.Message);
+						}
 					}
 					System.Threading.Thread.Sleep(40);
 				}
@@ -100,6 +106,10 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 				return;
 			}
 
+			// Cleared before drawing, so a request raised while this frame is drawn is kept for the
+			// next pass.
+			this.updateBitmap = false;
+
 			// A new bitmap is rendered off-screen each pass and then swapped in, so the PictureBox
 			// never shows a half-drawn frame.
 			var swapBitmap = new Bitmap(this.pictureBoxRois.Width, this.pictureBoxRois.Height);
@@ -109,11 +119,7 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 				this.layeredBitmap.DrawToGraphics(g);
 			}
 
-			// Must run before the flag is cleared; a request raised while drawing may be lost
-			// because the flag is reset after the swap.
 			SwapBitmap(swapBitmap);
-
-			this.updateBitmap = false;
 		}
 
 		private delegate void DelegateSwapBitmap(Bitmap bm);
@@ -138,7 +144,9 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
 
 		private Bitmap DrawUnfinishedMarks()
 		{
-			var bmOverlay = new Bitmap(this.pictureBoxRois.Width, this.pictureBoxRois.Height);
+			// A picture box of no size (the control shrunk below its margin) gets a 1 x 1 mark,
+			// which the next resize redraws.
+			var bmOverlay = new Bitmap(Math.Max(1, this.pictureBoxRois.Width), Math.Max(1, this.pictureBoxRois.Height));
 			using (var g = Graphics.FromImage(bmOverlay))
 			{
 				using (SolidBrush b = new SolidBrush(Color.FromArgb(150, 255, 255, 255)))
