@@ -281,16 +281,13 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
             }
 
             this.mode = mode;
-            // This sets the button without checking isRawDataAvailable and without allowing
-            // ProcessData, unlike EnableStartStopProcessButton. The result depends on which of the
-            // two was called last.
-            toolStripButtonStartStopProcess.Enabled = (mode == enProcessingMode.Direct) && (state == enState.Idle);
+            EnableStartStopProcessButton();
         }
 
         private void EnableStartStopProcessButton()
         {
             // Stop stays enabled in any mode while a run is in progress. Start is enabled only
-            // when idle, in Online mode and with raw data available. Disabled never enables the
+            // when idle, in Direct mode and with raw data available. Disabled never enables the
             // button.
             toolStripButtonStartStopProcess.Enabled = this.isRawDataAvailable &&
                                                       ((state == enState.ProcessData) ||
@@ -698,13 +695,12 @@ namespace Branelor.CMOS.SpikeSorter.RoiView
                             // Saves whichever list is currently visible, meaning the list the user
                             // is looking at.
                             ListBox log = this.listBoxGlobalLog.Visible ? this.listBoxGlobalLog : this.listBoxRoi;
-                            foreach (var entry in log.Items)
+                            // The await returns to the UI thread, where further entries can be
+                            // added to the list while it is being written, so the entries are
+                            // copied first and the file holds those of the moment of saving.
+                            foreach (var entry in log.Items.Cast<string>().ToList())
                             {
-                                // The await returns to the UI thread, so further entries can be
-                                // added to the list while it is being written, and changing the
-                                // list during the foreach throws. Any exception, including this
-                                // one, ends up in the catch below.
-                                await writer.WriteLineAsync((string)entry);
+                                await writer.WriteLineAsync(entry);
                             }
                         }
                     }
