@@ -14,6 +14,7 @@ using Branelor.CMOS.SpikeSorter.Caching;
 using Branelor.CMOS.SpikeSorter.Distributed;
 using Branelor.CMOS.SpikeSorter.DummyFileIO;
 using Branelor.CMOS.SpikeSorter.ResultsView;
+using Branelor.CMOS.SpikeSorter.RoiView;
 using Branelor.CMOS.SpikeSorter.Settings;
 using Branelor.CMOS.SpikeSorter.Utils;
 using Branelor.CMOS.SpikeSorterClient;
@@ -164,18 +165,37 @@ namespace CMOSMEATools.Tests
         }
 
         [Fact]
-        public void AnEmptySortingResultAfterUnitsEmptiesTheUnitList()
+        public void TheUnitListShowsEveryUnitOfAResultWithTheRejectedAndNoneOfAnEmptyResult()
         {
             var mea = new SettingsCMOSMea(enChipType.MEA1K);
             var info = new DataSourceInfo(mea.SensorFrame, 10, 1000000, mea.Type, Guid.NewGuid());
             using (var view = new SorterResultsView(new SettingsSpikeSorterCollection()))
             {
-                var units = new AnalysisUnitCollection(Enumerable.Range(0, 3).Select(i => new AnalysisUnit(i) { Unit = MakeUnit(6 + 8 * i, 6) }).ToList());
+                var units = new AnalysisUnitCollection(Enumerable.Range(0, 3).Select(i => new AnalysisUnit(i) { Unit = MakeUnit(6 + 8 * i, 6), Rejected = i == 1 }).ToList());
                 view.SetSortingResult(units, new RoiDataSource(info, null), mea);
                 var list = Find<ListBox>(view).Single();
                 Assert.Equal(3, list.Items.Count);
                 view.SetSortingResult(new AnalysisUnitCollection(new List<AnalysisUnit>()), new RoiDataSource(info, null), mea);
                 Assert.Empty(list.Items);
+            }
+        }
+
+        [Fact]
+        public void StartIsOfferedOnlyWithRawDataAndStopStaysWhileARunLasts()
+        {
+            using (var manager = new SorterClientManager(new SettingsSpikeSorterCollection()))
+            using (var view = new SorterRoiView(manager))
+            {
+                var button = Find<ToolStrip>(view).SelectMany(x => x.Items.OfType<ToolStripButton>()).Single(x => x.Name == "toolStripButtonStartStopProcess");
+                view.SetState(SorterRoiView.enState.Idle);
+                view.SetRawDataAvailable(false);
+                view.SetMode(enProcessingMode.Direct);
+                Assert.False(button.Enabled);
+
+                view.SetRawDataAvailable(true);
+                view.SetState(SorterRoiView.enState.ProcessData);
+                view.SetMode(enProcessingMode.Batch);
+                Assert.True(button.Enabled);
             }
         }
 
