@@ -79,6 +79,17 @@ namespace CMOSMEATools.Tests
         }
 
         [Fact]
+        public void SpikeExplorerSettingsKeepAFractionalThreshold()
+        {
+            var settings = new SettingsSpikeExplorerCollection();
+            using (var control = new ControlSettingsSpikeExplorer(settings))
+            {
+                ((System.Windows.Forms.NumericUpDown)control.Controls.Find("numericUpDownThreshold", true).Single()).Value = 4.5m;
+            }
+            Assert.Equal(4.5, settings.SpikeDetector.Threshold);
+        }
+
+        [Fact]
         public async Task RawDataExplorerMovieCommandStepsTheFrames()
         {
             var truth = await LoadRecording(20000);

@@ -112,7 +112,7 @@ namespace Branelor.CMOS.SpikeExplorer
 
     private void OnNumericUpDownThresholdValueChanged(object sender, System.EventArgs e)
     {
-      settingsSpikeDetector.Threshold = (int)(((NumericUpDown)sender).Value);
+      settingsSpikeDetector.Threshold = (double)(((NumericUpDown)sender).Value);
     }
 
     private void OnComboBoxNoiseMeasureSelectedIndexChanged(object sender, System.EventArgs e)
