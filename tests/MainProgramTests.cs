@@ -97,6 +97,17 @@ namespace CMOSMEATools.Tests
             Assert.True(loaded.FilterTool.On && loaded.SpikeExplorerTool.On);
             Assert.Equal(spikes, Spikes(loaded.SpikeExplorerTool.OutSpikeData));
             Assert.Equal(summary, Spikes(loaded.SummaryTool.OutSpikeData));
+
+            // The open dialog in the mode for result files with spikes lists it.
+            using (var dlg = new DlgOpenFile(new DlgOpenFile.OpenFileSettings { DisplayMode = DlgOpenFile.OpenFileSettings.enDisplayFiles.ResultFilesWithSpikes, InputPath = dir, ScanByExtension = false }))
+            {
+                Assert.NotEqual(IntPtr.Zero, dlg.Handle);
+                var refresh = (Task)typeof(DlgOpenFile).GetMethod("RefreshFileList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dlg, null);
+                while (!refresh.IsCompleted)
+                    Application.DoEvents();
+                var listed = (System.Collections.IEnumerable)typeof(DlgOpenFile).GetField("resultFileList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
+                Assert.Single(listed.Cast<object>());
+            }
         }
 
         [Fact]

@@ -306,16 +306,12 @@ namespace CMOS_MEA_Tools
                 fileExtension = FileExtensions.ControlRawData;
                 type = CmosFileParser.FileInfo.enFileType.RawDataFile;
             }
-            else if (Settings.DisplayMode == OpenFileSettings.enDisplayFiles.AllResultFiles)
-            {
-                fileExtension = FileExtensions.ToolResults;
-                type = CmosFileParser.FileInfo.enFileType.ResultFile;
-            }
             else
             {
-                // Filtered result modes never scan. The list stays as it was and only DisplayFile
-                // narrows it.
-                return; // Do not update the file list
+                // Every result mode scans the result files; DisplayFile keeps those that a
+                // filtered mode asks for.
+                fileExtension = FileExtensions.ToolResults;
+                type = CmosFileParser.FileInfo.enFileType.ResultFile;
             }
 
             // The scan is started before the busy dialog because ShowDialog blocks this method
