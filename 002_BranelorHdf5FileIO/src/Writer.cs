@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Branelor.DataStream;
 using Branelor.Hdf5;
 using HDF.PInvoke;
@@ -110,11 +111,22 @@ namespace Branelor.Hdf5.FileIO
         /// <summary>
         /// Writes records of a packed compound type (members in list order; a String member is a char*
         /// written as 8 bytes) as a dataset named after the identifier's instance, with the identifier
-        /// and an int32 "Version" attribute.
+        /// and an int32 "Version" attribute. The String members' native strings (from
+        /// Marshal.StringToHGlobalAnsi, as the records' ToArray makes them) are freed once written.
         /// </summary>
         public Hdf5Dataset WriteCustomDataset(Hdf5Group parent, Identifier id, int version, List<Tuple<string, enRawDataType>> dataType, ulong[] dims, byte[] data)
         {
-            return CreateCustomDataset(parent, id, version, H5Types.Create(dataType), dims, data);
+            var dataset = CreateCustomDataset(parent, id, version, H5Types.Create(dataType), dims, data);
+            for (int offset = 0; dataType.Count > 0 && offset < data.Length;)
+            {
+                foreach (var member in dataType)
+                {
+                    if (member.Item2 == enRawDataType.String)
+                        Marshal.FreeHGlobal(new IntPtr(BitConverter.ToInt64(data, offset)));
+                    offset += member.Item2.GetSize();
+                }
+            }
+            return dataset;
         }
 
         internal static Hdf5Dataset CreateCustomDataset(Hdf5Group parent, Identifier id, int version, long type, ulong[] dims, byte[] data)

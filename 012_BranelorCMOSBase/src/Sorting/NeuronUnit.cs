@@ -211,7 +211,7 @@ namespace Branelor.CMOS.Base
 
         /// <summary>
         /// The unit as one record of <see cref="GetH5DataType"/> (or <see cref="GetH5DataTypeWithTags"/>):
-        /// packed little-endian values; the tags are a char* (8 bytes) to a string that is never freed.
+        /// packed little-endian values; the tags are a char* (8 bytes) to a string that the Writer frees once written.
         /// </summary>
         /// <param name="id">The unit ID written into the record.</param>
         /// <param name="tags">Whether the tags are written.</param>
