@@ -401,7 +401,7 @@ namespace Branelor.CMOS.SummaryTool
             // Only reacts while a whole file is being processed and the tool is enabled.
             if (State != enState.Disabled && task == enTask.ProcessFile)
             {
-                // The combined condition reduces to PartiallyFilled; the selection then grows from
+                // The combined condition reduces to Appended; the selection then grows from
                 // 0 to what has been buffered so far, showing file progress.
                 if (obj.State != DataBufferBase.enState.Idle && obj.State != DataBufferBase.enState.Cleared &&
                     obj.State == DataBufferBase.enState.Appended)
@@ -413,7 +413,7 @@ namespace Branelor.CMOS.SummaryTool
 
         private void OnOutSpikeDataEvtState(DataBufferBase.StateEventArgs obj)
         {
-            // Idle clears the plots; Empty redraws the activity view and map from the current
+            // Cleared clears the plots; Appended redraws the activity view and map from the current
             // spike buffer.
             if (obj.State == DataBufferBase.enState.Cleared)
             {
